@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using com.zaltelio.standards;
 using Game.Backend.DataModels;
 using UnityEngine.SceneManagement;
-using Game.Backend.DataModels.BlacksmithData;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using GameSparks.Core;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
-using Game.Backend.DataModels.BlacksmithData;
 using com.zaltelio.standards;
 
 /// <summary>

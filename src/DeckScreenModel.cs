@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Game.Backend.DataModels.DeckData;
+using static Game.Backend.DataModels.DeckData;
 
 /// <summary>
 /// Holds the deck screen's grids, scroll view and card lists, and keeps a copy of the player's

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Game.Backend.DataModels.DeckData;
+using static Game.Backend.DataModels.DeckData;
 
 public class DeckScreenView : DeckScreenElement {
 	

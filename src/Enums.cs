@@ -7,7 +7,9 @@ public enum CardType
 {
     NONE,
     ACTION,
-    UNIT
+    UNIT,
+    INSTANT,
+    TARGETABLE
 }
 
 /// <summary>
@@ -73,4 +75,92 @@ public enum CardCategory
     ZAP,
     MAGICAL_SCROLL,
     KILLER_BEE
+}
+
+/// <summary>
+/// The integer values index CurrenciesFeedback's label, sprite and colour arrays (3 is PlayerExp).
+/// </summary>
+public enum Currency
+{
+    Gold,
+    Diamond,
+    HeroExp,
+    PlayerExp,
+    Money
+}
+
+/// <summary>
+/// The king's mood on the tutorial popup.
+/// </summary>
+public enum King
+{
+    Happy,
+    Sad,
+    Surprised
+}
+
+/// <summary>
+/// Localization keys for LocalizationManager.GetKeys; each name is the key itself.
+/// </summary>
+public enum LangKeys
+{
+    None,
+    Ok,
+    Yes,
+    No,
+    ConfirmPayment,
+    Retry,
+    SomethingWrong,
+    RecoverIdNotFound,
+    Max,
+    Shop,
+    Level,
+    VideoCongratulations,
+    ShopCardsRefresh,
+    PleaseChooseNick,
+    NotAuthenticated,
+    NoConnection,
+    ForgeUnlockCongratulations,
+    Forge,
+    ConfirmExit,
+    AtRank,
+    factionSkill_0,
+    factionSkill_1,
+    factionSkill_2,
+    factionSkill_3,
+    factionSkill_4,
+    factionSkill_5,
+    Weakness,
+    WatchVideoPopup,
+    Update,
+    Unlock,
+    TooltipHeroRangedStyle,
+    TooltipHeroMeleeStyle,
+    Special,
+    Ranged,
+    Or,
+    NoNews,
+    NoGold,
+    NoDiamond,
+    NextReward,
+    Melee,
+    Immune,
+    Hit,
+    Highscore,
+    Heal,
+    GetDailyReward,
+    GameOutdated,
+    FactionYellow,
+    FactionRed,
+    FactionPurple,
+    FactionNeutral,
+    FactionGreen,
+    FactionBlue,
+    ConfirmRecoverAccount,
+    CompleteTeam,
+    CompleteDeck,
+    Chance,
+    CardUltraRareGuaranteed,
+    CardRareGuaranteed,
+    Booster1Desc
 }

@@ -63,7 +63,7 @@ public class HeroDescriptionHandler : MonoBehaviour
     private bool _canShowBuy = false;
     private int _heroID = 0;
     private int _heroLevel = 0;
-    private Faction heroFaction = Faction.Neutral;
+    private Faction heroFaction = Faction.NEUTRAL;
 
 
     private Currency currentCurrency = Currency.Gold;
@@ -163,7 +163,7 @@ public class HeroDescriptionHandler : MonoBehaviour
         
         // The first attack order sets the title and icon; attackOrder must not be empty or this
         // throws.
-        if (attackOrder[0].type == AttackType.Damage)
+        if (attackOrder[0].type == AttackType.DAMAGE)
         {
             hitTag = LocalizationManager.GetKeys(LangKeys.Hit);
             hitIcon.SetActive(true); healIcon.SetActive(false);
@@ -174,7 +174,7 @@ public class HeroDescriptionHandler : MonoBehaviour
             hitIcon.SetActive(false); healIcon.SetActive(true);
         }
 
-        if (attackOrder[0].modifier != AttackModifier.None)
+        if (attackOrder[0].modifier != Modifier.NONE)
             condTag = string.Format("({0})", Localization.Get(attackOrder[0].modifier.ToString()));
 
         hitTitle.text = string.IsNullOrEmpty(condTag) ? hitTag : hitTag + "\n" + condTag;

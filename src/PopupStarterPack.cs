@@ -76,7 +76,7 @@ public class PopupStarterPack : MonoBehaviour, IClosable
 
         HeroStats hero = CachedResources.GetCachedHeroes().Values.FirstOrDefault(x => x.heroID == kingId);
         heroLabel.text = hero.heroName;
-        heroCardVisual.SetVisuals(hero, true);
+        heroCardVisual.SetVisuals(hero, true, 0);
     }
 
     public void OnClickBuy()

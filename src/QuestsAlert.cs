@@ -1,5 +1,5 @@
 using UnityEngine;
-using Game.Backend.DataModels.AchievementsData;
+using static Game.Backend.DataModels.AchievementsData;
 
 /// <summary>
 /// Shows the number of quests and missions that are complete but not yet claimed.

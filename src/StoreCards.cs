@@ -2,10 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using Game.Backend.DataModels;
-using Game.Backend.DataModels.MetaData;
-using Game.Backend.DataModels.StoreData;
-using Game.Backend.DataModels.CurrencyData;
-using Game.Backend.DataModels.VirtualGoodsData;
+using static Game.Backend.DataModels.StoreData;
 
 /// <summary>
 /// Three shop card slots whose contents come from the store data and refresh on a server-set

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Game.Backend.DataModels;
-using Game.Backend.DataModels.VirtualGoodsData;
-using Game.Backend.DataModels.CurrencyData;
+using static Game.Backend.DataModels.VirtualGoodsData;
 
 /// <summary>
 /// Currency shop with gold packs bought with diamonds, diamond packs bought with money, and a

@@ -1,7 +1,6 @@
 using UnityEngine;
 using com.dod.standards;
 using System.Linq;
-using Game.Backend.DataModels.HeroData;
 using UnityEngine.Events;
 using Game.Scripts.Mechanics.Multiplayer.NetworkProvider;
 using GameSparks.Api.Requests;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using Game.Backend.DataModels.HeroData;
 using com.dod.standards;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
-using Game.Backend.DataModels.HeroData;
 using com.dod.standards;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -52,7 +51,7 @@ public class TavernModel : TavernElement
     {
         Modals.ShowLoadingPopup();
         if (LocalGameData.HeroData.ChosenFaction != faction) {
-            com.dod.standards.Singleton<AnalyticsController>.Instance.TrackSelectFaction(faction);
+            com.zaltelio.standards.Singleton<AnalyticsController>.Instance.TrackSelectFaction(faction);
         }
 
         var indexes = manager.controller.Surfaces.Select(x => x.PlayerHeroIndex).ToArray();

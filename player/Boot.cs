@@ -1,0 +1,29 @@
+// What Unity's player does at launch: a fresh engine and game state in the chosen persistent folder,
+// the scene and prefab setups registered, and the first scene loaded.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Boot
+{
+	public static void Start (string dataDir)
+	{
+		Directory.CreateDirectory (dataDir);
+		Host.Reset (Path.GetFullPath (dataDir));
+		// A new process starts the game's static state anew; a test that boots again gets the same.
+		NewStatics (typeof (LocalGameData));
+		NewStatics (typeof (LocalSaveData));
+		Scenes.Register ();
+		SceneManager.LoadScene (SceneLoader.sceneLoading);
+		Host.Frame ();
+	}
+
+	static void NewStatics (Type holder)
+	{
+		foreach (var field in holder.GetFields (BindingFlags.Public | BindingFlags.Static)) {
+			field.SetValue (null, Activator.CreateInstance (field.FieldType));
+		}
+	}
+}

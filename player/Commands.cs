@@ -1,0 +1,135 @@
+// The typed commands: wait S, tap NAME, type NAME TEXT, screen, quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Commands
+{
+	/// <summary>
+	/// Runs one command line; false once the player should stop.
+	/// </summary>
+	public static bool Run (string line, TextWriter output)
+	{
+		var parts = line.Trim ().Split (new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length == 0) {
+			return true;
+		}
+		switch (parts [0]) {
+		case "quit":
+			return false;
+		case "wait":
+			Host.Run (parts.Length > 1 ? float.Parse (parts [1], CultureInfo.InvariantCulture) : Host.FrameTime);
+			break;
+		case "tap":
+			Report (parts.Length > 1 && Tap (string.Join (" ", parts.Skip (1))), line, output);
+			break;
+		case "type":
+			Report (parts.Length > 2 && Type (parts [1], parts [2]), line, output);
+			break;
+		case "screen":
+			output.Write (Screen ());
+			break;
+		default:
+			output.WriteLine ("unknown command: " + parts [0]);
+			break;
+		}
+		return !Host.QuitRequested;
+	}
+
+	static void Report (bool done, string line, TextWriter output)
+	{
+		if (!done) {
+			output.WriteLine ("nothing to " + line);
+		}
+	}
+
+	/// <summary>
+	/// A tap as NGUI sends it: the hovered object gets OnPress(true), OnPress(false) and OnClick.
+	/// </summary>
+	public static bool Tap (string name)
+	{
+		var go = Find (name);
+		if (go == null) {
+			return false;
+		}
+		var button = go.GetComponent<UIButton> ();
+		if (button != null && !button.isEnabled) {
+			return false;
+		}
+		UICamera.hoveredObject = go;
+		UICamera.lastWorldPosition = go.transform.position;
+		go.SendMessage ("OnPress", true);
+		go.SendMessage ("OnPress", false);
+		go.SendMessage ("OnClick");
+		Host.Frame ();
+		return true;
+	}
+
+	/// <summary>
+	/// Sets the named input's value and submits it.
+	/// </summary>
+	public static bool Type (string name, string text)
+	{
+		var input = Find (name)?.GetComponent<UIInput> ();
+		if (input == null) {
+			return false;
+		}
+		input.value = text;
+		input.Submit ();
+		Host.Frame ();
+		return true;
+	}
+
+	/// <summary>
+	/// The active scene's name, the text of every visible label and the buttons that can be tapped.
+	/// </summary>
+	public static string Screen ()
+	{
+		var text = new System.Text.StringBuilder ();
+		text.AppendLine ("scene " + SceneManager.GetActiveScene ().name);
+		var objects = Visible ().ToList ();
+		foreach (var label in objects.SelectMany (go => go.GetComponents<UILabel> ())) {
+			if (label.enabled && !string.IsNullOrEmpty (label.text)) {
+				text.AppendLine ("label " + label.name + ": " + label.text);
+			}
+		}
+		var buttons = objects.SelectMany (go => go.GetComponents<UIButton> ()).Where (b => b.enabled && b.isEnabled);
+		text.AppendLine ("buttons: " + string.Join (", ", buttons.Select (b => b.name)));
+		return text.ToString ();
+	}
+
+	/// <summary>
+	/// An object by name or by path (names joined with '/', matched at the path's end); the active
+	/// scene's objects come first.
+	/// </summary>
+	public static GameObject Find (string name)
+	{
+		return Visible ().FirstOrDefault (go => Path (go) == name || Path (go).EndsWith ("/" + name));
+	}
+
+	static IEnumerable<GameObject> Visible ()
+	{
+		var scene = SceneManager.GetActiveScene ().GetRootGameObjects ();
+		return scene.Concat (Host.Roots.Except (scene)).SelectMany (Tree).Where (go => go.activeInHierarchy);
+	}
+
+	static IEnumerable<GameObject> Tree (GameObject go)
+	{
+		yield return go;
+		foreach (Transform child in go.transform) {
+			foreach (var below in Tree (child.gameObject)) {
+				yield return below;
+			}
+		}
+	}
+
+	static string Path (GameObject go)
+	{
+		var parent = go.transform.parent;
+		return parent == null ? go.name : Path (parent.gameObject) + "/" + go.name;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Tutorial steps for the caravan.
+/// </summary>
+public class TutorialCaravanHandler : CaravanElement
+{
+}

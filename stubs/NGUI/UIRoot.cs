@@ -1,0 +1,18 @@
+// Stand-in for NGUI's UIRoot: the list of enabled UI roots.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIRoot : MonoBehaviour
+{
+	public static List<UIRoot> list = new List<UIRoot>();
+
+	void OnEnable()
+	{
+		list.Add(this);
+	}
+
+	void OnDisable()
+	{
+		list.Remove(this);
+	}
+}

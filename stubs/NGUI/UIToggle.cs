@@ -1,0 +1,39 @@
+// Stand-in for NGUI's UIToggle: an on/off value with onChange; a tap ("OnClick" message) flips it.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIToggle : UIWidgetContainer
+{
+	public static UIToggle current;
+
+	public List<EventDelegate> onChange = new List<EventDelegate>();
+
+	bool mValue;
+
+	public bool value { get { return mValue; } set { Set(value, true); } }
+
+	// Changes the value; with notify, runs onChange with UIToggle.current set to this toggle.
+	public void Set(bool state, bool notify = true)
+	{
+		if (mValue == state) return;
+		mValue = state;
+		if (!notify) return;
+		UIToggle previous = current;
+		current = this;
+		try
+		{
+			EventDelegate.Execute(onChange);
+		}
+		finally
+		{
+			current = previous;
+		}
+	}
+
+	void OnClick()
+	{
+		Collider col = GetComponent<Collider>();
+		if (!enabled || (col != null && !col.enabled)) return;
+		value = !mValue;
+	}
+}

@@ -1,0 +1,87 @@
+// Stand-in for Ultimate Mobile billing and its Android/IOS Native parts: plain; purchases come back unpaid, the clipboard is a field.
+using System;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class UM_InAppProduct
+{
+	public string id;
+	public string LocalizedPrice { get { return "0.99 $"; } }
+	public string ActualPrice { get { return "0.99 $"; } }
+}
+
+public class GooglePurchaseTemplate
+{
+	public string Signature;
+	public string OriginalJson;
+}
+
+public class UM_PurchaseResult
+{
+	public bool isSuccess;
+	public UM_InAppProduct product;
+	public GooglePurchaseTemplate Google_PurchaseInfo;
+}
+
+public interface UM_InAppClient
+{
+	event Action<UM_PurchaseResult> OnPurchaseFinished;
+	void Purchase(string productId);
+}
+
+public class UM_InAppPurchaseManager
+{
+	// Test hook: when true, the next purchases succeed (reset to false by Host.Reset).
+	public static bool TestPurchaseSucceeds;
+
+	static Billing client = new Billing();
+
+	public static UM_InAppClient Client { get { return client; } }
+
+	public static UM_InAppProduct GetProductById(string id) { return new UM_InAppProduct { id = id }; }
+
+	[ModuleInitializer]
+	internal static void Subscribe()
+	{
+		Host.Resetting += () =>
+		{
+			TestPurchaseSucceeds = false;
+			client = new Billing();
+			AndroidNative.Clipboard = null;
+			IOSNativeUtility.Clipboard = null;
+		};
+	}
+
+	class Billing : UM_InAppClient
+	{
+		public event Action<UM_PurchaseResult> OnPurchaseFinished;
+
+		// Answered at once (the caller subscribes before it buys and unsubscribes in its handler).
+		public void Purchase(string productId)
+		{
+			var result = new UM_PurchaseResult { isSuccess = TestPurchaseSucceeds, product = GetProductById(productId) };
+			if (result.isSuccess)
+				result.Google_PurchaseInfo = new GooglePurchaseTemplate
+				{
+					Signature = "test-signature",
+					OriginalJson = "{\"orderId\":\"TEST." + Guid.NewGuid().ToString("N") + "\",\"productId\":\"" + productId + "\",\"purchaseState\":0}"
+				};
+			if (OnPurchaseFinished != null)
+				OnPurchaseFinished(result);
+		}
+	}
+}
+
+public class AndroidNative
+{
+	public static string Clipboard;
+
+	public static void CopyToClipboard(string text) { Clipboard = text; }
+}
+
+public class IOSNativeUtility
+{
+	public static string Clipboard;
+
+	public static void CopyToClipboard(string text) { Clipboard = text; }
+}

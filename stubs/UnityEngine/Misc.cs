@@ -1,0 +1,213 @@
+// Stand-in for Unity's small services and built-in components: Application, Debug, Time, Input, PlayerPrefs, SystemInfo, Physics, attributes, Camera, Animator, colliders, renderers, particles.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum SystemLanguage { English = 10, German = 15, Portuguese = 28, Russian = 30, Spanish = 34 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum KeyCode { None = 0, Escape = 27, A = 97 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public sealed class Application
+	{
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-standin");
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool isEditor { get { return false; } }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		public static void Quit() { Host.QuitRequested = true; }
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
+	}
+
+	public class Time
+	{
+		public static float time { get { return (float)Engine.time; } }
+		public static float deltaTime { get { return Host.FrameTime * Engine.timeScale; } }
+		public static float fixedDeltaTime { get { return Host.FrameTime; } }
+		public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
+		public static float unscaledDeltaTime { get { return Host.FrameTime; } }
+		public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
+		public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
+		public static int frameCount { get { return Engine.frameCount; } }
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public TouchPhase phase { get; set; }
+		public Vector2 position { get; set; }
+	}
+
+	// No device here: no touches, keys or mouse buttons.
+	public sealed class Input
+	{
+		public static int touchCount { get { return 0; } }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Touch GetTouch(int index) { return default(Touch); }
+		public static float GetAxis(string axisName) { return 0f; }
+		public static bool GetKey(string name) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		internal static void Clear() { }
+	}
+
+	// Kept as JSON in persistentDataPath/PlayerPrefs.json, written on every change.
+	public sealed class PlayerPrefs
+	{
+		sealed class Data
+		{
+			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+		}
+		static Data data;
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+
+		internal static void Load()
+		{
+			data = File.Exists(FilePath) ? JsonSerializer.Deserialize<Data>(File.ReadAllText(FilePath)) ?? new Data() : new Data();
+		}
+		static Data D { get { if (data == null) Load(); return data; } }
+
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { return D.ints.TryGetValue(key, out var v) ? v : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { return D.floats.TryGetValue(key, out var v) ? v : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return D.strings.TryGetValue(key, out var v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { DeleteKey(key, false); D.ints[key] = value; Save(); }
+		public static void SetFloat(string key, float value) { DeleteKey(key, false); D.floats[key] = value; Save(); }
+		public static void SetString(string key, string value) { DeleteKey(key, false); D.strings[key] = value ?? ""; Save(); }
+		public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key); }
+		public static void DeleteKey(string key) { DeleteKey(key, true); }
+		static void DeleteKey(string key, bool save) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); if (save) Save(); }
+		public static void DeleteAll() { data = new Data(); Save(); }
+		public static void Save()
+		{
+			Directory.CreateDirectory(Application.persistentDataPath);
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(D));
+		}
+	}
+
+	public sealed class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
+		public static string operatingSystem { get { return "Linux (stand-in player)"; } }
+		public static string deviceModel { get { return "Stand-in"; } }
+	}
+
+	public static class Physics
+	{
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+	}
+
+	// ---- attributes ----
+	public class PropertyAttribute : Attribute { }
+	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+	}
+
+	// ---- built-in components ----
+	public sealed class Camera : Behaviour
+	{
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera")) return c;
+				return null;
+			}
+		}
+		public Ray ScreenPointToRay(Vector3 pos) { return new Ray(pos, transform.forward); }
+	}
+
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		public string currentState { get; private set; }
+		public void Play(string stateName) { currentState = stateName; }
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
+	}
+
+	public sealed class Canvas : Behaviour { public int sortingOrder { get; set; } }
+
+	public sealed class CanvasRenderer : Component
+	{
+		float alpha = 1f;
+		public void SetAlpha(float alpha) { this.alpha = alpha; }
+		public float GetAlpha() { return alpha; }
+	}
+
+	public class Collider : Component { public bool enabled { get; set; } = true; }
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+	}
+	public class CharacterController : Collider
+	{
+		public CollisionFlags Move(Vector3 motion) { transform.position = transform.position + motion; return CollisionFlags.None; }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+	}
+	public sealed class ParticleSystemRenderer : Renderer { }
+
+	public sealed class ParticleSystem : Component
+	{
+		MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
+		public bool isPlaying { get; private set; }
+		public MainModule main { get { return new MainModule(this); } }
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
+
+		public struct MainModule
+		{
+			readonly ParticleSystem owner;
+			internal MainModule(ParticleSystem owner) { this.owner = owner; }
+			public MinMaxGradient startColor { get { return owner.startColorValue; } set { owner.startColorValue = value; } }
+		}
+		public struct MinMaxGradient
+		{
+			public Color color { get; set; }
+			public MinMaxGradient(Color color) { this.color = color; }
+			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
+		}
+	}
+}
