@@ -16,6 +16,8 @@ public static class Program
 		}
 
 		Boot.Start (dataDir);
+		// The first frame runs before anything is shown.
+		Host.Frame ();
 		string line;
 		while (!Host.QuitRequested && (line = Console.ReadLine ()) != null) {
 			if (!Commands.Run (line, Console.Out)) {

@@ -71,7 +71,7 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				g.Attach(copy);
-				if (c is Behaviour b) SetEnabledSilently((Behaviour)copy, b.enabled);
+				if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
 				map[c] = copy;
 			}
 			foreach (var child in src.tr.children)
@@ -81,8 +81,6 @@ namespace UnityEngine
 			}
 			return g;
 		}
-
-		static void SetEnabledSilently(Behaviour b, bool value) { b.enabled = value; }
 
 		internal static bool IsSerializableClass(Type t)
 		{
@@ -148,7 +146,8 @@ namespace UnityEngine
 		}
 	}
 
-	// Fills every null serialized field of the game's own components with a blank placeholder named after the field.
+	// Fills every null serialized field of the game's own components with a blank placeholder named after the field:
+	// engine and library objects, strings, arrays, lists and serializable classes.
 	internal static class Placeholders
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -204,7 +203,8 @@ namespace UnityEngine
 			if (ft == typeof(string)) return "";
 			if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
 			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-			if (ft.IsAbstract || ft.IsInterface) return null;
+			// The game's own components are wired by the setups: a blank one would be a second, empty instance.
+			if (ft.IsAbstract || ft.IsInterface || (typeof(Component).IsAssignableFrom(ft) && ft.Assembly != typeof(Object).Assembly)) return null;
 			if (typeof(Component).IsAssignableFrom(ft) || ft == typeof(GameObject))
 			{
 				if (goDepth >= MaxDepth) return null;

@@ -19,7 +19,6 @@ namespace UnityEngine
 			Application.persistentDataPath = persistentDataPath;
 			Directory.CreateDirectory(persistentDataPath);
 			PlayerPrefs.Load();
-			Input.Clear();
 			QuitRequested = false;
 			Resetting?.Invoke();
 		}
@@ -129,6 +128,14 @@ namespace UnityEngine
 			foreach (var c in t.children.ToArray()) AddSubtree(c, list);
 		}
 
+		// Removes by reference: Unity's Equals makes every destroyed object equal to every other.
+		internal static void RemoveRef<T>(List<T> list, T item) where T : class
+		{
+			int i = list.FindIndex(x => ReferenceEquals(x, item));
+			if (i >= 0) list.RemoveAt(i);
+		}
+		internal static int IndexRef<T>(List<T> list, T item) where T : class { return list.FindIndex(x => ReferenceEquals(x, item)); }
+
 		internal static void Keep(Object target)
 		{
 			var g = target as GameObject ?? (target as Component)?.go;
@@ -141,11 +148,11 @@ namespace UnityEngine
 			var list = new List<Object>();
 			if (typeof(GameObject).IsAssignableFrom(type))
 			{
-				foreach (var g in objects.ToArray())
+				foreach (var g in objects)
 					if (!g.destroyed && !g.isAsset && g.activeInHierarchy) { list.Add(g); if (first) break; }
 				return list;
 			}
-			foreach (var c in comps.ToArray())
+			foreach (var c in comps)
 				if (!c.destroyed && !c.go.isAsset && type.IsInstanceOfType(c) && c.EnabledFlag && c.go.activeInHierarchy)
 				{ list.Add(c); if (first) break; }
 			return list;
@@ -174,10 +181,10 @@ namespace UnityEngine
 				foreach (var c in g.components.ToArray()) Refresh(c);
 		}
 
-		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static MethodInfo FindMethod(Type type, string name, int argCount)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name + "|" + argCount;
+			var key = (type, name, argCount);
 			if (methodCache.TryGetValue(key, out var found)) return found;
 			for (var t = type; t != null && t != typeof(object) && found == null; t = t.BaseType)
 				foreach (var m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -245,7 +252,7 @@ namespace UnityEngine
 				Shutdown(c);
 				if (c.awoken) Call(c, "OnDestroy");
 				c.destroyed = true;
-				c.go.components.Remove(c);
+				RemoveRef(c.go.components, c);
 			}
 			else obj.destroyed = true;
 		}
@@ -264,7 +271,7 @@ namespace UnityEngine
 			foreach (var g in all) foreach (var c in g.components.ToArray()) Shutdown(c);
 			foreach (var g in all) foreach (var c in g.components.ToArray()) if (c.awoken && !c.destroyed) Call(c, "OnDestroy");
 			foreach (var g in all) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
-			if (root.tr.parentT != null) root.tr.parentT.children.Remove(root.tr);
+			if (root.tr.parentT != null) RemoveRef(root.tr.parentT.children, root.tr);
 		}
 
 		// ---- scenes ----

@@ -70,7 +70,6 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
-		internal static void Clear() { }
 	}
 
 	// Kept as JSON in persistentDataPath/PlayerPrefs.json, written on every change.

@@ -20,10 +20,10 @@ namespace UnityEngine
 			var g = old.go;
 			localPos = old.localPos; localRot = old.localRot; localScl = old.localScl;
 			parentT = old.parentT;
-			if (parentT != null) parentT.children[parentT.children.IndexOf(old)] = this;
+			if (parentT != null) parentT.children[Engine.IndexRef(parentT.children, old)] = this;
 			foreach (var c in old.children) { children.Add(c); c.parentT = this; }
 			old.children.Clear();
-			g.components[g.components.IndexOf(old)] = this;
+			g.components[Engine.IndexRef(g.components, old)] = this;
 			go = g; g.tr = this;
 			old.destroyed = true;
 			Engine.Created(this);
@@ -79,7 +79,7 @@ namespace UnityEngine
 			if (ReferenceEquals(parent, parentT)) return;
 			for (var p = parent; p != null; p = p.parentT) if (p == this) return;
 			Vector3 wp = position, ws = lossyScale; Quaternion wr = rotation;
-			if (parentT != null) parentT.children.Remove(this);
+			if (parentT != null) Engine.RemoveRef(parentT.children, this);
 			parentT = parent;
 			if (parent != null) parent.children.Add(this);
 			if (worldPositionStays)
@@ -108,11 +108,11 @@ namespace UnityEngine
 			for (var t = this; t != null; t = t.parentT) if (t == parent) return true;
 			return false;
 		}
-		public int GetSiblingIndex() { return parentT == null ? Engine.RootIndex(go) : parentT.children.IndexOf(this); }
+		public int GetSiblingIndex() { return parentT == null ? Engine.RootIndex(go) : Engine.IndexRef(parentT.children, this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (parentT == null) return;
-			parentT.children.Remove(this);
+			Engine.RemoveRef(parentT.children, this);
 			parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
