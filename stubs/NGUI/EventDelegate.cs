@@ -10,19 +10,33 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
+	// An engine object is kept in obj, so it survives Instantiate (pointed at the copy); other values only live at run time, as in Unity.
 	[Serializable]
 	public class Parameter
 	{
+		public UnityEngine.Object obj;
+		[NonSerialized] object mValue;
+
 		public Parameter() { }
 		public Parameter(object val) { value = val; }
-		public object value { get; set; }
+
+		public object value
+		{
+			get { return mValue != null ? mValue : obj; }
+			set
+			{
+				obj = value as UnityEngine.Object;
+				mValue = obj == null ? value : null;
+			}
+		}
 	}
 
+	// Target, method name and parameters survive Instantiate; a callback does not, as in Unity.
 	MonoBehaviour mTarget;
 	string mMethodName;
-	MethodInfo mMethod;
-	Callback mCallback;
 	Parameter[] mParameters = new Parameter[0];
+	[NonSerialized] MethodInfo mMethod;
+	[NonSerialized] Callback mCallback;
 
 	public EventDelegate() { }
 
@@ -32,8 +46,7 @@ public class EventDelegate
 	{
 		mTarget = target;
 		mMethodName = methodName;
-		mMethod = FindMethod(target != null ? target.GetType() : null, methodName);
-		if (mMethod == null)
+		if (method == null)
 		{
 			Debug.LogError("EventDelegate: no method " + methodName + " on " + (target != null ? target.GetType().Name : "null"));
 			return;
@@ -42,9 +55,20 @@ public class EventDelegate
 		for (int i = 0; i < mParameters.Length; i++) mParameters[i] = new Parameter();
 	}
 
+	// Found by name on the target's runtime type or its base types, private ones too.
+	MethodInfo method
+	{
+		get
+		{
+			if (mMethod == null && (object)mTarget != null && !string.IsNullOrEmpty(mMethodName))
+				mMethod = FindMethod(mTarget.GetType(), mMethodName);
+			return mMethod;
+		}
+	}
+
 	public Parameter[] parameters { get { return mParameters; } }
 
-	public bool isValid { get { return mCallback != null || (mTarget != null && mMethod != null); } }
+	public bool isValid { get { return mCallback != null || (mTarget != null && method != null); } }
 
 	public bool Execute()
 	{
@@ -53,11 +77,11 @@ public class EventDelegate
 			mCallback();
 			return true;
 		}
-		if (mTarget == null || mMethod == null) return false;
+		if (mTarget == null || method == null) return false;
 		ParameterInfo[] infos = mMethod.GetParameters();
 		object[] args = new object[infos.Length];
 		for (int i = 0; i < args.Length; i++)
-			args[i] = ConvertArg(mParameters[i] != null ? mParameters[i].value : null, infos[i].ParameterType);
+			args[i] = ConvertArg(i < mParameters.Length && mParameters[i] != null ? mParameters[i].value : null, infos[i].ParameterType);
 		try
 		{
 			mMethod.Invoke(mMethod.IsStatic ? null : mTarget, args);

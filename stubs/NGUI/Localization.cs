@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using UnityEngine;
 
 public static class Localization
 {
@@ -12,14 +13,17 @@ public static class Localization
 
 	public static string[] knownLanguages { get { return mLanguages; } }
 
-	// Defaults to the first loaded language; a language that is not loaded is ignored.
+	// A loaded language is kept in PlayerPrefs "Language" and chosen again on the next load; otherwise the first
+	// loaded language. Setting a language that is not loaded is ignored.
 	public static string language
 	{
 		get { return mIndex >= 0 ? mLanguages[mIndex] : null; }
 		set
 		{
 			int i = Array.IndexOf(mLanguages, value);
-			if (i >= 0) mIndex = i;
+			if (i < 0) return;
+			mIndex = i;
+			PlayerPrefs.SetString("Language", value);
 		}
 	}
 
@@ -78,7 +82,7 @@ public static class Localization
 				vals[column[c]] = c + 1 < row.Count ? row[c + 1] : "";
 		}
 
-		mIndex = Array.IndexOf(mLanguages, current);
+		mIndex = Array.IndexOf(mLanguages, current ?? PlayerPrefs.GetString("Language", ""));
 		if (mIndex < 0) mIndex = mLanguages.Length > 0 ? 0 : -1;
 		return true;
 	}
