@@ -15,6 +15,7 @@ public static class Boot
 		// A new process starts the game's static state anew; a test that boots again gets the same.
 		NewStatics (typeof (LocalGameData));
 		NewStatics (typeof (LocalSaveData));
+		MainScreenViewController.canShowIntro = true;
 		Scenes.Register ();
 		SceneManager.LoadScene (SceneLoader.sceneLoading);
 		Host.Frame ();

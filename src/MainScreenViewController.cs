@@ -318,6 +318,10 @@ public class MainScreenViewController : MainScreenElement
                 storeAlertIcon.SetActive(false);
             }
         }
+        else if (sceneName.Equals("Events"))
+        {
+            Modals.ShowEventPopup();
+        }
         else if (sceneName.Equals("Exit"))
         {
             Modals.ShowQuestionPopup(ExitConfirm, null, LangKeys.ConfirmExit, LangKeys.Yes, LangKeys.No);

@@ -3,8 +3,7 @@ using com.zaltelio.standards;
 
 /// <summary>
 /// Music and sound effects, switched on and off through the saved volumes (0 is off; unsaved
-/// counts as on). There is no audio device here, so the Play calls only check the switches and
-/// play nothing.
+/// counts as on). There is no audio device here, so the Play calls play nothing.
 /// </summary>
 public class SoundManager : Singleton<SoundManager>
 {
@@ -30,49 +29,33 @@ public class SoundManager : Singleton<SoundManager>
 
 	public void PlaySound(AudioClip clip, float volume)
 	{
-		if (!IsSFXActive)
-			return;
 	}
 
 	public void PlayCardSounds(int rarity, float volume)
 	{
-		if (!IsSFXActive)
-			return;
 	}
 
 	public void PlayCoinSound(float volume)
 	{
-		if (!IsSFXActive)
-			return;
 	}
 
 	public void PlayMusic()
 	{
-		if (!IsMusicActive)
-			return;
 	}
 
 	public void PlayBattleOpening()
 	{
-		if (!IsMusicActive)
-			return;
 	}
 
 	public void PlayOvertime()
 	{
-		if (!IsMusicActive)
-			return;
 	}
 
 	public void PlayVictoryMusic()
 	{
-		if (!IsMusicActive)
-			return;
 	}
 
 	public void PlayDefeatMusic()
 	{
-		if (!IsMusicActive)
-			return;
 	}
 }

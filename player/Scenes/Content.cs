@@ -1,5 +1,6 @@
-// The game's content prefabs in Resources: a card model per card id and a hero per hero id, as many as the
-// backend's card and hero stats hold. Their stats come from the backend once signed in.
+// The game's content in Resources: a card model per card id and a hero per hero id, as many as the backend's
+// card and hero stats hold (their stats come from the backend once signed in), and the built-in localization
+// that NGUI reads until the backend's LOCALIZATION property replaces it (the texts shown before sign-in).
 using UnityEngine;
 
 public static partial class Scenes
@@ -7,8 +8,17 @@ public static partial class Scenes
 	const int cardCount = 12;
 	const int heroCount = 9;
 
+	const string builtInLocalization =
+		"KEY,English,Portuguese-BR,Espanol-ES,Russian,German\n" +
+		"Connecting,Connecting...,Conectando...,Conectando...,Подключение...,Verbinde...\n" +
+		"NoConnection,No connection,Sem conexão,Sin conexión,Нет соединения,Keine Verbindung\n" +
+		"NotAuthenticated,Could not sign in,Não foi possível entrar,No se pudo entrar,Не удалось войти,Anmeldung fehlgeschlagen\n" +
+		"Ok,OK,OK,OK,ОК,OK\n" +
+		"Retry,Retry,Tentar de novo,Reintentar,Повторить,Wiederholen\n";
+
 	static void Content ()
 	{
+		Resources.Register ("Localization", () => new TextAsset (builtInLocalization));
 		for (int id = 1; id <= cardCount; id++) {
 			int cardID = id;
 			Resources.Register ("Cards/Card" + cardID, () => {

@@ -18,5 +18,7 @@ public static partial class Scenes
 		var singletons = new GameObject ("Singletons", typeof (Modals), typeof (TutorialManager), typeof (TutorialController),
 			typeof (SceneLoader), typeof (SoundManager), typeof (AnalyticsController), typeof (InitIAP), typeof (com.zaltelio.standards.GamePlatform));
 		singletons.GetComponent<TutorialManager> ().controller = singletons.GetComponent<TutorialController> ();
+		ModalsPopups (singletons.GetComponent<Modals> ());
+		Set (singletons.GetComponent<Modals> (), "_tooltipPrefab", TooltipPrefab ());
 	}
 }

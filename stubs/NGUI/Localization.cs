@@ -10,16 +10,27 @@ public static class Localization
 	static string[] mLanguages = new string[0];
 	static Dictionary<string, string[]> mDictionary = new Dictionary<string, string[]>();
 	static int mIndex = -1;
+	static bool mBuiltIn;
 
-	public static string[] knownLanguages { get { return mLanguages; } }
+	public static string[] knownLanguages { get { LoadBuiltIn(); return mLanguages; } }
+
+	// Until a dictionary is loaded, NGUI reads the built-in one: the "Localization" text asset in Resources.
+	static void LoadBuiltIn()
+	{
+		if (mBuiltIn || mLanguages.Length > 0) return;
+		mBuiltIn = true;
+		TextAsset asset = Resources.Load<TextAsset>("Localization");
+		if (asset != null) LoadCSV(asset.bytes);
+	}
 
 	// A loaded language is kept in PlayerPrefs "Language" and chosen again on the next load; otherwise the first
 	// loaded language. Setting a language that is not loaded is ignored.
 	public static string language
 	{
-		get { return mIndex >= 0 ? mLanguages[mIndex] : null; }
+		get { LoadBuiltIn(); return mIndex >= 0 ? mLanguages[mIndex] : null; }
 		set
 		{
+			LoadBuiltIn();
 			int i = Array.IndexOf(mLanguages, value);
 			if (i < 0) return;
 			mIndex = i;
@@ -90,6 +101,7 @@ public static class Localization
 	// The text for the key in the current language (the first language's if that cell is empty); the key itself when missing.
 	public static string Get(string key, bool warnIfMissing = true)
 	{
+		LoadBuiltIn();
 		string[] vals;
 		if (key != null && mIndex >= 0 && mDictionary.TryGetValue(key, out vals))
 		{
@@ -105,6 +117,7 @@ public static class Localization
 		mLanguages = new string[0];
 		mDictionary.Clear();
 		mIndex = -1;
+		mBuiltIn = false;
 	}
 
 	// Rows of fields; quoted fields may hold commas, line breaks and doubled quotes.

@@ -333,14 +333,6 @@ namespace UnityEngine
 			Coroutines.Tick(true);
 			inEndOfFrame = false;
 
-			while (true)
-			{
-				var due = destroys.FindAll(d => d.Value <= time + Eps);
-				if (due.Count == 0) break;
-				destroys.RemoveAll(d => d.Value <= time + Eps);
-				foreach (var d in due) DestroyNow(d.Key);
-			}
-
 			foreach (var op in loads.ToArray())
 			{
 				if (!op.sync)
@@ -352,6 +344,15 @@ namespace UnityEngine
 				SwitchScene(op.sceneName);
 				op.progressValue = 1f;
 				op.done = true;
+			}
+
+			// After the scene loads, so that an object destroyed in its Awake or OnEnable never starts.
+			while (true)
+			{
+				var due = destroys.FindAll(d => d.Value <= time + Eps);
+				if (due.Count == 0) break;
+				destroys.RemoveAll(d => d.Value <= time + Eps);
+				foreach (var d in due) DestroyNow(d.Key);
 			}
 
 			objects.RemoveAll(g => g.destroyed);

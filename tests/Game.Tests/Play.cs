@@ -15,6 +15,15 @@ public sealed class Play : IDisposable
 		Boot.Start (DataDir);
 	}
 
+	/// <summary>
+	/// Boots again in an earlier game's folder (the same device and stored accounts).
+	/// </summary>
+	public Play (string dataDir)
+	{
+		DataDir = dataDir;
+		Boot.Start (DataDir);
+	}
+
 	public void Wait (float seconds) => Host.Run (seconds);
 
 	public void Tap (string name) => Assert.True (Commands.Tap (name), "nothing to tap: " + name);

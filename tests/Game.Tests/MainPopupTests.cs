@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using GameSparks.Core;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// MainScreen's popups and settings, played by a returning player.
+public class MainPopupTests
+{
+	// Signs a new player in, marks the account as past its first play and boots again in the same folder.
+	static Play Returning (string dataDir = null)
+	{
+		var first = dataDir == null ? new Play () : new Play (dataDir);
+		first.Wait (6);
+		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
+		var game = new Play (first.DataDir);
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		return game;
+	}
+
+	// Taps to start; a player with no nickname yet chooses one first.
+	static void Start (Play game, string nickname = null)
+	{
+		game.Tap ("TapToStart");
+		if (nickname != null) {
+			game.Tap ("btnGuest");
+			game.Type ("nameInput", nickname);
+		}
+		game.Wait (1);
+	}
+
+	static void EditAccount (string userId, Action<JsonNode> change)
+	{
+		var path = LocalBackend.AccountFile (userId);
+		var account = JsonNode.Parse (File.ReadAllText (path));
+		change (account);
+		File.WriteAllText (path, account.ToJsonString ());
+	}
+
+	static string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
+
+	static JsonNode Account (string userId) => JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (userId)));
+
+	[Fact]
+	public void NewsShowsOnTheFirstStartOfTheDayOnly ()
+	{
+		using var game = Returning ();
+		Start (game, "Neo");
+		Assert.Contains ("label _labelBody: New heroes in the caravan!", game.Screen ());
+		Assert.Contains ("label _labelVersion: v1.0", game.Screen ());
+		game.Tap ("PopupNews(Clone)/btnClose");
+		Assert.DoesNotContain ("_labelBody", game.Screen ());
+
+		using var again = new Play (game.DataDir);
+		again.Wait (6);
+		Start (again);
+		Assert.DoesNotContain ("_labelBody", again.Screen ());
+	}
+
+	[Fact]
+	public void ProfileShowsThePlayersNameLevelAndCards ()
+	{
+		using var game = Returning ();
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		game.Tap ("btnProfile");
+		var screen = game.Screen ();
+		Assert.Contains ("label playerNameLabel: Neo", screen);
+		Assert.Contains ("label levelLabel: " + LocalGameData.CurrencyData.PlayerLevel, screen);
+		Assert.Contains ($"label cardsFoundLabel: {LocalGameData.DeckData.TotalCardsList.Length}/", screen);
+		Assert.Contains ("label favoriteCardLabel: -", screen);
+		game.Tap ("PopupProfile(Clone)/btnClose");
+		Assert.DoesNotContain ("playerNameLabel", game.Screen ());
+	}
+
+	[Fact]
+	public void SettingsSwitchSoundMusicBatteryShadowsLanguageAndShowTheRecoverId ()
+	{
+		using var game = Returning ();
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		game.Tap ("btnConfig");
+		game.Tap ("btnShowRecoverId");
+		Assert.Contains ($"label recoverIdLabel: {LocalBackend.CurrentUserId} - {Localization.Get ("TapToCopy")}", game.Screen ());
+		bool battery = LocalSaveData.LocalData.CanSaveBattery, shadows = LocalSaveData.LocalData.CanShowShadows;
+		string language = Localization.language;
+
+		game.Tap ("btnSound");
+		game.Tap ("btnMusic");
+		game.Tap ("btnBattery");
+		game.Tap ("btnShadow");
+		game.Tap ("btnLanguage");
+		Assert.False (SoundManager.Instance.IsSFXActive);
+		Assert.False (SoundManager.Instance.IsMusicActive);
+		Assert.NotEqual (battery, LocalSaveData.LocalData.CanSaveBattery);
+		Assert.Equal (LocalSaveData.LocalData.CanSaveBattery ? 30 : 60, Application.targetFrameRate);
+		Assert.NotEqual (shadows, LocalSaveData.LocalData.CanShowShadows);
+		int next = (Array.IndexOf (Localization.knownLanguages, language) + 1) % Localization.knownLanguages.Length;
+		Assert.Equal (Localization.knownLanguages [next], Localization.language);
+		Assert.Equal (Localization.language, LocalSaveData.LocalData.ChosenLanguage);
+
+		game.Tap ("btnCredits");
+		Assert.True (Commands.Find ("creditsPopup") != null);
+	}
+
+	[Fact]
+	public void ChangingTheNameSavesItOnTheBackend ()
+	{
+		using var game = Returning ();
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		game.Tap ("btnConfig");
+		game.Tap ("btnChangeName");
+		Assert.Contains ("label label: Neo", game.Screen ());
+		game.Type ("changeNameInput", "Trinity");
+		game.Wait (0.5f);
+		Assert.Equal ("Trinity", LocalGameData.PersonalData.PlayerName);
+		Assert.Equal ("Trinity", (string) Account (LocalBackend.CurrentUserId) ["displayName"]);
+		Assert.True (Commands.Find ("changeNamePopup") == null);
+	}
+
+	[Fact]
+	public void RecoveringAnAccountByIdSwitchesToItAndAnUnknownIdIsNotFound ()
+	{
+		// The account to recover was made on another phone; this phone then starts a new account.
+		var old = new Play ();
+		old.Wait (6);
+		string oldId = LocalBackend.CurrentUserId;
+		LocalBackend.SetFirstPlay (oldId, false);
+		EditAccount (oldId, a => a ["deviceId"] = "other-phone");
+		File.WriteAllText (Path.Combine (Path.GetDirectoryName (LocalBackend.AccountFile (oldId)), "devices.json"),
+			new JsonObject { ["other-phone"] = oldId }.ToJsonString ());
+		LocalSaveData.LocalData.DeviceId = "";
+		using var game = Returning (old.DataDir);
+		Assert.NotEqual (oldId, LocalBackend.CurrentUserId);
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		game.Tap ("btnConfig");
+		game.Tap ("btnRecoverAccount");
+
+		game.Type ("recoverIdInput", "nobody");
+		game.Tap ("ShowQuestionPopup(Clone)/posBtn");
+		game.Wait (0.5f);
+		Assert.Contains ("label bodyText: " + LocalizationManager.GetKeys (LangKeys.RecoverIdNotFound), game.Screen ());
+		game.Tap ("ShowWarningPopup(Clone)/posBtn");
+
+		game.Type ("recoverIdInput", oldId);
+		game.Tap ("ShowQuestionPopup(Clone)/posBtn");
+		game.Wait (6);
+		Assert.Equal (oldId, LocalBackend.CurrentUserId);
+		Assert.Equal ("other-phone", LocalSaveData.LocalData.DeviceId);
+		Assert.True (string.IsNullOrEmpty (LocalGameData.PersonalData.PlayerName));
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+	}
+
+	[Fact]
+	public void TheDebugPanelAddsCurrencyOffTheProdKeyOnly ()
+	{
+		var prod = new Play ();
+		prod.Wait (6);
+		Assert.True (Commands.Find ("btnTestOptions") == null);
+		using var game = DevStarted (prod.DataDir);
+		Assert.Contains ("label debugLabel: BATL DEV", game.Screen ());
+		int gold = LocalGameData.CurrencyData.Gold;
+		game.Tap ("btnTestOptions");
+		game.Tap ("btnAddGold");
+		game.Wait (0.5f);
+		Assert.Contains ("label bodyText: Added 5000 Gold", game.Screen ());
+		Assert.Equal (gold + 5000, (int) Account (LocalBackend.CurrentUserId) ["balance"] ["gold"]);
+		Assert.Contains ("label gold: " + (gold + 5000), game.Screen ());
+	}
+
+	[Fact]
+	public void APlayerExpRiseShowsTheLevelUpFeedback ()
+	{
+		var first = new Play ();
+		first.Wait (6);
+		using var game = DevStarted (first.DataDir);
+		int level = LocalGameData.CurrencyData.PlayerLevel;
+		// Experience the backend recorded reaches the next level; the next balance it sends brings it.
+		EditAccount (LocalBackend.CurrentUserId, a => a ["balance"] ["playerExp"] = level * 5);
+		game.Tap ("btnTestOptions");
+		game.Tap ("btnAddGold");
+		game.Wait (0.5f);
+		Assert.Equal ((level + 1).ToString (), Text ("LevelUpFeedback(Clone)/levelLabel"));
+		Assert.Equal ($"+{level * 5}%", Text ("LevelUpFeedback(Clone)/goldLabel"));
+		game.Tap ("LevelUpFeedback(Clone)/btnClose");
+		Assert.True (Commands.Find ("LevelUpFeedback(Clone)") == null);
+	}
+
+	[Fact]
+	public void CollectingAnEventRewardFliesTheGoldToTheHeading ()
+	{
+		var first = new Play ();
+		first.Wait (6);
+		string userId = LocalBackend.CurrentUserId;
+		LocalBackend.SetFirstPlay (userId, false);
+		EditAccount (userId, a => a ["data"] ["specialEvent"] ["score"] = 150);
+		using var game = new Play (first.DataDir);
+		game.Wait (6);
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		int gold = (int) Account (userId) ["balance"] ["gold"];
+		game.Tap ("Buildings/Events");
+		Assert.Contains ("label progressLabel: 150/100", game.Screen ());
+
+		game.Tap ("PopupEvent(Clone)/rewardItem");
+		game.Wait (0.5f);
+		Assert.Contains ("label currencyLabel0: +100", game.Screen ());
+		Assert.Contains ("label progressLabel: 50/200", game.Screen ());
+		game.Wait (3);
+		Assert.True (Commands.Find ("CurrenciesFeedback(Clone)") == null);
+		Assert.Equal (gold + 100, (int) Account (userId) ["balance"] ["gold"]);
+		Assert.Contains ("label gold: " + (gold + 100), game.Screen ());
+	}
+
+	// A returning player on a test build (the debug panel shows off the prod key), started and past the news.
+	static Play DevStarted (string dataDir)
+	{
+		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
+		var game = new Play (dataDir);
+		GameSparksSettings.ApiKey = "YOUR_DEV_API_KEY";
+		game.Wait (6);
+		Start (game, "Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		return game;
+	}
+}

@@ -1,0 +1,207 @@
+using System;
+using System.IO;
+using System.Text.Json.Nodes;
+using GameSparks.Core;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The MainScreen scene's own jobs, played by a returning player.
+public class MainScreenTests
+{
+	// Signs a new player in, marks the account as past its first play (optionally changing more of it) and boots
+	// again in the same folder, up to the frame on which MainScreen is loaded.
+	static Play Returning (Action<JsonNode> change = null)
+	{
+		var first = new Play ();
+		first.Wait (6);
+		var userId = LocalBackend.CurrentUserId;
+		LocalBackend.SetFirstPlay (userId, false);
+		if (change != null) {
+			var account = JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (userId)));
+			change (account);
+			File.WriteAllText (LocalBackend.AccountFile (userId), account.ToJsonString ());
+		}
+		var game = new Play (first.DataDir);
+		for (int i = 0; i < 300 && SceneManager.GetActiveScene ().name != SceneLoader.sceneMainScreen; i++) {
+			Host.Frame ();
+		}
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		return game;
+	}
+
+	static Play Named (string name = "Arthur")
+	{
+		var game = Returning (account => account ["displayName"] = name);
+		game.Wait (1);
+		return game;
+	}
+
+	static bool Shown (string path) => Commands.Find (path) != null;
+
+	[Fact]
+	public void TheTitleSaysConnectingThenTapToStart ()
+	{
+		using var game = Returning ();
+		Assert.Contains ("label introTextLabel: Connecting...", game.Screen ());
+		game.Wait (0.1f);
+		Assert.Contains ("label introTextLabel: Tap to start", game.Screen ());
+	}
+
+	[Fact]
+	public void TapToStartScrollsDownToTheTownAndShowsTheBalance ()
+	{
+		using var game = Named ();
+		Assert.Contains ("label gold: 0", game.Screen ());
+		game.Tap ("TapToStart");
+		game.Wait (1);
+		var screen = game.Screen ();
+		Assert.DoesNotContain ("TapToStart", screen);
+		Assert.DoesNotContain ("loginPanel", screen);
+		Assert.Contains ("label gold: 1000", screen);
+		Assert.Contains ("label diamond: 100", screen);
+	}
+
+	[Fact]
+	public void ANewNicknameIsSavedAndAnEmptyOneAsksForAName ()
+	{
+		using var game = Returning ();
+		game.Wait (1);
+		game.Tap ("TapToStart");
+		Assert.True (Shown ("loginPanel/loginBox/btnGuest"));
+		game.Tap ("btnGuest");
+		game.Tap ("btnLogin");
+		Assert.Contains ("label bodyText: Please choose a name", game.Screen ());
+		game.Tap ("posBtn");
+
+		game.Type ("nameInput", "Lancelot");
+		game.Wait (1);
+		Assert.False (Shown ("loginPanel"));
+		Assert.Contains ("label gold: 1000", game.Screen ());
+		var account = JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId)));
+		Assert.Equal ("Lancelot", (string)account ["displayName"]);
+	}
+
+	[Fact]
+	public void AFailedGooglePlaySignInKeepsTheLoginButtonAndIsRemembered ()
+	{
+		using var game = Named ();
+		game.Tap ("btnServicesLogin");
+		Assert.Equal (1, PlayerPrefs.GetInt ("GPRefused"));
+		Assert.Contains ("btnServicesLogin", game.Screen ());
+		Assert.DoesNotContain ("btnLeaderboard", game.Screen ());
+	}
+
+	[Fact]
+	public void TheShopEventsAndExitButtonsOpenTheirPopups ()
+	{
+		using var game = Named ();
+		game.Tap ("TapToStart");
+		game.Wait (1);
+		game.Tap ("Buildings/Shop");
+		Assert.True (Modals.Instance.PopupStore.gameObject.activeInHierarchy);
+		Modals.ClosePopup (Modals.Instance.PopupStore.gameObject);
+
+		game.Tap ("Buildings/Events");
+		Assert.Contains ("label highestScoreLabel: Highscore 0", game.Screen ());
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+
+		game.Tap ("Buildings/Exit");
+		Assert.Contains ("label bodyText: Leave the game?", game.Screen ());
+		game.Tap ("posBtn");
+		Assert.True (Host.QuitRequested);
+	}
+
+	[Fact]
+	public void EachBuildingButtonLoadsItsScene ()
+	{
+		string dataDir = null;
+		foreach (var building in new[] { SceneLoader.sceneDeckScreen, SceneLoader.sceneTavern, SceneLoader.sceneBlacksmith, SceneLoader.sceneCaravan }) {
+			var game = dataDir == null ? Named () : new Play (dataDir);
+			dataDir = game.DataDir;
+			game.Wait (6);
+			game.Tap ("Buildings/" + building);
+			game.Wait (0.1f);
+			Assert.Equal (building, SceneManager.GetActiveScene ().name);
+		}
+		Directory.Delete (dataDir, true);
+	}
+
+	[Fact]
+	public void TheArenaButtonGoesThroughTheLoadingScene ()
+	{
+		using var game = Named ();
+		game.Tap ("Buildings/Gameplay");
+		game.Wait (0.1f);
+		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneLoader.I.LevelLoaderScene);
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+	}
+
+	[Fact]
+	public void BackClosesCreditsThenSettingsThenAsksToQuit ()
+	{
+		using var game = Named ();
+		game.Tap ("btnConfig");
+		game.Tap ("btnCredits");
+		Assert.True (Shown ("configPopup/creditsPopup"));
+		game.Tap ("Heading/btnBack");
+		Assert.False (Shown ("configPopup/creditsPopup"));
+		Assert.True (Shown ("configPopup"));
+		game.Tap ("Heading/btnBack");
+		Assert.False (Shown ("configPopup"));
+		Assert.False (Host.QuitRequested);
+		game.Tap ("Heading/btnBack");
+		Assert.Contains ("label bodyText: Leave the game?", game.Screen ());
+		game.Tap ("negBtn");
+		Assert.False (Host.QuitRequested);
+	}
+
+	[Fact]
+	public void AlertsShowWhatIsReadyInTheAccount ()
+	{
+		using (var fresh = Named ()) {
+			Assert.True (Shown ("Buildings/Caravan/alertIcon"));
+			Assert.True (Shown ("Buildings/Blacksmith/alertIcon"));
+			Assert.False (Shown ("QuestsAlert/questsAlertIcon"));
+		}
+
+		// A busy forge, and two missions done but not yet claimed.
+		using var game = Returning (account => {
+			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterType"] = 0;
+			account ["data"] ["general"] ["missions"] [0] ["progress"] = 1;
+			account ["data"] ["general"] ["missions"] [1] ["progress"] = 1;
+			account ["data"] ["general"] ["missions"] [1] ["hasEarned"] = true;
+			account ["data"] ["general"] ["missions"] [2] ["progress"] = 1;
+		});
+		game.Wait (1);
+		Assert.False (Shown ("Buildings/Blacksmith/alertIcon"));
+		Assert.Contains ("label questsLabel: 2", game.Screen ());
+	}
+
+	[Fact]
+	public void ATooltipShowsItsLocalizedText ()
+	{
+		using var game = Named ();
+		game.Tap ("QuestsAlert/questsTooltip");
+		Assert.True (Modals.Instance.PopupTooltip.gameObject.activeInHierarchy);
+		Assert.Equal ("Daily missions reset in", Modals.Instance.PopupTooltip.DescriptionText);
+		Assert.Contains ("label descriptionLabel: Daily missions reset in", game.Screen ());
+	}
+
+	[Fact]
+	public void BackFromTheEventBattleTheEventPopupOpens ()
+	{
+		using var game = Named ();
+		game.Tap ("Buildings/Events");
+		game.Tap ("btnFight");
+		game.Wait (1);
+		Assert.Equal (SceneLoader.sceneGameplayHalloween, SceneManager.GetActiveScene ().name);
+		// The end of the event battle (HalloweenBattle) returns this way.
+		SceneLoader.Load (SceneLoader.sceneMainScreen);
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		Assert.Contains ("label highestScoreLabel: Highscore", game.Screen ());
+	}
+}
