@@ -5,7 +5,8 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	const int cardCount = 12;
+	// The action points each card costs, by card id from 1.
+	static readonly int[] cardApCosts = { 2, 2, 3, 1, 2, 2, 1, 3, 3, 4, 2, 3 };
 	const int heroCount = 9;
 
 	const string builtInLocalization =
@@ -19,11 +20,11 @@ public static partial class Scenes
 	static void Content ()
 	{
 		Resources.Register ("Localization", () => new TextAsset (builtInLocalization));
-		for (int id = 1; id <= cardCount; id++) {
+		for (int id = 1; id <= cardApCosts.Length; id++) {
 			int cardID = id;
 			Resources.Register ("Cards/Card" + cardID, () => {
 				var card = new GameObject ("Card" + cardID, typeof (CardModel));
-				Set (card.GetComponent<CardModel> (), "cardID", cardID);
+				Set (Set (card.GetComponent<CardModel> (), "cardID", cardID), "m_apCost", cardApCosts [cardID - 1]);
 				return card;
 			});
 		}
