@@ -1,14 +1,17 @@
-// Stand-in for the in-app purchase wrapper: billing never connects, so the store shows no prices from it and nothing is paid.
+// Stand-in for the in-app purchase wrapper: billing connects on Init, but purchases come back unpaid through the Ultimate Mobile stand-in.
 using com.zaltelio.standards;
 
 public class InitIAP : Singleton<InitIAP>
 {
+	private bool connected;
+
 	public void Init()
 	{
+		connected = true;
 	}
 
 	public static bool IsConnected()
 	{
-		return false;
+		return Instance.connected;
 	}
 }

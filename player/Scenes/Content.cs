@@ -6,8 +6,8 @@ using UnityEngine;
 public static partial class Scenes
 {
 	// The action points each card costs, by card id from 1.
-	static readonly int[] cardApCosts = { 2, 2, 3, 1, 2, 2, 1, 3, 3, 4, 2, 3 };
-	const int heroCount = 9;
+	static readonly int[] cardApCosts = { 2, 2, 3, 1, 2, 2, 1, 3, 3, 4, 2, 3, 4 };
+	const int heroCount = 18;
 
 	const string builtInLocalization =
 		"KEY,English,Portuguese-BR,Espanol-ES,Russian,German\n" +

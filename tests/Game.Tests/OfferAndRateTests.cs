@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameSparks.Core;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The starter-pack offer on MainScreen after a battle, and the rate prompt on the arena's rank badge.
+public class OfferAndRateTests
+{
+	// A returning player (past the first play, named, with the given battles and stars stored), on MainScreen.
+	static Play Returning (int battles, int stars)
+	{
+		var first = new Play ();
+		first.Wait (6);
+		var userId = LocalBackend.CurrentUserId;
+		LocalBackend.SetFirstPlay (userId, false);
+		var account = Account ();
+		account ["displayName"] = "Arthur";
+		account ["ranking"] ["playerBattles"] = battles;
+		account ["ranking"] ["stars"] = stars;
+		File.WriteAllText (LocalBackend.AccountFile (userId), account.ToJsonString ());
+		var game = new Play (first.DataDir);
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		return game;
+	}
+
+	static JsonNode Account () => JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId)));
+
+	// Stands for a battle in the arena (TableController sets HasBattled) and the way back to MainScreen.
+	static void BackFromABattle (Play game)
+	{
+		SceneLoader.I.HasBattled = true;
+		SceneLoader.Load (SceneLoader.sceneMainScreen);
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+	}
+
+	static string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
+
+	static bool Offered () => Commands.Find ("PopupStarterPack(Clone)") != null;
+
+	[Fact]
+	public void AfterABattleTheStarterPackIsOfferedAndBillingAnswersUnpaidSoNothingIsGranted ()
+	{
+		using var game = Returning (6, 0);
+		Assert.False (Offered ());
+		BackFromABattle (game);
+
+		Assert.Equal ("1000", Text ("PopupStarterPack(Clone)/goldLabel"));
+		Assert.Equal ("100", Text ("PopupStarterPack(Clone)/diamondLabel"));
+		Assert.Equal ("100", Text ("PopupStarterPack(Clone)/heroExpLabel"));
+		Assert.Equal ("$ 2.99", Text ("PopupStarterPack(Clone)/priceLabel"));
+		Assert.Equal ("Excalibur", Text ("PopupStarterPack(Clone)/cardLabel"));
+		Assert.Equal ("King", Text ("PopupStarterPack(Clone)/heroLabel"));
+
+		var before = Account ();
+		UM_PurchaseResult billed = null;
+		UM_InAppPurchaseManager.Client.OnPurchaseFinished += result => billed = result;
+		game.Tap ("PopupStarterPack(Clone)/btnBuy");
+		game.Wait (1);
+
+		Assert.Equal ("com.batlgame.starterpack1", billed.product.id);
+		Assert.False (billed.isSuccess);
+		Assert.True (Offered ());
+		var after = Account ();
+		Assert.Equal (before ["balance"].ToJsonString (), after ["balance"].ToJsonString ());
+		Assert.Equal (before ["data"] ["heroes"].ToJsonString (), after ["data"] ["heroes"].ToJsonString ());
+		Assert.Equal (before ["data"] ["deck"].ToJsonString (), after ["data"] ["deck"].ToJsonString ());
+		Assert.DoesNotContain (LocalGameData.HeroData.AllHeroes, hero => hero.HeroID == 18);
+	}
+
+	[Fact]
+	public void TheOfferWaitsForSixBattlesAndComesOnlyInTheFirstWeekAtMostEveryEightHours ()
+	{
+		using (var few = Returning (5, 0)) {
+			BackFromABattle (few);
+			Assert.False (Offered ());
+		}
+
+		using var game = Returning (6, 0);
+		LocalSaveData.LocalData.FirstAccessTime = DateTime.Now.AddDays (-8);
+		BackFromABattle (game);
+		Assert.False (Offered ());
+
+		LocalSaveData.LocalData.FirstAccessTime = DateTime.Now;
+		LocalSaveData.LocalData.StarterPackLastShownTime = DateTime.Now.AddHours (-7);
+		BackFromABattle (game);
+		Assert.False (Offered ());
+
+		LocalSaveData.LocalData.StarterPackLastShownTime = DateTime.Now.AddHours (-9);
+		BackFromABattle (game);
+		Assert.True (Offered ());
+	}
+
+	[Fact]
+	public void AtRankThreeTheArenaAsksOnceForARatingAndYesOpensTheStore ()
+	{
+		var game = Returning (6, 7);
+		game.Tap ("Buildings/Gameplay");
+		game.Wait (6);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+		Assert.Equal ("3", Text ("Ranking/rankLabel"));
+		Assert.Equal ("rei2", Commands.Find ("PopupRate(Clone)/kingSprite").GetComponent<UISprite> ().spriteName);
+
+		var log = new StringWriter ();
+		var stdout = Console.Out;
+		Console.SetOut (log);
+		try {
+			game.Tap ("PopupRate(Clone)/posBtn");
+		} finally {
+			Console.SetOut (stdout);
+		}
+		Assert.Contains ("Application.OpenURL: " + BatlURL.GetStoreURL () + Environment.NewLine, log.ToString ());
+		Assert.Null (Commands.Find ("PopupRate(Clone)"));
+
+		// Booting again and entering the arena again: it is not asked twice.
+		using var again = new Play (game.DataDir);
+		again.Wait (6);
+		again.Tap ("Buildings/Gameplay");
+		again.Wait (6);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+		Assert.Null (Commands.Find ("PopupRate(Clone)"));
+	}
+
+	[Fact]
+	public void BelowRankThreeTheBadgeShowsItsStarsAndNoRatingIsAsked ()
+	{
+		// 5 stars: rank 2 with 2 of its 3 stars.
+		using var game = Returning (6, 5);
+		game.Tap ("Buildings/Gameplay");
+		game.Wait (6);
+		Assert.Equal ("2", Text ("Ranking/rankLabel"));
+		Assert.NotNull (Commands.Find ("Ranking/rank0"));
+		Assert.Null (Commands.Find ("Ranking/rank1"));
+		Assert.Null (Commands.Find ("Ranking/stars1"));
+		var stars = Enumerable.Range (0, 3).Select (i => Commands.Find ("Ranking/stars0/star" + i).GetComponent<UISprite> ().spriteName);
+		Assert.Equal (new[] { "star_full", "star_full", "star_empty" }, stars);
+		Assert.Null (Commands.Find ("PopupRate(Clone)"));
+		Assert.False (LocalSaveData.LocalData.HasShownRate);
+	}
+}
