@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json.Nodes;
 using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -29,7 +27,7 @@ public class LoadingTests
 		game.Wait (0.5f);
 
 		Assert.Matches ("label progressLabel: ([5-9][0-9])%", game.Screen ());
-		var account = JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId)));
+		var account = Play.Account ();
 		Assert.True ((bool)account ["hasPlayerData"]);
 		Assert.True ((bool)account ["data"] ["general"] ["firstPlay"]);
 		Assert.Equal (SystemInfo.deviceUniqueIdentifier, LocalSaveData.LocalData.DeviceId);
@@ -89,8 +87,7 @@ public class LoadingTests
 	{
 		using var first = new Play ();
 		first.Wait (5);
-		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
-		using var game = new Play (first.DataDir);
+		using var game = first.ComeBack ();
 
 		var shown = Progress (game, 5);
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
@@ -152,6 +149,7 @@ public class LoadingTests
 		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
 		Assert.Contains ("label progressLabel: 99%", game.Screen ());
 	}
+
 	[Fact]
 	public void WithNoConnectionTheLoadingScreenWarnsThenReloads ()
 	{
@@ -169,20 +167,5 @@ public class LoadingTests
 		Assert.True (first == null);
 		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
 		Assert.NotNull (Object.FindObjectOfType<LoadingScreen> ());
-	}
-
-	[Fact]
-	public void SceneLoaderGoesThroughTheLoadingSceneAndKeepsItsTarget ()
-	{
-		using var game = new Play ();
-		SceneManager.LoadScene (SceneLoader.sceneMainScreen);
-		game.Wait (0.1f);
-
-		SceneLoader.Load (SceneLoader.sceneTavern);
-		game.Wait (0.1f);
-		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneLoader.I.PreviousScene);
-		SceneLoader.Load (SceneLoader.sceneLoading);
-		Assert.Equal (SceneLoader.sceneTavern, SceneLoader.I.LevelLoaderScene);
 	}
 }

@@ -9,46 +9,11 @@ using Xunit;
 // MainScreen's popups and settings, played by a returning player.
 public class MainPopupTests
 {
-	// Signs a new player in, marks the account as past its first play and boots again in the same folder.
-	static Play Returning (string dataDir = null)
-	{
-		var first = dataDir == null ? new Play () : new Play (dataDir);
-		first.Wait (6);
-		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
-		var game = new Play (first.DataDir);
-		game.Wait (6);
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-		return game;
-	}
-
-	// Taps to start; a player with no nickname yet chooses one first.
-	static void Start (Play game, string nickname = null)
-	{
-		game.Tap ("TapToStart");
-		if (nickname != null) {
-			game.Tap ("btnGuest");
-			game.Type ("nameInput", nickname);
-		}
-		game.Wait (1);
-	}
-
-	static void EditAccount (string userId, Action<JsonNode> change)
-	{
-		var path = LocalBackend.AccountFile (userId);
-		var account = JsonNode.Parse (File.ReadAllText (path));
-		change (account);
-		File.WriteAllText (path, account.ToJsonString ());
-	}
-
-	static string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
-
-	static JsonNode Account (string userId) => JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (userId)));
-
 	[Fact]
 	public void NewsShowsOnTheFirstStartOfTheDayOnly ()
 	{
-		using var game = Returning ();
-		Start (game, "Neo");
+		using var game = Play.Returning (seconds: 6);
+		game.Start ("Neo");
 		Assert.Contains ("label _labelBody: New heroes in the caravan!", game.Screen ());
 		Assert.Contains ("label _labelVersion: v1.0", game.Screen ());
 		game.Tap ("PopupNews(Clone)/btnClose");
@@ -56,15 +21,15 @@ public class MainPopupTests
 
 		using var again = new Play (game.DataDir);
 		again.Wait (6);
-		Start (again);
+		again.Start ();
 		Assert.DoesNotContain ("_labelBody", again.Screen ());
 	}
 
 	[Fact]
 	public void ProfileShowsThePlayersNameLevelAndCards ()
 	{
-		using var game = Returning ();
-		Start (game, "Neo");
+		using var game = Play.Returning (seconds: 6);
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
 		game.Tap ("btnProfile");
 		var screen = game.Screen ();
@@ -79,8 +44,8 @@ public class MainPopupTests
 	[Fact]
 	public void SettingsSwitchSoundMusicBatteryShadowsLanguageAndShowTheRecoverId ()
 	{
-		using var game = Returning ();
-		Start (game, "Neo");
+		using var game = Play.Returning (seconds: 6);
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
 		game.Tap ("btnConfig");
 		game.Tap ("btnShowRecoverId");
@@ -103,14 +68,14 @@ public class MainPopupTests
 		Assert.Equal (Localization.language, LocalSaveData.LocalData.ChosenLanguage);
 
 		game.Tap ("btnCredits");
-		Assert.True (Commands.Find ("creditsPopup") != null);
+		Assert.True (game.Shown ("creditsPopup"));
 	}
 
 	[Fact]
 	public void ChangingTheNameSavesItOnTheBackend ()
 	{
-		using var game = Returning ();
-		Start (game, "Neo");
+		using var game = Play.Returning (seconds: 6);
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
 		game.Tap ("btnConfig");
 		game.Tap ("btnChangeName");
@@ -118,8 +83,8 @@ public class MainPopupTests
 		game.Type ("changeNameInput", "Trinity");
 		game.Wait (0.5f);
 		Assert.Equal ("Trinity", LocalGameData.PersonalData.PlayerName);
-		Assert.Equal ("Trinity", (string) Account (LocalBackend.CurrentUserId) ["displayName"]);
-		Assert.True (Commands.Find ("changeNamePopup") == null);
+		Assert.Equal ("Trinity", (string) Play.Account () ["displayName"]);
+		Assert.False (game.Shown ("changeNamePopup"));
 	}
 
 	[Fact]
@@ -130,13 +95,13 @@ public class MainPopupTests
 		old.Wait (6);
 		string oldId = LocalBackend.CurrentUserId;
 		LocalBackend.SetFirstPlay (oldId, false);
-		EditAccount (oldId, a => a ["deviceId"] = "other-phone");
+		Play.EditAccount (a => a ["deviceId"] = "other-phone", oldId);
 		File.WriteAllText (Path.Combine (Path.GetDirectoryName (LocalBackend.AccountFile (oldId)), "devices.json"),
 			new JsonObject { ["other-phone"] = oldId }.ToJsonString ());
 		LocalSaveData.LocalData.DeviceId = "";
-		using var game = Returning (old.DataDir);
+		using var game = Play.Returning (dataDir: old.DataDir, seconds: 6);
 		Assert.NotEqual (oldId, LocalBackend.CurrentUserId);
-		Start (game, "Neo");
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
 		game.Tap ("btnConfig");
 		game.Tap ("btnRecoverAccount");
@@ -161,15 +126,15 @@ public class MainPopupTests
 	{
 		var prod = new Play ();
 		prod.Wait (6);
-		Assert.True (Commands.Find ("btnTestOptions") == null);
-		using var game = DevStarted (prod.DataDir);
+		Assert.False (prod.Shown ("btnTestOptions"));
+		using var game = DevStarted (prod);
 		Assert.Contains ("label debugLabel: BATL DEV", game.Screen ());
 		int gold = LocalGameData.CurrencyData.Gold;
 		game.Tap ("btnTestOptions");
 		game.Tap ("btnAddGold");
 		game.Wait (0.5f);
 		Assert.Contains ("label bodyText: Added 5000 Gold", game.Screen ());
-		Assert.Equal (gold + 5000, (int) Account (LocalBackend.CurrentUserId) ["balance"] ["gold"]);
+		Assert.Equal (gold + 5000, (int) Play.Account () ["balance"] ["gold"]);
 		Assert.Contains ("label gold: " + (gold + 5000), game.Screen ());
 	}
 
@@ -178,32 +143,26 @@ public class MainPopupTests
 	{
 		var first = new Play ();
 		first.Wait (6);
-		using var game = DevStarted (first.DataDir);
+		using var game = DevStarted (first);
 		int level = LocalGameData.CurrencyData.PlayerLevel;
 		// Experience the backend recorded reaches the next level; the next balance it sends brings it.
-		EditAccount (LocalBackend.CurrentUserId, a => a ["balance"] ["playerExp"] = level * 5);
+		Play.EditAccount (a => a ["balance"] ["playerExp"] = level * 5);
 		game.Tap ("btnTestOptions");
 		game.Tap ("btnAddGold");
 		game.Wait (0.5f);
-		Assert.Equal ((level + 1).ToString (), Text ("LevelUpFeedback(Clone)/levelLabel"));
-		Assert.Equal ($"+{level * 5}%", Text ("LevelUpFeedback(Clone)/goldLabel"));
+		Assert.Equal ((level + 1).ToString (), game.Text ("LevelUpFeedback(Clone)/levelLabel"));
+		Assert.Equal ($"+{level * 5}%", game.Text ("LevelUpFeedback(Clone)/goldLabel"));
 		game.Tap ("LevelUpFeedback(Clone)/btnClose");
-		Assert.True (Commands.Find ("LevelUpFeedback(Clone)") == null);
+		Assert.False (game.Shown ("LevelUpFeedback(Clone)"));
 	}
 
 	[Fact]
 	public void CollectingAnEventRewardFliesTheGoldToTheHeading ()
 	{
-		var first = new Play ();
-		first.Wait (6);
-		string userId = LocalBackend.CurrentUserId;
-		LocalBackend.SetFirstPlay (userId, false);
-		EditAccount (userId, a => a ["data"] ["specialEvent"] ["score"] = 150);
-		using var game = new Play (first.DataDir);
-		game.Wait (6);
-		Start (game, "Neo");
+		using var game = Play.Returning (a => a ["data"] ["specialEvent"] ["score"] = 150, seconds: 6);
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
-		int gold = (int) Account (userId) ["balance"] ["gold"];
+		int gold = (int) Play.Account () ["balance"] ["gold"];
 		game.Tap ("Buildings/Events");
 		Assert.Contains ("label progressLabel: 150/100", game.Screen ());
 
@@ -212,19 +171,18 @@ public class MainPopupTests
 		Assert.Contains ("label currencyLabel0: +100", game.Screen ());
 		Assert.Contains ("label progressLabel: 50/200", game.Screen ());
 		game.Wait (3);
-		Assert.True (Commands.Find ("CurrenciesFeedback(Clone)") == null);
-		Assert.Equal (gold + 100, (int) Account (userId) ["balance"] ["gold"]);
+		Assert.False (game.Shown ("CurrenciesFeedback(Clone)"));
+		Assert.Equal (gold + 100, (int) Play.Account () ["balance"] ["gold"]);
 		Assert.Contains ("label gold: " + (gold + 100), game.Screen ());
 	}
 
 	// A returning player on a test build (the debug panel shows off the prod key), started and past the news.
-	static Play DevStarted (string dataDir)
+	static Play DevStarted (Play first)
 	{
-		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
-		var game = new Play (dataDir);
+		var game = first.ComeBack ();
 		GameSparksSettings.ApiKey = "YOUR_DEV_API_KEY";
 		game.Wait (6);
-		Start (game, "Neo");
+		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
 		return game;
 	}

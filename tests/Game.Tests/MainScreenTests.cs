@@ -1,7 +1,4 @@
-using System;
 using System.IO;
-using System.Text.Json.Nodes;
-using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -9,40 +6,18 @@ using Xunit;
 // The MainScreen scene's own jobs, played by a returning player.
 public class MainScreenTests
 {
-	// Signs a new player in, marks the account as past its first play (optionally changing more of it) and boots
-	// again in the same folder, up to the frame on which MainScreen is loaded.
-	static Play Returning (Action<JsonNode> change = null)
-	{
-		var first = new Play ();
-		first.Wait (6);
-		var userId = LocalBackend.CurrentUserId;
-		LocalBackend.SetFirstPlay (userId, false);
-		if (change != null) {
-			var account = JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (userId)));
-			change (account);
-			File.WriteAllText (LocalBackend.AccountFile (userId), account.ToJsonString ());
-		}
-		var game = new Play (first.DataDir);
-		for (int i = 0; i < 300 && SceneManager.GetActiveScene ().name != SceneLoader.sceneMainScreen; i++) {
-			Host.Frame ();
-		}
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-		return game;
-	}
-
+	// A returning player named `name`, a second after MainScreen is loaded.
 	static Play Named (string name = "Arthur")
 	{
-		var game = Returning (account => account ["displayName"] = name);
+		var game = Play.Returning (account => account ["displayName"] = name);
 		game.Wait (1);
 		return game;
 	}
 
-	static bool Shown (string path) => Commands.Find (path) != null;
-
 	[Fact]
 	public void TheTitleSaysConnectingThenTapToStart ()
 	{
-		using var game = Returning ();
+		using var game = Play.Returning ();
 		Assert.Contains ("label introTextLabel: Connecting...", game.Screen ());
 		game.Wait (0.1f);
 		Assert.Contains ("label introTextLabel: Tap to start", game.Screen ());
@@ -53,8 +28,7 @@ public class MainScreenTests
 	{
 		using var game = Named ();
 		Assert.Contains ("label gold: 0", game.Screen ());
-		game.Tap ("TapToStart");
-		game.Wait (1);
+		game.Start ();
 		var screen = game.Screen ();
 		Assert.DoesNotContain ("TapToStart", screen);
 		Assert.DoesNotContain ("loginPanel", screen);
@@ -65,10 +39,10 @@ public class MainScreenTests
 	[Fact]
 	public void ANewNicknameIsSavedAndAnEmptyOneAsksForAName ()
 	{
-		using var game = Returning ();
+		using var game = Play.Returning ();
 		game.Wait (1);
 		game.Tap ("TapToStart");
-		Assert.True (Shown ("loginPanel/loginBox/btnGuest"));
+		Assert.True (game.Shown ("loginPanel/loginBox/btnGuest"));
 		game.Tap ("btnGuest");
 		game.Tap ("btnLogin");
 		Assert.Contains ("label bodyText: Please choose a name", game.Screen ());
@@ -76,10 +50,9 @@ public class MainScreenTests
 
 		game.Type ("nameInput", "Lancelot");
 		game.Wait (1);
-		Assert.False (Shown ("loginPanel"));
+		Assert.False (game.Shown ("loginPanel"));
 		Assert.Contains ("label gold: 1000", game.Screen ());
-		var account = JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId)));
-		Assert.Equal ("Lancelot", (string)account ["displayName"]);
+		Assert.Equal ("Lancelot", (string)Play.Account () ["displayName"]);
 	}
 
 	[Fact]
@@ -96,8 +69,7 @@ public class MainScreenTests
 	public void TheShopEventsAndExitButtonsOpenTheirPopups ()
 	{
 		using var game = Named ();
-		game.Tap ("TapToStart");
-		game.Wait (1);
+		game.Start ();
 		game.Tap ("Buildings/Shop");
 		Assert.True (Modals.Instance.PopupStore.gameObject.activeInHierarchy);
 		Modals.ClosePopup (Modals.Instance.PopupStore.gameObject);
@@ -145,12 +117,12 @@ public class MainScreenTests
 		using var game = Named ();
 		game.Tap ("btnConfig");
 		game.Tap ("btnCredits");
-		Assert.True (Shown ("configPopup/creditsPopup"));
+		Assert.True (game.Shown ("configPopup/creditsPopup"));
 		game.Tap ("Heading/btnBack");
-		Assert.False (Shown ("configPopup/creditsPopup"));
-		Assert.True (Shown ("configPopup"));
+		Assert.False (game.Shown ("configPopup/creditsPopup"));
+		Assert.True (game.Shown ("configPopup"));
 		game.Tap ("Heading/btnBack");
-		Assert.False (Shown ("configPopup"));
+		Assert.False (game.Shown ("configPopup"));
 		Assert.False (Host.QuitRequested);
 		game.Tap ("Heading/btnBack");
 		Assert.Contains ("label bodyText: Leave the game?", game.Screen ());
@@ -162,13 +134,13 @@ public class MainScreenTests
 	public void AlertsShowWhatIsReadyInTheAccount ()
 	{
 		using (var fresh = Named ()) {
-			Assert.True (Shown ("Buildings/Caravan/alertIcon"));
-			Assert.True (Shown ("Buildings/Blacksmith/alertIcon"));
-			Assert.False (Shown ("QuestsAlert/questsAlertIcon"));
+			Assert.True (fresh.Shown ("Buildings/Caravan/alertIcon"));
+			Assert.True (fresh.Shown ("Buildings/Blacksmith/alertIcon"));
+			Assert.False (fresh.Shown ("QuestsAlert/questsAlertIcon"));
 		}
 
 		// A busy forge, and two missions done but not yet claimed.
-		using var game = Returning (account => {
+		using var game = Play.Returning (account => {
 			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterType"] = 0;
 			account ["data"] ["general"] ["missions"] [0] ["progress"] = 1;
 			account ["data"] ["general"] ["missions"] [1] ["progress"] = 1;
@@ -176,7 +148,7 @@ public class MainScreenTests
 			account ["data"] ["general"] ["missions"] [2] ["progress"] = 1;
 		});
 		game.Wait (1);
-		Assert.False (Shown ("Buildings/Blacksmith/alertIcon"));
+		Assert.False (game.Shown ("Buildings/Blacksmith/alertIcon"));
 		Assert.Contains ("label questsLabel: 2", game.Screen ());
 	}
 

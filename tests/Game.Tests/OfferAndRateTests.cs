@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
-using GameSparks.Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,22 +11,12 @@ public class OfferAndRateTests
 	// A returning player (past the first play, named, with the given battles and stars stored), on MainScreen.
 	static Play Returning (int battles, int stars)
 	{
-		var first = new Play ();
-		first.Wait (6);
-		var userId = LocalBackend.CurrentUserId;
-		LocalBackend.SetFirstPlay (userId, false);
-		var account = Account ();
-		account ["displayName"] = "Arthur";
-		account ["ranking"] ["playerBattles"] = battles;
-		account ["ranking"] ["stars"] = stars;
-		File.WriteAllText (LocalBackend.AccountFile (userId), account.ToJsonString ());
-		var game = new Play (first.DataDir);
-		game.Wait (6);
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-		return game;
+		return Play.Returning (account => {
+			account ["displayName"] = "Arthur";
+			account ["ranking"] ["playerBattles"] = battles;
+			account ["ranking"] ["stars"] = stars;
+		}, seconds: 6);
 	}
-
-	static JsonNode Account () => JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId)));
 
 	// Stands for a battle in the arena (TableController sets HasBattled) and the way back to MainScreen.
 	static void BackFromABattle (Play game)
@@ -39,25 +27,23 @@ public class OfferAndRateTests
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
 	}
 
-	static string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
-
-	static bool Offered () => Commands.Find ("PopupStarterPack(Clone)") != null;
+	static bool Offered (Play game) => game.Shown ("PopupStarterPack(Clone)");
 
 	[Fact]
 	public void AfterABattleTheStarterPackIsOfferedAndBillingAnswersUnpaidSoNothingIsGranted ()
 	{
 		using var game = Returning (6, 0);
-		Assert.False (Offered ());
+		Assert.False (Offered (game));
 		BackFromABattle (game);
 
-		Assert.Equal ("1000", Text ("PopupStarterPack(Clone)/goldLabel"));
-		Assert.Equal ("100", Text ("PopupStarterPack(Clone)/diamondLabel"));
-		Assert.Equal ("100", Text ("PopupStarterPack(Clone)/heroExpLabel"));
-		Assert.Equal ("$ 2.99", Text ("PopupStarterPack(Clone)/priceLabel"));
-		Assert.Equal ("Excalibur", Text ("PopupStarterPack(Clone)/cardLabel"));
-		Assert.Equal ("King", Text ("PopupStarterPack(Clone)/heroLabel"));
+		Assert.Equal ("1000", game.Text ("PopupStarterPack(Clone)/goldLabel"));
+		Assert.Equal ("100", game.Text ("PopupStarterPack(Clone)/diamondLabel"));
+		Assert.Equal ("100", game.Text ("PopupStarterPack(Clone)/heroExpLabel"));
+		Assert.Equal ("$ 2.99", game.Text ("PopupStarterPack(Clone)/priceLabel"));
+		Assert.Equal ("Excalibur", game.Text ("PopupStarterPack(Clone)/cardLabel"));
+		Assert.Equal ("King", game.Text ("PopupStarterPack(Clone)/heroLabel"));
 
-		var before = Account ();
+		var before = Play.Account ();
 		UM_PurchaseResult billed = null;
 		UM_InAppPurchaseManager.Client.OnPurchaseFinished += result => billed = result;
 		game.Tap ("PopupStarterPack(Clone)/btnBuy");
@@ -65,8 +51,8 @@ public class OfferAndRateTests
 
 		Assert.Equal ("com.batlgame.starterpack1", billed.product.id);
 		Assert.False (billed.isSuccess);
-		Assert.True (Offered ());
-		var after = Account ();
+		Assert.True (Offered (game));
+		var after = Play.Account ();
 		Assert.Equal (before ["balance"].ToJsonString (), after ["balance"].ToJsonString ());
 		Assert.Equal (before ["data"] ["heroes"].ToJsonString (), after ["data"] ["heroes"].ToJsonString ());
 		Assert.Equal (before ["data"] ["deck"].ToJsonString (), after ["data"] ["deck"].ToJsonString ());
@@ -78,22 +64,22 @@ public class OfferAndRateTests
 	{
 		using (var few = Returning (5, 0)) {
 			BackFromABattle (few);
-			Assert.False (Offered ());
+			Assert.False (Offered (few));
 		}
 
 		using var game = Returning (6, 0);
 		LocalSaveData.LocalData.FirstAccessTime = DateTime.Now.AddDays (-8);
 		BackFromABattle (game);
-		Assert.False (Offered ());
+		Assert.False (Offered (game));
 
 		LocalSaveData.LocalData.FirstAccessTime = DateTime.Now;
 		LocalSaveData.LocalData.StarterPackLastShownTime = DateTime.Now.AddHours (-7);
 		BackFromABattle (game);
-		Assert.False (Offered ());
+		Assert.False (Offered (game));
 
 		LocalSaveData.LocalData.StarterPackLastShownTime = DateTime.Now.AddHours (-9);
 		BackFromABattle (game);
-		Assert.True (Offered ());
+		Assert.True (Offered (game));
 	}
 
 	[Fact]
@@ -103,7 +89,7 @@ public class OfferAndRateTests
 		game.Tap ("Buildings/Gameplay");
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
-		Assert.Equal ("3", Text ("Ranking/rankLabel"));
+		Assert.Equal ("3", game.Text ("Ranking/rankLabel"));
 		Assert.Equal ("rei2", Commands.Find ("PopupRate(Clone)/kingSprite").GetComponent<UISprite> ().spriteName);
 
 		var log = new StringWriter ();
@@ -133,7 +119,7 @@ public class OfferAndRateTests
 		using var game = Returning (6, 5);
 		game.Tap ("Buildings/Gameplay");
 		game.Wait (6);
-		Assert.Equal ("2", Text ("Ranking/rankLabel"));
+		Assert.Equal ("2", game.Text ("Ranking/rankLabel"));
 		Assert.NotNull (Commands.Find ("Ranking/rank0"));
 		Assert.Null (Commands.Find ("Ranking/rank1"));
 		Assert.Null (Commands.Find ("Ranking/stars1"));

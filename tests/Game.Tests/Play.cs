@@ -1,7 +1,10 @@
 // Boots the game through the player's own start in a fresh persistent folder, and plays it with the typed commands.
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
+using GameSparks.Core;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -24,13 +27,78 @@ public sealed class Play : IDisposable
 		Boot.Start (DataDir);
 	}
 
+	/// <summary>
+	/// A returning player: a new player signs in (in a fresh folder, or booting again in dataDir), then ComeBack (change),
+	/// run up to the frame on which MainScreen is active and, if `seconds` is more, on to `seconds` after that boot.
+	/// </summary>
+	public static Play Returning (Action<JsonNode> change = null, string dataDir = null, float seconds = 0)
+	{
+		var first = dataDir == null ? new Play () : new Play (dataDir);
+		first.Wait (6);
+		var game = first.ComeBack (change);
+		int frame = 0;
+		for (; frame < 300 && SceneManager.GetActiveScene ().name != SceneLoader.sceneMainScreen; frame++) {
+			Host.Frame ();
+		}
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		for (int frames = (int) Math.Round (seconds / Host.FrameTime); frame < frames; frame++) {
+			Host.Frame ();
+		}
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
+		return game;
+	}
+
+	/// <summary>
+	/// Marks the signed-in player's account as past its first play, makes `change` to it and boots again in this folder;
+	/// the game returned has run its boot frame only.
+	/// </summary>
+	public Play ComeBack (Action<JsonNode> change = null)
+	{
+		var userId = LocalBackend.CurrentUserId;
+		LocalBackend.SetFirstPlay (userId, false);
+		if (change != null) {
+			EditAccount (change, userId);
+		}
+		return new Play (DataDir);
+	}
+
+	/// <summary>
+	/// The stored account of a player (by default the signed-in one).
+	/// </summary>
+	public static JsonNode Account (string userId = null) => JsonNode.Parse (File.ReadAllText (LocalBackend.AccountFile (userId ?? LocalBackend.CurrentUserId)));
+
+	public static void EditAccount (Action<JsonNode> change, string userId = null)
+	{
+		var path = LocalBackend.AccountFile (userId ?? LocalBackend.CurrentUserId);
+		var account = JsonNode.Parse (File.ReadAllText (path));
+		change (account);
+		File.WriteAllText (path, account.ToJsonString ());
+	}
+
 	public void Wait (float seconds) => Host.Run (seconds);
 
 	public void Tap (string name) => Assert.True (Commands.Tap (name), "nothing to tap: " + name);
 
 	public void Type (string name, string text) => Assert.True (Commands.Type (name, text), "no input: " + name);
 
+	/// <summary>
+	/// Taps to start on the title; a player with no nickname yet chooses one first.
+	/// </summary>
+	public void Start (string nickname = null)
+	{
+		Tap ("TapToStart");
+		if (nickname != null) {
+			Tap ("btnGuest");
+			Type ("nameInput", nickname);
+		}
+		Wait (1);
+	}
+
 	public string Screen () => Commands.Screen ();
+
+	public bool Shown (string path) => Commands.Find (path) != null;
+
+	public string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
 
 	public void Dispose ()
 	{

@@ -1,10 +1,7 @@
 // The store popup's jobs for a returning player on MainScreen: packs and balance, gold bought with diamonds, billing,
 // the card shop and the daily and video rewards.
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
-using GameSparks.Core;
 using Xunit;
 
 public class StoreTests
@@ -14,27 +11,13 @@ public class StoreTests
 	/// </summary>
 	static Play ReturningPlayer ()
 	{
-		var first = new Play ();
-		first.Wait (8);
-		LocalBackend.SetFirstPlay (LocalBackend.CurrentUserId, false);
-		var game = new Play (first.DataDir);
-		game.Wait (8);
-		game.Tap ("TapToStart");
-		game.Tap ("btnGuest");
-		game.Type ("nameInput", "Tester");
-		game.Wait (2);
+		var game = Play.Returning (seconds: 8);
+		game.Start ("Tester");
+		game.Wait (1);
 		return game;
 	}
 
-	static JsonElement Account ()
-	{
-		return JsonDocument.Parse (File.ReadAllText (LocalBackend.AccountFile (LocalBackend.CurrentUserId))).RootElement;
-	}
-
-	static int Balance (string currency)
-	{
-		return Account ().GetProperty ("balance").GetProperty (currency).GetInt32 ();
-	}
+	static int Balance (string currency) => (int) Play.Account () ["balance"] [currency];
 
 	[Fact]
 	public void TheShopBuildingOpensTheStoreWithTheBalanceAndThePacks ()
@@ -111,8 +94,8 @@ public class StoreTests
 		game.Wait (0.5f);
 		Assert.Contains ("label goldLabel: 750", game.Screen ());
 		Assert.Equal (750, Balance ("gold"));
-		var cards = Account ().GetProperty ("data").GetProperty ("deck").GetProperty ("allCards").EnumerateArray ();
-		Assert.Equal (1, cards.Single (card => card.GetProperty ("cardID").GetInt32 () == 7).GetProperty ("amount").GetInt32 ());
+		var cards = Play.Account () ["data"] ["deck"] ["allCards"].AsArray ();
+		Assert.Equal (1, (int) cards.Single (card => (int) card ["cardID"] == 7) ["amount"]);
 		Assert.False (Commands.Tap ("Product0"));
 	}
 
@@ -130,8 +113,8 @@ public class StoreTests
 
 		Assert.False (Modals.Instance.IsLoading);
 		Assert.Equal (0, Balance ("diamond"));
-		var cards = Account ().GetProperty ("data").GetProperty ("deck").GetProperty ("allCards").EnumerateArray ();
-		Assert.DoesNotContain (cards, card => card.GetProperty ("cardID").GetInt32 () == 9);
+		var cards = Play.Account () ["data"] ["deck"] ["allCards"].AsArray ();
+		Assert.DoesNotContain (cards, card => (int) card ["cardID"] == 9);
 		Assert.True (Commands.Tap ("Product2"));
 	}
 
