@@ -11,14 +11,12 @@ public static partial class Scenes
 		screen.badConnectionLabel = Child (screen.gameObject, "badConnectionLabel", typeof (UILabel)).GetComponent<UILabel> ();
 		screen.badConnectionLabel.text = "No connection";
 
-		var gameSparks = new GameObject ("GameSparks", typeof (GameSparksUnity), typeof (GameSparksConnection), typeof (KeepGamesparksAlive));
-		Object.DontDestroyOnLoad (gameSparks);
+		new GameObject ("GameSparks", typeof (GameSparksUnity), typeof (GameSparksConnection), typeof (KeepGamesparksAlive));
 		new GameObject ("PhotonConnection", typeof (PhotonConnection));
 
 		var singletons = new GameObject ("Singletons", typeof (Modals), typeof (TutorialManager), typeof (TutorialController),
 			typeof (SceneLoader), typeof (SoundManager), typeof (AnalyticsController), typeof (InitIAP), typeof (com.zaltelio.standards.GamePlatform));
 		singletons.GetComponent<TutorialManager> ().controller = singletons.GetComponent<TutorialController> ();
 		ModalsPopups (singletons.GetComponent<Modals> ());
-		Set (singletons.GetComponent<Modals> (), "_tooltipPrefab", TooltipPrefab ());
 	}
 }

@@ -29,12 +29,13 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// Modals' inspector fields for the popups above (the loading scene's setup calls it).
+	/// Modals' inspector fields for its popups: those above and the tooltip (the loading scene's setup calls it).
 	/// </summary>
 	static void ModalsPopups (Modals modals)
 	{
 		Set (modals, "_currenciesFeedbackPrefab", Resources.Load<GameObject> ("Player/CurrenciesFeedback"));
 		Set (modals, "_levelUpFeedbackPrefab", Resources.Load<GameObject> ("Player/LevelUpFeedback"));
+		Set (modals, "_tooltipPrefab", Resources.Load<GameObject> ("Player/PopupTooltip"));
 		Set (modals, "_starterPackPrefab", Resources.Load<GameObject> ("Player/StarterPack"));
 		Set (modals, "_profilePrefab", Resources.Load<GameObject> ("Player/Profile"));
 		Set (modals, "_ratePrefab", Resources.Load<GameObject> ("Player/Rate"));

@@ -13,14 +13,6 @@ public static partial class Scenes
 		Resources.Register ("Player/PopupTooltip", () => new GameObject ("PopupTooltip", typeof (PopupTooltip)));
 	}
 
-	/// <summary>
-	/// The prefab for Modals' _tooltipPrefab.
-	/// </summary>
-	static GameObject TooltipPrefab ()
-	{
-		return Resources.Load<GameObject> ("Player/PopupTooltip");
-	}
-
 	static void MainScreenScene ()
 	{
 		var root = new GameObject ("UIRoot", typeof (UIRoot));
