@@ -34,12 +34,6 @@ namespace Spine
 				current[trackIndex] = entry;
 			return entry;
 		}
-
-		public TrackEntry GetCurrent(int trackIndex)
-		{
-			TrackEntry entry;
-			return current.TryGetValue(trackIndex, out entry) ? entry : null;
-		}
 	}
 }
 

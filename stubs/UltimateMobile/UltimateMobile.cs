@@ -31,9 +31,6 @@ public interface UM_InAppClient
 
 public class UM_InAppPurchaseManager
 {
-	// Test hook: when true, the next purchases succeed (reset to false by Host.Reset).
-	public static bool TestPurchaseSucceeds;
-
 	static Billing client = new Billing();
 
 	public static UM_InAppClient Client { get { return client; } }
@@ -45,7 +42,6 @@ public class UM_InAppPurchaseManager
 	{
 		Host.Resetting += () =>
 		{
-			TestPurchaseSucceeds = false;
 			client = new Billing();
 			AndroidNative.Clipboard = null;
 			IOSNativeUtility.Clipboard = null;
@@ -56,18 +52,11 @@ public class UM_InAppPurchaseManager
 	{
 		public event Action<UM_PurchaseResult> OnPurchaseFinished;
 
-		// Answered at once (the caller subscribes before it buys and unsubscribes in its handler).
+		// Unpaid, answered at once (the caller subscribes before it buys and unsubscribes in its handler).
 		public void Purchase(string productId)
 		{
-			var result = new UM_PurchaseResult { isSuccess = TestPurchaseSucceeds, product = GetProductById(productId) };
-			if (result.isSuccess)
-				result.Google_PurchaseInfo = new GooglePurchaseTemplate
-				{
-					Signature = "test-signature",
-					OriginalJson = "{\"orderId\":\"TEST." + Guid.NewGuid().ToString("N") + "\",\"productId\":\"" + productId + "\",\"purchaseState\":0}"
-				};
 			if (OnPurchaseFinished != null)
-				OnPurchaseFinished(result);
+				OnPurchaseFinished(new UM_PurchaseResult { isSuccess = false, product = GetProductById(productId) });
 		}
 	}
 }

@@ -278,7 +278,6 @@ namespace UnityEngine
 	public sealed class Random
 	{
 		static System.Random rng = new System.Random();
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)(rng.Next(0, int.MaxValue) / (double)(int.MaxValue - 1)) * (max - min); }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }

@@ -158,7 +158,6 @@ namespace UnityEngine
 		public string currentState { get; private set; }
 		public void Play(string stateName) { currentState = stateName; }
 		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
 	}
 
 	public sealed class Canvas : Behaviour { public int sortingOrder { get; set; } }
@@ -167,7 +166,6 @@ namespace UnityEngine
 	{
 		float alpha = 1f;
 		public void SetAlpha(float alpha) { this.alpha = alpha; }
-		public float GetAlpha() { return alpha; }
 	}
 
 	public class Collider : Component { public bool enabled { get; set; } = true; }

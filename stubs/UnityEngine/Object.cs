@@ -46,7 +46,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Engine.Keep(target); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)Engine.Find(typeof(T), true).Find(o => true); }

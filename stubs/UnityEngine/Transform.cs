@@ -116,7 +116,6 @@ namespace UnityEngine
 			parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
 		}
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
