@@ -1,13 +1,10 @@
-// Stand-in for NGUI's UIGrid: lays its active children out in cells, in rows (Horizontal) or columns (Vertical).
+// Stand-in for NGUI's UIGrid: lays its active children out in cells, in rows.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	// Inspector values: the direction and how many cells a line holds before wrapping (0: never wraps).
-	public Arrangement arrangement = Arrangement.Horizontal;
+	// Inspector values: how many cells a row holds before wrapping (0: never wraps), and the cell size.
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -57,10 +54,8 @@ public class UIGrid : UIWidgetContainer
 	{
 		for (int i = 0; i < list.Count; i++)
 		{
-			int along = maxPerLine > 0 ? i % maxPerLine : i;
-			int across = maxPerLine > 0 ? i / maxPerLine : 0;
-			int col = arrangement == Arrangement.Horizontal ? along : across;
-			int row = arrangement == Arrangement.Horizontal ? across : along;
+			int col = maxPerLine > 0 ? i % maxPerLine : i;
+			int row = maxPerLine > 0 ? i / maxPerLine : 0;
 			Vector3 pos = list[i].localPosition;
 			list[i].localPosition = new Vector3(col * cellWidth, -row * cellHeight, pos.z);
 		}

@@ -21,7 +21,7 @@ public abstract class UIRect : MonoBehaviour
 		}
 	}
 
-	public enum AnchorUpdate { OnEnable, OnUpdate, OnStart }
+	public enum AnchorUpdate { OnEnable, OnUpdate }
 
 	public AnchorPoint leftAnchor = new AnchorPoint(0f);
 	public AnchorPoint rightAnchor = new AnchorPoint(1f);

@@ -18,7 +18,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 
 	// How far along the tween is (0..1), before easing.
-	public float tweenFactor { get { return mFactor; } }
 
 	public void SetOnFinished(EventDelegate.Callback del)
 	{

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, AllBuffered, AllViaServer, AllBufferedViaServer }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }

@@ -15,15 +15,12 @@ namespace UnityEngine
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public bool CompareTag(string tag) { return go.CompareTag(tag); }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 		public void BroadcastMessage(string methodName, object parameter = null) { go.BroadcastMessage(methodName, parameter); }
 
 		internal virtual bool EnabledFlag { get { return true; } }
@@ -37,7 +34,6 @@ namespace UnityEngine
 			get { return enabledValue; }
 			set { if (enabledValue == value) return; enabledValue = value; Engine.Refresh(this); }
 		}
-		public bool isActiveAndEnabled { get { return !destroyed && enabledValue && go != null && go.activeInHierarchy; } }
 		internal override bool EnabledFlag { get { return enabledValue; } }
 	}
 
@@ -54,15 +50,10 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Root == routine); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.MethodName == methodName); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
 		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking() { return Engine.invokes.Exists(i => i.owner == this); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.owner == this && i.method == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

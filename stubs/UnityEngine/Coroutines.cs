@@ -61,7 +61,6 @@ namespace UnityEngine
 		internal float progressValue;
 		public bool allowSceneActivation { get; set; } = true;
 		public float progress { get { return progressValue; } }
-		public bool isDone { get { return done; } }
 	}
 
 	internal static class Coroutines

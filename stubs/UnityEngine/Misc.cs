@@ -6,12 +6,12 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 	public enum SystemLanguage { English = 10, German = 15, Portuguese = 28, Russian = 30, Spanish = 34 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-	public enum KeyCode { None = 0, Escape = 27, A = 97 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum CollisionFlags { None = 0 }
+	public enum KeyCode { Escape = 27, A = 97 }
+	public enum TouchPhase { Began, Ended }
 
 	public sealed class Application
 	{
@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-standin");
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool isEditor { get { return false; } }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { Host.QuitRequested = true; }
 	}
@@ -28,32 +27,21 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
 	public class Time
 	{
-		public static float time { get { return (float)Engine.time; } }
 		public static float deltaTime { get { return Host.FrameTime * Engine.timeScale; } }
-		public static float fixedDeltaTime { get { return Host.FrameTime; } }
-		public static float unscaledTime { get { return (float)Engine.unscaledTime; } }
-		public static float unscaledDeltaTime { get { return Host.FrameTime; } }
-		public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
-		public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
-		public static int frameCount { get { return Engine.frameCount; } }
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public TouchPhase phase { get; set; }
 		public Vector2 position { get; set; }
 	}
@@ -67,9 +55,7 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) { return 0f; }
 		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
 	}
 
 	// Kept as JSON in persistentDataPath/PlayerPrefs.json, written on every change.
@@ -92,17 +78,10 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return D.ints.TryGetValue(key, out var v) ? v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return D.floats.TryGetValue(key, out var v) ? v : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return D.strings.TryGetValue(key, out var v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { DeleteKey(key, false); D.ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { DeleteKey(key, false); D.floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { DeleteKey(key, false); D.strings[key] = value ?? ""; Save(); }
-		public static bool HasKey(string key) { return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key); }
-		public static void DeleteKey(string key) { DeleteKey(key, true); }
 		static void DeleteKey(string key, bool save) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); if (save) Save(); }
-		public static void DeleteAll() { data = new Data(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -114,13 +93,11 @@ namespace UnityEngine
 	{
 		public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
 		public static string operatingSystem { get { return "Linux (stand-in player)"; } }
-		public static string deviceModel { get { return "Stand-in"; } }
 	}
 
 	public static class Physics
 	{
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
 	}
 
 	// ---- attributes ----
@@ -135,7 +112,6 @@ namespace UnityEngine
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
 	// ---- built-in components ----
@@ -171,8 +147,6 @@ namespace UnityEngine
 	public class Collider : Component { public bool enabled { get; set; } = true; }
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
 	}
 	public class CharacterController : Collider
 	{
@@ -181,7 +155,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
 	}
 	public sealed class ParticleSystemRenderer : Renderer { }
@@ -204,7 +177,6 @@ namespace UnityEngine
 		{
 			public Color color { get; set; }
 			public MinMaxGradient(Color color) { this.color = color; }
-			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 		}
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 			set { if (this is Component c && c.go != null) c.go.name = value; else objectName = value ?? ""; }
 		}
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other)
@@ -40,9 +39,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, null, null); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Instantiate(original, parent, false, null, null); }
 
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
@@ -50,14 +46,11 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)Engine.Find(typeof(T), true).Find(o => true); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Find(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
-		public static Object FindObjectOfType(Type type) { return Engine.Find(type, true).Find(o => true); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.Find(type, false).ToArray(); }
 	}
 
 	// Unity's asset types that src only holds references to.
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
 	}
 	public sealed class Sprite : Object { }
 	public sealed class AudioClip : Object { }

@@ -5,7 +5,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{
@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(string name, int handle) { sceneName = name; sceneHandle = handle; }
 		public string name { get { return sceneName; } }
 		public int handle { get { return sceneHandle; } }
-		public bool isLoaded { get { return sceneName != null; } }
-		public bool IsValid() { return sceneName != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			var list = new List<GameObject>();
