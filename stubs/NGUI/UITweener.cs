@@ -15,9 +15,6 @@ public abstract class UITweener : MonoBehaviour
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float mElapsed;
-	float mFactor;
-
-	// How far along the tween is (0..1), before easing.
 
 	public void SetOnFinished(EventDelegate.Callback del)
 	{
@@ -57,7 +54,6 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Sample(float factor)
 	{
-		mFactor = factor;
 		OnUpdate(Ease(factor));
 	}
 
@@ -73,7 +69,6 @@ public abstract class UITweener : MonoBehaviour
 		comp.delay = delay;
 		comp.style = Style.Once;
 		comp.mElapsed = 0f;
-		comp.mFactor = 0f;
 		comp.onFinished.Clear();
 		comp.enabled = true;
 		return comp;
