@@ -8,10 +8,14 @@ using UnityEngine.SceneManagement;
 
 public static class Boot
 {
-	public static void Start (string dataDir)
+	/// <summary>
+	/// Starts the game in dataDir, built with the given GameSparks key (the production key when null).
+	/// </summary>
+	public static void Start (string dataDir, string apiKey = null)
 	{
 		Directory.CreateDirectory (dataDir);
 		Host.Reset (Path.GetFullPath (dataDir));
+		GameSparksSettings.ApiKey = apiKey ?? GameSparksSettings.DefaultApiKey;
 		// A new process starts the game's static state anew; a test that boots again gets the same.
 		NewStatics (typeof (LocalGameData));
 		NewStatics (typeof (LocalSaveData));

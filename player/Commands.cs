@@ -1,4 +1,4 @@
-// The typed commands: wait S, tap NAME, type NAME TEXT, screen, quit.
+// The typed commands: wait S, tap NAME, drag FROM TO, type NAME TEXT, key NAME [S], network on|off, screen, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,8 +27,17 @@ public static class Commands
 		case "tap":
 			Report (parts.Length > 1 && Tap (string.Join (" ", parts.Skip (1))), line, output);
 			break;
+		case "drag":
+			Report (parts.Length > 2 && Drag (parts [1], parts [2]), line, output);
+			break;
 		case "type":
 			Report (parts.Length > 2 && Type (parts [1], parts [2]), line, output);
+			break;
+		case "key":
+			Key (parts.Length > 1 ? parts [1] : "", parts.Length > 2 ? float.Parse (parts [2], CultureInfo.InvariantCulture) : 0);
+			break;
+		case "network":
+			Network (parts.Length > 1 && parts [1] == "on");
 			break;
 		case "screen":
 			output.Write (Screen ());
@@ -67,6 +76,59 @@ public static class Commands
 		go.SendMessage ("OnClick");
 		Host.Frame ();
 		return true;
+	}
+
+	/// <summary>
+	/// A drag as the touch and NGUI send it: a press on FROM, a frame of movement over TO, the release over TO.
+	/// </summary>
+	public static bool Drag (string from, string to)
+	{
+		GameObject source = Find (from), target = Find (to);
+		if (source == null || target == null) {
+			return false;
+		}
+		Point (source, TouchPhase.Began);
+		source.SendMessage ("OnPress", true);
+		source.SendMessage ("OnDragStart");
+		Host.Frame ();
+		Point (target, TouchPhase.Moved);
+		source.SendMessage ("OnDrag", Vector2.zero);
+		target.SendMessage ("OnDragOver", source);
+		Host.Frame ();
+		Point (target, TouchPhase.Ended);
+		source.SendMessage ("OnDragEnd");
+		target.SendMessage ("OnDrop", source);
+		source.SendMessage ("OnPress", false);
+		Host.Frame ();
+		return true;
+	}
+
+	static void Point (GameObject go, TouchPhase phase)
+	{
+		UICamera.hoveredObject = go;
+		UICamera.lastHit = Host.HitOn (go);
+		UICamera.lastWorldPosition = go.transform.position;
+		Host.Touch (phase, go.transform.position);
+	}
+
+	/// <summary>
+	/// A key pressed on the next frame (escape, w, a...) and held for `seconds` of game time.
+	/// </summary>
+	public static void Key (string name, float seconds)
+	{
+		Host.Press (name.ToLowerInvariant ());
+		Host.Run (Math.Max (seconds, Host.FrameTime));
+		Host.Release (name.ToLowerInvariant ());
+	}
+
+	/// <summary>
+	/// The device's network: off takes the backend and Photon offline, on brings them back.
+	/// </summary>
+	public static void Network (bool on)
+	{
+		GameSparks.Core.LocalBackend.Online = on;
+		PhotonNetwork.Online = on;
+		Host.Frame ();
 	}
 
 	/// <summary>

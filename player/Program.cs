@@ -9,13 +9,16 @@ public static class Program
 	public static int Main (string[] args)
 	{
 		string dataDir = Path.Combine (Directory.GetCurrentDirectory (), "save");
+		string apiKey = null;
 		for (int i = 0; i < args.Length - 1; i++) {
 			if (args [i] == "--data") {
 				dataDir = args [i + 1];
+			} else if (args [i] == "--api-key") {
+				apiKey = args [i + 1];
 			}
 		}
 
-		Boot.Start (dataDir);
+		Boot.Start (dataDir, apiKey);
 		// The first frame runs before anything is shown.
 		Host.Frame ();
 		string line;

@@ -14,6 +14,7 @@ public static class PhotonNetwork
 	static PhotonPlayer localPlayer;
 	static int lastViewId;
 	static readonly List<GameObject> instantiated = new List<GameObject>();
+	static bool online;
 
 	[ModuleInitializer]
 	internal static void Init()
@@ -33,6 +34,20 @@ public static class PhotonNetwork
 		localPlayer = new PhotonPlayer(1);
 		lastViewId = 0;
 		instantiated.Clear();
+		online = true;
+	}
+
+	// Test hook, the device's network: false drops the connection and fails each connect a second later; true lets
+	// the next connect through.
+	public static bool Online
+	{
+		get { return online; }
+		set
+		{
+			online = value;
+			if (!value)
+				Disconnect();
+		}
 	}
 
 	public static bool connected { get { return state != State.Disconnected && state != State.Connecting; } }
@@ -53,7 +68,25 @@ public static class PhotonNetwork
 			return false;
 		}
 		state = State.Connecting;
-		Later(ReachMaster);
+		if (online)
+		{
+			Later(ReachMaster);
+			return true;
+		}
+		int frames = (int)(1 / Host.FrameTime);
+		Action fail = null;
+		fail = () =>
+		{
+			if (--frames > 0)
+			{
+				Later(fail);
+				return;
+			}
+			state = State.Disconnected;
+			Send("OnFailedToConnectToPhoton", DisconnectCause.DisconnectByServerTimeout);
+			Send("OnDisconnectedFromPhoton");
+		};
+		Later(fail);
 		return true;
 	}
 

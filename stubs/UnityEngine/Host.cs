@@ -40,6 +40,22 @@ namespace UnityEngine
 			}
 		}
 		public static bool QuitRequested { get; internal set; }
+
+		// Input for the next frames: the one touch in a phase at a screen point, a key or mouse button pressed (held until
+		// released), the mouse pointer.
+		public static void Touch(TouchPhase phase, Vector2 position)
+		{
+			Input.touches.Clear();
+			Input.touches.Add(new Touch { phase = phase, position = position });
+		}
+		public static void Press(string key) { Input.held.Add(key); Input.pressed.Add(key); }
+		public static void Release(string key) { Input.held.Remove(key); }
+		public static void Pointer(Vector3 position) { Input.mousePosition = position; }
+		// What a ray from the screen hit, as the input reads it: the object's collider at its position.
+		public static RaycastHit HitOn(GameObject go)
+		{
+			return new RaycastHit { collider = go.GetComponent<Collider>(), point = go.transform.position };
+		}
 	}
 
 	internal static class Engine
@@ -80,6 +96,7 @@ namespace UnityEngine
 			foreach (var c in comps) c.destroyed = true;
 			objects.Clear(); comps.Clear(); later.Clear(); destroys.Clear(); invokes.Clear(); loads.Clear(); scopes.Clear();
 			Coroutines.all.Clear();
+			Input.touches.Clear(); Input.held.Clear(); Input.pressed.Clear();
 			Resources.cache.Clear();
 			SceneManager.ClearHandlers();
 			assetDepth = 0; frameCount = 0; time = 0; unscaledTime = 0; timeScale = 1f; inFrame = false; inEndOfFrame = false;
@@ -355,6 +372,7 @@ namespace UnityEngine
 				foreach (var d in due) DestroyNow(d.Key);
 			}
 
+			Input.EndFrame();
 			objects.RemoveAll(g => g.destroyed);
 			comps.RemoveAll(c => c.destroyed);
 			destroys.RemoveAll(d => d.Key.destroyed);

@@ -11,7 +11,7 @@ namespace UnityEngine
 	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 	public enum CollisionFlags { None = 0 }
 	public enum KeyCode { Escape = 27, A = 97 }
-	public enum TouchPhase { Began, Ended }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public sealed class Application
 	{
@@ -46,16 +46,38 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 	}
 
-	// No device here: no touches, keys or mouse buttons.
+	// The device's input, as the start program sets it through Host: one touch, held keys, and the keys and mouse
+	// buttons pressed on this frame.
 	public sealed class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static Touch GetTouch(int index) { return default(Touch); }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
+		internal static readonly List<Touch> touches = new List<Touch>();
+		internal static readonly HashSet<string> held = new HashSet<string>();
+		internal static readonly HashSet<string> pressed = new HashSet<string>();
+
+		public static int touchCount { get { return touches.Count; } }
+		public static Vector3 mousePosition { get; internal set; }
+		public static Touch GetTouch(int index) { return touches[index]; }
+		// Keys stand for the axes: a and d for Horizontal, s and w for Vertical.
+		public static float GetAxis(string axisName)
+		{
+			if (axisName == "Horizontal") return (GetKey("d") ? 1f : 0f) - (GetKey("a") ? 1f : 0f);
+			if (axisName == "Vertical") return (GetKey("w") ? 1f : 0f) - (GetKey("s") ? 1f : 0f);
+			return 0f;
+		}
+		public static bool GetKey(string name) { return held.Contains(name); }
+		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key.ToString().ToLowerInvariant()); }
+		public static bool GetMouseButtonDown(int button) { return pressed.Contains("mouse " + button); }
+
+		// After a frame: a new touch is held on, an ended one is gone, and presses are over.
+		internal static void EndFrame()
+		{
+			for (int i = touches.Count - 1; i >= 0; i--)
+			{
+				if (touches[i].phase == TouchPhase.Ended) touches.RemoveAt(i);
+				else touches[i] = new Touch { phase = TouchPhase.Moved, position = touches[i].position };
+			}
+			pressed.Clear();
+		}
 	}
 
 	// Kept as JSON in persistentDataPath/PlayerPrefs.json, written on every change.

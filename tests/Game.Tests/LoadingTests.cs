@@ -154,8 +154,7 @@ public class LoadingTests
 	public void WithNoConnectionTheLoadingScreenWarnsThenReloads ()
 	{
 		using var game = new Play ();
-		LocalBackend.Online = false;
-		Object.FindObjectOfType<PhotonConnection> ().AutoConnect = false;
+		Commands.Network (false);
 		var first = Object.FindObjectOfType<LoadingScreen> ();
 
 		game.Wait (1);
@@ -167,5 +166,9 @@ public class LoadingTests
 		Assert.True (first == null);
 		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
 		Assert.NotNull (Object.FindObjectOfType<LoadingScreen> ());
+
+		Commands.Network (true);
+		game.Wait (8);
+		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
 	}
 }
