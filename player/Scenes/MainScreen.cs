@@ -83,10 +83,8 @@ public static partial class Scenes
 		Set (alerts, "questsAlert", quests);
 		Child (quests.gameObject, "questsTooltip", typeof (BoxCollider), typeof (ButtonShowTooltip)).GetComponent<ButtonShowTooltip> ().tagText = "TooltipDailyMission";
 
-		// The heading bar: back runs the screen's exit (closes settings panels, then asks to quit).
-		var heading = Child (root, "Heading", typeof (HeadingUI)).GetComponent<HeadingUI> ();
-		Set (heading, "btnBackCallback", new EventDelegate (view, "OnClickedExit"));
-		Set (heading, "storeAlertIcon", InactiveChild (heading.gameObject, "storeAlertIcon"));
+		// Back closes settings panels, then asks to quit.
+		Heading (root, view, "OnClickedExit");
 
 		new GameObject ("PhotonConnection", typeof (PhotonConnection));
 	}
