@@ -9,9 +9,10 @@ using UnityEngine.SceneManagement;
 public static class Boot
 {
 	/// <summary>
-	/// Starts the game in dataDir, built with the given GameSparks key (the production key when null).
+	/// Starts the game in dataDir, built with the given GameSparks key (the production key when null), from the
+	/// loading scene or the named one.
 	/// </summary>
-	public static void Start (string dataDir, string apiKey = null)
+	public static void Start (string dataDir, string apiKey = null, string scene = null)
 	{
 		Directory.CreateDirectory (dataDir);
 		Host.Reset (Path.GetFullPath (dataDir));
@@ -21,7 +22,7 @@ public static class Boot
 		NewStatics (typeof (LocalSaveData));
 		MainScreenViewController.canShowIntro = true;
 		Scenes.Register ();
-		SceneManager.LoadScene (SceneLoader.sceneLoading);
+		SceneManager.LoadScene (scene ?? SceneLoader.sceneLoading);
 		Host.Frame ();
 	}
 

@@ -1,4 +1,5 @@
-// The typed commands: wait S, tap NAME, drag FROM TO, type NAME TEXT, key NAME [S], network on|off, screen, quit.
+// The typed commands: wait S, tap NAME, drag FROM TO, type NAME TEXT, key NAME [S], click X Y, touch X Y, stick NAME DX DY [S],
+// network on|off, screen, where NAME, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,6 +36,24 @@ public static class Commands
 			break;
 		case "key":
 			Key (parts.Length > 1 ? parts [1] : "", parts.Length > 2 ? float.Parse (parts [2], CultureInfo.InvariantCulture) : 0);
+			break;
+		case "click":
+		case "touch":
+			var point = Numbers (line);
+			if (point.Length < 2) {
+				Report (false, line, output);
+			} else if (parts [0] == "click") {
+				Click (point [0], point [1]);
+			} else {
+				Touch (point [0], point [1]);
+			}
+			break;
+		case "stick":
+			var pull = Numbers (line);
+			Report (pull.Length > 1 && Stick (parts [1], pull [0], pull [1], pull.Length > 2 ? pull [2] : 0), line, output);
+			break;
+		case "where":
+			output.WriteLine (Where (string.Join (" ", parts.Skip (1))));
 			break;
 		case "network":
 			Network (parts.Length > 1 && parts [1] == "on");
@@ -119,6 +138,69 @@ public static class Commands
 		Host.Press (name.ToLowerInvariant ());
 		Host.Run (Math.Max (seconds, Host.FrameTime));
 		Host.Release (name.ToLowerInvariant ());
+	}
+
+	// The numbers among a command's words.
+	static float[] Numbers (string line)
+	{
+		return line.Split (' ').Skip (1).Where (w => float.TryParse (w, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+			.Select (w => float.Parse (w, CultureInfo.InvariantCulture)).ToArray ();
+	}
+
+	/// <summary>
+	/// A mouse click at a screen point (pixels, from the bottom left).
+	/// </summary>
+	public static void Click (float x, float y)
+	{
+		Host.Pointer (new Vector3 (x, y));
+		Host.Press ("mouse 0");
+		Host.Frame ();
+		Host.Release ("mouse 0");
+	}
+
+	/// <summary>
+	/// A tap of one finger at a screen point: it touches on one frame and lifts on the next.
+	/// </summary>
+	public static void Touch (float x, float y)
+	{
+		Host.Touch (TouchPhase.Began, new Vector2 (x, y));
+		Host.Frame ();
+		Host.Touch (TouchPhase.Ended, new Vector2 (x, y));
+		Host.Frame ();
+	}
+
+	/// <summary>
+	/// A finger on the named on-screen stick: pressed at its centre, dragged DX, DY pixels, held there for `seconds` of
+	/// game time and lifted, as the event system sends it to the object's pointer handlers.
+	/// </summary>
+	public static bool Stick (string name, float dx, float dy, float seconds)
+	{
+		var rect = Find (name)?.transform as RectTransform;
+		if (rect == null) {
+			return false;
+		}
+		var centre = rect.TransformPoint (new Vector3 ((0.5f - rect.pivot.x) * rect.sizeDelta.x, (0.5f - rect.pivot.y) * rect.sizeDelta.y));
+		var pointer = new UnityEngine.EventSystems.PointerEventData { position = centre };
+		Array.ForEach (rect.GetComponents<UnityEngine.EventSystems.IPointerDownHandler> (), h => h.OnPointerDown (pointer));
+		pointer.position = centre + new Vector3 (dx, dy);
+		Array.ForEach (rect.GetComponents<UnityEngine.EventSystems.IDragHandler> (), h => h.OnDrag (pointer));
+		Host.Run (Math.Max (seconds, Host.FrameTime));
+		Array.ForEach (rect.GetComponents<UnityEngine.EventSystems.IPointerUpHandler> (), h => h.OnPointerUp (pointer));
+		Host.Frame ();
+		return true;
+	}
+
+	/// <summary>
+	/// Where the named object stands in the world and the way it faces (degrees from +z towards +x).
+	/// </summary>
+	public static string Where (string name)
+	{
+		var go = Find (name);
+		if (go == null) {
+			return "nothing named " + name;
+		}
+		var p = go.transform.position;
+		return string.Format (CultureInfo.InvariantCulture, "{0} at ({1:F2}, {2:F2}, {3:F2}) facing {4:F0}", name, p.x, p.y, p.z, go.transform.rotation.eulerAngles.y);
 	}
 
 	/// <summary>

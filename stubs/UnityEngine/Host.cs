@@ -331,6 +331,7 @@ namespace UnityEngine
 			foreach (var c in snap)
 				if (c is MonoBehaviour && !c.started && Live(c)) { c.started = true; Call(c, "Start"); }
 			foreach (var c in snap) if (c.started && Live(c)) Call(c, "FixedUpdate");
+			Physics.Step();
 			foreach (var c in snap) if (c.started && Live(c)) Call(c, "Update");
 
 			Coroutines.Tick(false);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's small services and built-in components: Application, Debug, Time, Input, PlayerPrefs, SystemInfo, Physics, attributes, Camera, Animator, colliders, renderers, particles.
+// Stand-in for Unity's small services and built-in components: Application, Debug, Time, Input, PlayerPrefs, SystemInfo, Physics (rays and triggers), attributes, Camera, Animator, colliders, renderers, particles.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -117,9 +117,56 @@ namespace UnityEngine
 		public static string operatingSystem { get { return "Linux (stand-in player)"; } }
 	}
 
+	// Box colliders for rays and character controllers for triggers; nothing blocks a move.
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
+		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+		// The nearest box in front of the ray, triggers too (Unity's default); a box the ray starts in is not hit.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+		{
+			hitInfo = default(RaycastHit);
+			float best = float.PositiveInfinity;
+			foreach (var c in Colliders())
+			{
+				float d = c is BoxCollider box ? box.Distance(ray) : -1f;
+				if (d >= 0f && d < best) { best = d; hitInfo = new RaycastHit { collider = c, point = ray.origin + ray.direction * d }; }
+			}
+			return hitInfo.collider != null;
+		}
+
+		// The physics step after FixedUpdate: a character controller that comes to overlap a trigger's box sends
+		// OnTriggerEnter to the trigger's object and to its own, each with the other collider.
+		internal static void Step()
+		{
+			var all = Colliders();
+			var now = new HashSet<(Collider, Collider)>();
+			foreach (var mover in all)
+				if (mover is CharacterController)
+					foreach (var trigger in all)
+						if (trigger.isTrigger && trigger.gameObject != mover.gameObject && Overlap(mover, trigger)) now.Add((mover, trigger));
+			foreach (var (mover, trigger) in now)
+			{
+				if (touching.Contains((mover, trigger))) continue;
+				trigger.gameObject.SendMessage("OnTriggerEnter", mover);
+				mover.gameObject.SendMessage("OnTriggerEnter", trigger);
+			}
+			touching = now;
+		}
+
+		static List<Collider> Colliders()
+		{
+			var list = new List<Collider>();
+			foreach (var c in Engine.comps)
+				if (c is Collider col && !c.destroyed && !c.go.isAsset && col.enabled && c.go.activeInHierarchy) list.Add(col);
+			return list;
+		}
+
+		static bool Overlap(Collider a, Collider b)
+		{
+			Vector3 d = a.transform.position - b.transform.position, e = a.Extents + b.Extents;
+			return Math.Abs(d.x) < e.x && Math.Abs(d.y) < e.y && Math.Abs(d.z) < e.z;
+		}
 	}
 
 	// ---- attributes ----
@@ -147,7 +194,14 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public Ray ScreenPointToRay(Vector3 pos) { return new Ray(pos, transform.forward); }
+		// The screen is 1280 x 720 pixels with (0, 0) at the bottom left, seen in Unity's default perspective (60 degrees high).
+		const float ScreenWidth = 1280f, ScreenHeight = 720f, FieldOfView = 60f;
+		public Ray ScreenPointToRay(Vector3 pos)
+		{
+			float h = (float)Math.Tan(FieldOfView / 2f * Mathf.Deg2Rad), w = h * ScreenWidth / ScreenHeight;
+			var dir = new Vector3((pos.x / ScreenWidth * 2f - 1f) * w, (pos.y / ScreenHeight * 2f - 1f) * h, 1f);
+			return new Ray(transform.position, transform.rotation * dir);
+		}
 	}
 
 	public class Animator : Behaviour
@@ -166,12 +220,47 @@ namespace UnityEngine
 		public void SetAlpha(float alpha) { this.alpha = alpha; }
 	}
 
-	public class Collider : Component { public bool enabled { get; set; } = true; }
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+		// Half the size of the world box around the collider, centred on its object.
+		internal virtual Vector3 Extents { get { return Vector3.zero; } }
+	}
 	public class BoxCollider : Collider
 	{
+		public Vector3 size { get; set; } = Vector3.one;
+		internal override Vector3 Extents
+		{
+			get
+			{
+				var e = Vector3.Scale(transform.lossyScale, size) * 0.5f;
+				var r = transform.rotation;
+				return Abs(r * new Vector3(e.x, 0, 0)) + Abs(r * new Vector3(0, e.y, 0)) + Abs(r * new Vector3(0, 0, e.z));
+			}
+		}
+		static Vector3 Abs(Vector3 v) { return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
+
+		// How far along the ray it enters the box (in the box's own space); -1 when it misses or starts inside.
+		internal float Distance(Ray ray)
+		{
+			Vector3 lo = transform.InverseTransformPoint(ray.origin), ld = transform.InverseTransformVector(ray.direction);
+			float[] o = { lo.x, lo.y, lo.z }, d = { ld.x, ld.y, ld.z }, e = { size.x / 2f, size.y / 2f, size.z / 2f };
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				if (d[i] == 0f) { if (Math.Abs(o[i]) > e[i]) return -1f; continue; }
+				float a = (-e[i] - o[i]) / d[i], b = (e[i] - o[i]) / d[i];
+				near = Math.Max(near, Math.Min(a, b));
+				far = Math.Min(far, Math.Max(a, b));
+			}
+			return near <= far && near >= 0f ? near : -1f;
+		}
 	}
+	// Unity's default capsule (2 high, 0.5 round) on the object's position; it moves freely, nothing blocks it.
 	public class CharacterController : Collider
 	{
+		internal override Vector3 Extents { get { return new Vector3(0.5f, 1f, 0.5f); } }
 		public CollisionFlags Move(Vector3 motion) { transform.position = transform.position + motion; return CollisionFlags.None; }
 	}
 
