@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A hero card in the tavern grid. Starting a drag on an owned hero selects it in the
-/// TavernController, which places it on the surface where the touch ends.
+/// TavernController, which places it on the surface where the touch ends; a tap shows its
+/// description.
 /// </summary>
 public class DragDropHeroCard : UIDragDropItem
 {
@@ -19,6 +20,11 @@ public class DragDropHeroCard : UIDragDropItem
 		HeroStats = playerHeroIndex != -1
 			? LocalGameData.HeroData.AllHeroes[playerHeroIndex].HeroStats
 			: CachedResources.GetCachedHeroes()[heroId];
+	}
+
+	private void OnClick()
+	{
+		FindObjectOfType<TavernManager>().view.ShowDescription(HeroStats, PlayerHeroIndex == -1);
 	}
 
 	protected override void OnDragDropStart()

@@ -16,6 +16,7 @@ public class TavernView : TavernElement
 	[SerializeField] private UISprite heroFeedbackSprite;
 	[SerializeField] private GameObject surfaceHighlight;
 	[SerializeField] private UISprite[] ornaments;
+	[SerializeField] private FactionDescriptionHandler factionDescription;
 
 	private List<FactionPlate> factionCards = new List<FactionPlate>();
 
@@ -40,7 +41,17 @@ public class TavernView : TavernElement
 	}
 
 	/// <summary>
-	/// One faction card per faction in the grid; the selected tab shows only its own.
+	/// A bought hero joins the grid at its faction's tab; an upgrade redraws the heroes' levels.
+	/// </summary>
+	private void Start()
+	{
+		manager.model.HeroDescription.OnConfirmPurchase = OnHeroPurchased;
+		manager.model.HeroDescription.onImprove += OnHeroImproved;
+	}
+
+	/// <summary>
+	/// One faction card per faction in the grid; the selected tab shows only its own, and a tap on it
+	/// shows the faction's description.
 	/// </summary>
 	public void CreateFactionsCard()
 	{
@@ -49,6 +60,10 @@ public class TavernView : TavernElement
 			FactionPlate factionCard = NGUITools.AddChild(grid.gameObject, factionCardPrefab).GetComponent<FactionPlate>();
 			factionCard.UpdateView(true, (Faction)i);
 			factionCards.Add(factionCard);
+
+			EventDelegate eventDelegate = new EventDelegate(factionDescription, "ShowDescription");
+			eventDelegate.parameters[0].value = (Faction)i;
+			EventDelegate.Set(factionCard.GetComponent<UIButton>().onClick, eventDelegate);
 		}
 	}
 
@@ -60,6 +75,7 @@ public class TavernView : TavernElement
 		GameObject newCard = NGUITools.AddChild(grid.gameObject, heroCardPrefab);
 		DragDropHeroCard card = newCard.GetComponent<DragDropHeroCard>();
 		card.Init(playerHeroIndex, heroId);
+		newCard.name = "Hero" + card.HeroStats.heroID;
 		newCard.GetComponentInChildren<HeroCardVisual>().SetVisuals(card.HeroStats, isOwned, LocalGameData.HeroData.GetCurrentLevel(card.HeroStats.heroID));
 		manager.model.HeroesList.Add(newCard);
 	}
@@ -102,9 +118,38 @@ public class TavernView : TavernElement
 
 	public void OnShowDescription(int playerHeroIndex)
 	{
-		HeroStats stats = LocalGameData.HeroData.AllHeroes[playerHeroIndex].HeroStats;
+		ShowDescription(LocalGameData.HeroData.AllHeroes[playerHeroIndex].HeroStats, false);
+	}
+
+	/// <summary>
+	/// The hero's description, to upgrade an owned hero or to buy one the player does not own.
+	/// </summary>
+	public void ShowDescription(HeroStats stats, bool canShowBuy)
+	{
 		string atkIconName = EnumToSprite.HeroAttackTypeSpriteName(stats.attackType) + "_" + EnumToSprite.RaritySpriteName(stats.rarity);
 		panelInfo.SetActive(true);
-		manager.model.HeroDescription.ShowDescription(stats, atkIconName, false);
+		manager.model.HeroDescription.ShowDescription(stats, atkIconName, false, canShowBuy);
+	}
+
+	private void OnHeroPurchased(Faction faction)
+	{
+		foreach (GameObject card in manager.model.HeroesList)
+			NGUITools.Destroy(card);
+		manager.model.HeroesList.Clear();
+		manager.controller.PopulateHeroesCards(faction);
+	}
+
+	private void OnHeroImproved()
+	{
+		foreach (DragDropHeroSurface surface in manager.controller.Surfaces)
+		{
+			if (surface.IsFull)
+				surface.CreateHeroVisual(surface.PlayerHeroIndex);
+		}
+		foreach (GameObject card in manager.model.HeroesList)
+		{
+			HeroStats stats = card.GetComponent<DragDropHeroCard>().HeroStats;
+			card.GetComponentsInChildren<HeroCardVisual>(true)[0].UpdateLevel(LocalGameData.HeroData.GetCurrentLevel(stats.heroID));
+		}
 	}
 }

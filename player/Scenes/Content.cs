@@ -31,8 +31,9 @@ public static partial class Scenes
 		for (int id = 1; id <= heroCount; id++) {
 			int heroID = id;
 			Resources.Register ("Heroes/Hero" + heroID, () => {
-				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats));
+				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats), typeof (HeroAttack));
 				hero.GetComponent<HeroStats> ().heroID = heroID;
+				hero.GetComponent<HeroAttack> ().attackOrder = new[] { new HeroAttack.AttackOrder () };
 				return hero;
 			});
 		}
