@@ -24,6 +24,8 @@ public static partial class Scenes
 		var view = Child (manager.gameObject, "View", typeof (TavernView)).GetComponent<TavernView> ();
 		var controller = Child (manager.gameObject, "Controller", typeof (TavernController)).GetComponent<TavernController> ();
 		Set (Set (Set (manager, "_model", model), "_view", view), "_controller", controller);
+		// Before the description panels, so that on Escape the heading sees a panel open before the panel closes.
+		Heading (root, controller, "ExitCheck");
 
 		// The six team surfaces: the touch finds them by their collider and tag; the hero and info button show when full.
 		var surfaces = new DragDropHeroSurface[6];
@@ -66,8 +68,6 @@ public static partial class Scenes
 		Set (factionInfo, "factionColors", new[] { Color.yellow, Color.red, Color.green, Color.magenta, Color.blue, Color.gray });
 		PopupButton (factionInfo.gameObject, "btnClose", factionInfo, "Close");
 		Set (view, "factionDescription", factionInfo);
-
-		Heading (root, controller, "ExitCheck");
 	}
 
 	/// <summary>

@@ -79,6 +79,8 @@ public sealed class Play : IDisposable
 
 	public void Tap (string name) => Assert.True (Commands.Tap (name), "nothing to tap: " + name);
 
+	public void Drag (string from, string to) => Assert.True (Commands.Drag (from, to), "nothing to drag: " + from + " to " + to);
+
 	public void Type (string name, string text) => Assert.True (Commands.Type (name, text), "no input: " + name);
 
 	/// <summary>
