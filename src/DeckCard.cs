@@ -94,7 +94,7 @@ public class DeckCard : MonoBehaviour {
 	 	}
 
 	 	if(transform.childCount > 0) {
-	 	     gameObject.GetComponentInChildren<ActionCardVisual>().AnchorToParent(false);
+	 	     gameObject.GetComponentInChildren<ActionCardVisual>(true).AnchorToParent(false);
 	 	}
 	 }
 

@@ -7,6 +7,19 @@ public static partial class Scenes
 {
 	// The action points each card costs, by card id from 1.
 	static readonly int[] cardApCosts = { 2, 2, 3, 1, 2, 2, 1, 3, 3, 4, 2, 3, 4 };
+	// What the card description shows of each card: its effect, the effect's value at level 1 (a tenth more each level)
+	// and the board slots it targets.
+	static readonly CardEffects[] cardEffects = {
+		CardEffects.Damaged, CardEffects.LifeAddition, CardEffects.Damaged, CardEffects.Damaged, CardEffects.Damaged,
+		CardEffects.Damaged, CardEffects.StatsBonus, CardEffects.Damaged, CardEffects.LifeAddition, CardEffects.Damaged,
+		CardEffects.Damaged, CardEffects.Damaged, CardEffects.Damaged
+	};
+	static readonly int[] cardEffectValues = { 30, 20, 15, 25, 10, 5, 10, 35, 15, 40, 30, 20, 50 };
+	static readonly CardTargets[] cardTargets = {
+		CardTargets.FrontSingle, CardTargets.All, CardTargets.All, CardTargets.FrontSingle, CardTargets.FrontSingle,
+		CardTargets.FrontSingle, CardTargets.FrontSingle, CardTargets.All, CardTargets.All, CardTargets.All,
+		CardTargets.BackSingle, CardTargets.FrontSingle, CardTargets.FrontSingle
+	};
 	const int heroCount = 18;
 
 	const string builtInLocalization =
@@ -24,7 +37,11 @@ public static partial class Scenes
 			int cardID = id;
 			Resources.Register ("Cards/Card" + cardID, () => {
 				var card = new GameObject ("Card" + cardID, typeof (CardModel));
-				Set (Set (card.GetComponent<CardModel> (), "cardID", cardID), "m_apCost", cardApCosts [cardID - 1]);
+				var model = Set (Set (card.GetComponent<CardModel> (), "cardID", cardID), "m_apCost", cardApCosts [cardID - 1]);
+				var effect = Set (Set (new CardEffectData (), "_cardEffect", cardEffects [cardID - 1]), "_effectValue", cardEffectValues [cardID - 1]);
+				model.cardEffectDatas = new[] { Set (effect, "_levelMultiplier", 0.1f) };
+				model.cardTarget = cardTargets [cardID - 1];
+				model.targetAttackType = effect.CardEffect == CardEffects.LifeAddition ? AttackType.HEAL : AttackType.DAMAGE;
 				return card;
 			});
 		}

@@ -3,11 +3,13 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	// A copy of the prefab under the parent, at local zero with unit scale, on the parent's layer.
+	// A copy of the prefab under the parent, at local zero with unit scale, on the parent's layer. The copy is made
+	// before it is put under the parent, so it wakes even where the parent is inactive.
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = parent != null ? Object.Instantiate(prefab, parent.transform) : (GameObject)Object.Instantiate(prefab);
+		GameObject go = (GameObject)Object.Instantiate(prefab);
 		Transform t = go.transform;
+		if (parent != null) t.SetParent(parent.transform, false);
 		t.localPosition = Vector3.zero;
 		t.localRotation = Quaternion.identity;
 		t.localScale = Vector3.one;
