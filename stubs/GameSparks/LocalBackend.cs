@@ -21,6 +21,7 @@ namespace GameSparks.Core
         static readonly List<Obj> messages = new List<Obj>();
         static readonly System.Random random = new System.Random();
         static bool online = true;
+        static DateTime bootDate;
 
         // Test hook: false takes the backend offline (GS unavailable, requests answer an error); true brings it back.
         public static bool Online
@@ -78,6 +79,7 @@ namespace GameSparks.Core
             online = true;
             GameVersionOverride = null;
             CurrentUserId = null;
+            bootDate = DateTime.UtcNow;
             dataFiles.Clear();
             messages.Clear();
             GS.Clear();
@@ -275,6 +277,7 @@ namespace GameSparks.Core
                 default: throw new BackendError("eventKey", "UNKNOWN");
             }
             WriteFile(AccountFile(CurrentUserId), a);
+            ForgeTimesOnRealClock(a);
             return Response(".LogEventResponse", sd);
         }
 
@@ -463,7 +466,7 @@ namespace GameSparks.Core
             var price = O(O(L(Meta()["forgeBoosters"])[boosterType])["price"]);
             Pay(a, I(price["gold"]), I(price["diamond"]));
             forge["boosterType"] = boosterType;
-            forge["boosterPurchaseTime"] = Now();
+            forge["boosterPurchaseTime"] = Stamp(GameNow);
             forge["canCollect"] = false;
             return Pick(a, "blacksmith", "balance");
         }
@@ -472,7 +475,7 @@ namespace GameSparks.Core
         {
             var forge = Forge(a, forgeIndex);
             int type = I(forge["boosterType"]);
-            if (type < 0 || !((bool)forge["canCollect"] || DateTime.UtcNow >= ForgeEnd(forge)))
+            if (type < 0 || !((bool)forge["canCollect"] || GameNow >= ForgeEnd(forge)))
             {
                 throw new BackendError("forgeIndex", "NOT_READY");
             }
@@ -505,15 +508,17 @@ namespace GameSparks.Core
             {
                 throw new BackendError("forgeIndex", "IDLE");
             }
-            var left = ForgeEnd(forge) - DateTime.UtcNow;
-            Pay(a, 0, Math.Max(0, (int)Math.Floor(left.TotalHours * D(Meta()["forgeRushHourPrice"]))));
+            var left = ForgeEnd(forge) - GameNow;
+            Pay(a, 0, Math.Max(1, (int)Math.Floor(left.TotalHours * D(Meta()["forgeRushHourPrice"]))));
             forge["canCollect"] = true;
             return Pick(a, "balance", "blacksmith");
         }
 
+        // Forge 1 costs 1000 gold and forge 2 500 diamonds, as the client shows; forges 3 and 4 come free with the rank.
         static Obj UnlockForge(Obj a, int forgeIndex)
         {
             var forge = Forge(a, forgeIndex);
+            Pay(a, forgeIndex == 1 ? 1000 : 0, forgeIndex == 2 ? 500 : 0);
             forge["isUnlocked"] = true;
             forge["boosterType"] = -1;
             forge["canCollect"] = false;
@@ -804,6 +809,27 @@ namespace GameSparks.Core
             return O(L(Sec(a, "blacksmith")["forges"])[forgeIndex]);
         }
 
+        // The forges' jobs run on the game clock, as the client's countdown does: their times are kept on the game
+        // clock's date (the real date at boot plus the game time since), and sent on the real clock that the client
+        // compares them with, as long before its now as they are before the game clock's.
+        static DateTime GameNow
+        {
+            get { return bootDate.AddSeconds(Engine.unscaledTime); }
+        }
+
+        static void ForgeTimesOnRealClock(Obj a)
+        {
+            if (!a.ContainsKey("data"))
+            {
+                return;
+            }
+            var shift = DateTime.UtcNow - GameNow;
+            foreach (Obj forge in L(Sec(a, "blacksmith")["forges"]))
+            {
+                forge["boosterPurchaseTime"] = Stamp(Time(forge["boosterPurchaseTime"]) + shift);
+            }
+        }
+
         static DateTime ForgeEnd(Obj forge)
         {
             var booster = O(L(Meta()["forgeBoosters"])[I(forge["boosterType"])]);
@@ -927,7 +953,12 @@ namespace GameSparks.Core
 
         static string Now()
         {
-            return DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", Inv);
+            return Stamp(DateTime.UtcNow);
+        }
+
+        static string Stamp(DateTime time)
+        {
+            return time.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", Inv);
         }
 
         static string Today()
