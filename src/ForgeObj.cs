@@ -119,7 +119,7 @@ public class ForgeObj : MonoBehaviour {
     int totalSeconds;
 
     /// <summary>
-    /// Resumes the countdown after re-enabling. The enumerator is created only once, so a restarted
+    /// Resumes the countdown after re-enabling. The enumerator is created once per loop, so a restarted
     /// countdown continues the same loop instead of starting a new one.
     /// </summary>
     void OnEnable() {
@@ -177,6 +177,8 @@ public class ForgeObj : MonoBehaviour {
             totalSeconds--;
         }
         
+        // A finished loop cannot run again: the next job counts down on a new one.
+        coroutineUpdateTime = WaitUpdateTime();
         onForgeCompleted.Invoke();
 		yield break;
     }

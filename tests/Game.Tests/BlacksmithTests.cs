@@ -174,9 +174,11 @@ public class BlacksmithTests
 	}
 
 	[Fact]
-	public void WhenTheCountdownEndsThePackIsCollectedAndItsCardsRevealedOneByOne ()
+	public void WhenTheCountdownEndsThePackIsCollectedItsCardsRevealedOneByOneAndTheForgeCountsDownAgain ()
 	{
 		using var game = InBlacksmith (account => Forging (account, 0, 0, 30));
+		// The card upgrade tutorial that a first collect may start has been seen.
+		LocalSaveData.TutorialData.CanShowTutorialCardUpgrade = false;
 		Assert.True (game.Shown ("btnFinishNow"));
 		game.Wait (40);
 		Assert.True (game.Shown ("smithAlert1"));
@@ -199,6 +201,14 @@ public class BlacksmithTests
 		Assert.Equal (28 + 3, cards.Sum (c => (int) c ["amount"]));
 		Assert.Equal (3, LocalSaveData.LocalData.NewCardsID.Count);
 		Assert.All (LocalSaveData.LocalData.NewCardsID, id => Assert.Contains (cards, c => (int) c ["cardID"] == id));
+
+		// The forge counts down again for the next booster.
+		game.Tap ("btnForge");
+		game.Tap ("booster0");
+		game.Tap ("forgeButton");
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (2);
+		Assert.Matches ("label timeLabel: 03:59:5\\d", game.Screen ());
 	}
 
 	[Fact]
