@@ -166,11 +166,15 @@ public static class Commands
 
 	/// <summary>
 	/// An object by name or by path (names joined with '/', matched at the path's end); the active
-	/// scene's objects come first.
+	/// scene's objects come first. `NAME#N` is the N-th of those (from 1), in the screen's order.
 	/// </summary>
 	public static GameObject Find (string name)
 	{
-		return Visible ().FirstOrDefault (go => Path (go) == name || Path (go).EndsWith ("/" + name));
+		int hash = name.LastIndexOf ('#'), n = 1;
+		if (hash > 0 && int.TryParse (name.Substring (hash + 1), out n)) {
+			name = name.Substring (0, hash);
+		}
+		return Visible ().Where (go => Path (go) == name || Path (go).EndsWith ("/" + name)).Skip (n - 1).FirstOrDefault ();
 	}
 
 	static IEnumerable<GameObject> Visible ()

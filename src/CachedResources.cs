@@ -1,9 +1,10 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// The card prefabs ("Cards/Card{id}") and hero prefabs ("Heroes/Hero{id}") from Resources, loaded
-/// once and keyed by id. Ids run from 1 up to the first id that has no prefab.
+/// once and keyed by the id in their names, in id order (the caravan's chest is hero 999).
 /// </summary>
 public static class CachedResources
 {
@@ -13,14 +14,14 @@ public static class CachedResources
 	public static Dictionary<int, CardModel> GetCachedCards()
 	{
 		if (!IsLoaded(_cards))
-			_cards = Load<CardModel>("Cards/Card");
+			_cards = Load<CardModel>("Cards", "Card");
 		return _cards;
 	}
 
 	public static Dictionary<int, HeroStats> GetCachedHeroes()
 	{
 		if (!IsLoaded(_heroes))
-			_heroes = Load<HeroStats>("Heroes/Hero");
+			_heroes = Load<HeroStats>("Heroes", "Hero");
 		return _heroes;
 	}
 
@@ -32,15 +33,9 @@ public static class CachedResources
 		return cache != null && cache.Count > 0 && cache[1] != null;
 	}
 
-	private static Dictionary<int, T> Load<T>(string pathPrefix) where T : Component
+	private static Dictionary<int, T> Load<T>(string folder, string namePrefix) where T : Component
 	{
-		var loaded = new Dictionary<int, T>();
-		for (int id = 1; ; id++)
-		{
-			var prefab = Resources.Load<GameObject>(pathPrefix + id);
-			if (prefab == null)
-				return loaded;
-			loaded.Add(id, prefab.GetComponent<T>());
-		}
+		System.Func<GameObject, int> id = prefab => int.Parse(prefab.name.Substring(namePrefix.Length));
+		return Resources.LoadAll<GameObject>(folder).OrderBy(id).ToDictionary(id, prefab => prefab.GetComponent<T>());
 	}
 }

@@ -1,4 +1,4 @@
-// The game's content in Resources: a card model per card id and a hero per hero id, as many as the backend's
+// The game's content in Resources: a card model per card id and a hero per hero id (with one plain hit), as many as the backend's
 // card and hero stats hold (their stats come from the backend once signed in), and the built-in localization
 // that NGUI reads until the backend's LOCALIZATION property replaces it (the texts shown before sign-in).
 using UnityEngine;
@@ -31,8 +31,9 @@ public static partial class Scenes
 		for (int id = 1; id <= heroCount; id++) {
 			int heroID = id;
 			Resources.Register ("Heroes/Hero" + heroID, () => {
-				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats));
+				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats), typeof (HeroAttack));
 				hero.GetComponent<HeroStats> ().heroID = heroID;
+				hero.GetComponent<HeroAttack> ().attackOrder = new[] { new HeroAttack.AttackOrder () };
 				return hero;
 			});
 		}

@@ -17,6 +17,8 @@ namespace GameSparks.Core
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         static readonly string[] Rarities = { "Common", "Rare", "UltraRare", "Legendary" };
         static readonly string[] Factions = { "YELLOW", "RED", "GREEN", "PURPLE", "BLUE", "NEUTRAL" };
+        // The caravan's chest: a blocked entry among the hero stats, so that it is drawn like a hero.
+        const int ChestId = 999;
         static readonly Dictionary<string, object> dataFiles = new Dictionary<string, object>();
         static readonly List<Obj> messages = new List<Obj>();
         static readonly System.Random random = new System.Random();
@@ -528,9 +530,17 @@ namespace GameSparks.Core
                 throw new BackendError("slotIndex", "SOLD");
             }
             int heroId = I(slot["heroID"]);
+            slot["isActive"] = false;
+            // A chest holds gold; a hero is paid for and joins the player.
+            if (heroId == ChestId)
+            {
+                Give(a, I(Meta()["caravanChestGold"]), 0, 0, 0);
+                var chest = Pick(a, "caravan", "balance");
+                chest["result"] = "chest";
+                return chest;
+            }
             Pay(a, I(Stats("heroes", heroId)["price"]), 0);
             AddHero(a, heroId);
-            slot["isActive"] = false;
             var sd = Pick(a, "caravan", "heroes", "balance");
             sd["result"] = "hero";
             return sd;

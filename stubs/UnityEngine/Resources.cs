@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources: each path is a prefab setup the host registers; the result is built once, as an asset.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -28,6 +29,12 @@ namespace UnityEngine
 		}
 		public static Object Load(string path, Type systemTypeInstance) { return As(Load(path), systemTypeInstance); }
 		public static T Load<T>(string path) where T : Object { return As(Load(path), typeof(T)) as T; }
+		// Every registered asset in the folder, in path order.
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			return setups.Keys.Where(k => k.StartsWith(path + "/")).OrderBy(k => k, StringComparer.Ordinal).ToList()
+				.Select(Load<T>).Where(o => o != null).ToArray();
+		}
 
 		static Object As(Object o, Type type)
 		{
