@@ -32,6 +32,10 @@ public static partial class Scenes
 		manager.view = Child (manager.gameObject, "View", typeof (CaravanView)).GetComponent<CaravanView> ();
 		manager.controller = Child (manager.gameObject, "Controller", typeof (CaravanController)).GetComponent<CaravanController> ();
 		var view = manager.view;
+		var controller = manager.controller;
+		// Back closes the quests first, then returns to MainScreen. The heading comes first so that its Escape is
+		// read before the popups close on theirs.
+		Heading (root, controller, "Exit");
 
 		// The slots sit in a grid in a scroll view; a card opened for hiring moves to the hire panel and back.
 		var sView = Child (view.gameObject, "sView", typeof (UIPanel), typeof (UIScrollView), typeof (SVResizeItems));
@@ -73,7 +77,6 @@ public static partial class Scenes
 		Set (view, "btnClose", PopupButton (panelHire, "btnClose", info, "Close").GetComponent<UIButton> ());
 
 		// The renew button shows its diamond cost; the quests button carries the count of quests to collect.
-		var controller = manager.controller;
 		var btnRenew = Child (controller.gameObject, "btnRenew", typeof (UIButton));
 		Child (btnRenew, "renewCost", typeof (UILabel));
 		Set (controller, "btnRenew", btnRenew.GetComponent<UIButton> ());
@@ -87,9 +90,6 @@ public static partial class Scenes
 		var quests = CaravanQuests (root, alert);
 		Set (controller, "questPanel", quests.gameObject);
 		EventDelegate.Set (btnQuests.GetComponent<UIButton> ().onClick, () => quests.gameObject.SetActive (true));
-
-		// Back closes the quests first, then returns to MainScreen.
-		Heading (root, controller, "Exit");
 	}
 
 	// The quests popup: daily missions and the series in two grids of a table in a scroll view.

@@ -210,7 +210,7 @@ public class CaravanTests
 	{
 		using var game = InTheCaravan ();
 		game.Tap ("btnQuests");
-		game.Tap ("Heading/btnBack");
+		Commands.Key ("escape", 0);
 		Assert.False (game.Shown ("Quests"));
 		Assert.Equal (SceneLoader.sceneCaravan, SceneManager.GetActiveScene ().name);
 
