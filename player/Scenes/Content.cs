@@ -1,4 +1,4 @@
-// The game's content in Resources: a card model per card id and a hero per hero id (with one plain hit), as many as the backend's
+// The game's content in Resources: a card model per card id and a hero per hero id, as many as the backend's
 // card and hero stats hold (their stats come from the backend once signed in), and the built-in localization
 // that NGUI reads until the backend's LOCALIZATION property replaces it (the texts shown before sign-in).
 using UnityEngine;
