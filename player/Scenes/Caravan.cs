@@ -69,10 +69,7 @@ public static partial class Scenes
 		var hireBox = Child (panelHire, "hireBox");
 		Set (view, "hireBox", hireBox);
 		Set (view, "btnHire", Child (hireBox, "btnHire", typeof (UIButton)).GetComponent<UIButton> ());
-		var info = Child (panelHire, "HeroInfo", typeof (HeroDescriptionHandler)).GetComponent<HeroDescriptionHandler> ();
-		Set (info, "atkTooltip", Child (info.gameObject, "atkTooltip", typeof (BoxCollider), typeof (ButtonShowTooltip)).GetComponent<ButtonShowTooltip> ());
-		Set (info, "currencyIcons", new[] { Child (info.gameObject, "goldIcon"), Child (info.gameObject, "diamondIcon") });
-		Set (info, "currencyColors", new[] { Color.cyan, Color.yellow });
+		var info = HeroDescription (panelHire);
 		Set (view, "heroDescription", info);
 		Set (view, "btnClose", PopupButton (panelHire, "btnClose", info, "Close").GetComponent<UIButton> ());
 

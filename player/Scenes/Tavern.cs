@@ -75,14 +75,13 @@ public static partial class Scenes
 	/// </summary>
 	static HeroDescriptionHandler TavernHeroDescription (GameObject parent)
 	{
-		var panel = InactiveChild (parent, "HeroInfo", typeof (HeroDescriptionHandler));
-		var handler = Set (panel.GetComponent<HeroDescriptionHandler> (), "panelHeroInfo", panel);
-		Set (handler, "atkTooltip", Child (panel, "atkTooltip", typeof (BoxCollider), typeof (ButtonShowTooltip)).GetComponent<ButtonShowTooltip> ());
+		var handler = HeroDescription (parent);
+		var panel = handler.gameObject;
+		panel.SetActive (false);
+		Set (handler, "panelHeroInfo", panel);
 		var buyButton = Child (panel, "buyButton", typeof (UIButton));
 		Label (buyButton, "buyPriceLabel");
 		Set (handler, "buyButton", buyButton.GetComponent<UIButton> ());
-		Set (handler, "currencyIcons", new[] { Child (panel, "upgradeGoldIcon"), Child (panel, "upgradeDiamondIcon") });
-		Set (handler, "currencyColors", new[] { Color.cyan, Color.yellow });
 		PopupButton (panel, "btnClose", handler, "Close");
 		return handler;
 	}
