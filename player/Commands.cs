@@ -79,7 +79,8 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// A drag as the touch and NGUI send it: a press on FROM, a frame of movement over TO, the release over TO.
+	/// A drag as the touch and NGUI send it: a press on FROM, a frame of movement over TO, the release over TO (TO
+	/// is dragged out of, then FROM's drag ends).
 	/// </summary>
 	public static bool Drag (string from, string to)
 	{
@@ -96,6 +97,7 @@ public static class Commands
 		target.SendMessage ("OnDragOver", source);
 		Host.Frame ();
 		Point (target, TouchPhase.Ended);
+		target.SendMessage ("OnDragOut", source);
 		source.SendMessage ("OnDragEnd");
 		target.SendMessage ("OnDrop", source);
 		source.SendMessage ("OnPress", false);
@@ -147,7 +149,8 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// The active scene's name, the text of every visible label and the buttons that can be tapped.
+	/// The active scene's name, the text of every visible label, the bars that are not full, the buttons that can be
+	/// tapped and the things that can be dragged.
 	/// </summary>
 	public static string Screen ()
 	{
@@ -159,8 +162,19 @@ public static class Commands
 				text.AppendLine ("label " + label.name + ": " + label.text);
 			}
 		}
+		// The texts and the bars that are not full of uGUI canvases (battle texts, life and attack bars).
+		foreach (var label in objects.SelectMany (go => go.GetComponents<UnityEngine.UI.Text> ()).Where (t => t.text != "")) {
+			text.AppendLine ("label " + label.name + ": " + label.text);
+		}
+		foreach (var bar in objects.SelectMany (go => go.GetComponents<UnityEngine.UI.Image> ()).Where (i => i.fillAmount < 1)) {
+			text.AppendLine ("bar " + Tail (bar.gameObject, 3) + ": " + bar.fillAmount.ToString ("0.00", CultureInfo.InvariantCulture));
+		}
 		var buttons = objects.SelectMany (go => go.GetComponents<UIButton> ()).Where (b => b.enabled && b.isEnabled);
 		text.AppendLine ("buttons: " + string.Join (", ", buttons.Select (b => b.name)));
+		var draggable = objects.SelectMany (go => go.GetComponents<UIDragDropItem> ()).Where (d => d.enabled).ToList ();
+		if (draggable.Count > 0) {
+			text.AppendLine ("draggable: " + string.Join (", ", draggable.Select (d => Tail (d.gameObject, 2))));
+		}
 		return text.ToString ();
 	}
 
@@ -187,6 +201,12 @@ public static class Commands
 				yield return below;
 			}
 		}
+	}
+
+	// The end of an object's path: its name under its parents' names.
+	static string Tail (GameObject go, int names)
+	{
+		return string.Join ("/", Path (go).Split ('/').TakeLast (names));
 	}
 
 	static string Path (GameObject go)

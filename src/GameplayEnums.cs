@@ -132,10 +132,12 @@ public enum GameMode
 }
 
 /// <summary>
-/// MatchFSM starts the coroutine named after the current state, so every value names one.
+/// MatchFSM starts the coroutine named after the current state, so every value names one. A match
+/// waits in CheckOponent until the table sets Prematch.
 /// </summary>
 public enum FSMState
 {
+    CheckOponent,
     Prematch,
     StartMatch,
     Duel,

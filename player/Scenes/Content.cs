@@ -1,5 +1,6 @@
 // The game's content in Resources: a card model per card id and a hero per hero id, as many as the backend's
-// card and hero stats hold (their stats come from the backend once signed in), and the built-in localization
+// card and hero stats hold (their stats come from the backend once signed in; what they do in battle is in
+// BattleContent.cs), and the built-in localization
 // that NGUI reads until the backend's LOCALIZATION property replaces it (the texts shown before sign-in).
 using UnityEngine;
 
@@ -25,6 +26,7 @@ public static partial class Scenes
 			Resources.Register ("Cards/Card" + cardID, () => {
 				var card = new GameObject ("Card" + cardID, typeof (CardModel));
 				Set (Set (card.GetComponent<CardModel> (), "cardID", cardID), "m_apCost", cardApCosts [cardID - 1]);
+				CardActions (card, cardID);
 				return card;
 			});
 		}
@@ -33,6 +35,7 @@ public static partial class Scenes
 			Resources.Register ("Heroes/Hero" + heroID, () => {
 				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats));
 				hero.GetComponent<HeroStats> ().heroID = heroID;
+				HeroAttackOf (hero);
 				return hero;
 			});
 		}
