@@ -116,6 +116,7 @@ public static partial class Scenes
 				Set (slot, feedback, InactiveChild (slot.gameObject, feedback));
 			}
 			slot.equipment = InactiveChild (slot.gameObject, "equipment", typeof (Image), typeof (Animator)).GetComponent<Image> ();
+			slot.equipmentAnimator = slot.equipment.GetComponent<Animator> ();
 			var trigger = slot.GetComponent<UIEventTrigger> ();
 			EventDelegate.Set (trigger.onPress, slot.Press);
 			EventDelegate.Set (trigger.onRelease, slot.Release);
