@@ -158,16 +158,17 @@ public static class Commands
 		text.AppendLine ("scene " + SceneManager.GetActiveScene ().name);
 		var objects = Visible ().ToList ();
 		foreach (var label in objects.SelectMany (go => go.GetComponents<UILabel> ())) {
-			if (label.enabled && !string.IsNullOrEmpty (label.text)) {
+			if (label.enabled && label.alpha > 0 && !string.IsNullOrEmpty (label.text)) {
 				text.AppendLine ("label " + label.name + ": " + label.text);
 			}
 		}
-		// The texts and the bars that are not full of uGUI canvases (battle texts, life and attack bars).
-		foreach (var label in objects.SelectMany (go => go.GetComponents<UnityEngine.UI.Text> ()).Where (t => t.text != "")) {
+		// The texts and the bars that are not full of uGUI canvases (battle texts, life and attack bars), unless faded out.
+		var graphics = objects.Where (go => go.GetComponent<CanvasRenderer> ()?.GetAlpha () != 0).ToList ();
+		foreach (var label in graphics.SelectMany (go => go.GetComponents<UnityEngine.UI.Text> ()).Where (t => t.text != "")) {
 			text.AppendLine ("label " + label.name + ": " + label.text);
 		}
-		foreach (var bar in objects.SelectMany (go => go.GetComponents<UnityEngine.UI.Image> ()).Where (i => i.fillAmount < 1)) {
-			text.AppendLine ("bar " + Tail (bar.gameObject, 3) + ": " + bar.fillAmount.ToString ("0.00", CultureInfo.InvariantCulture));
+		foreach (var bar in graphics.SelectMany (go => go.GetComponents<UnityEngine.UI.Image> ()).Where (i => i.fillAmount < 1)) {
+			text.AppendLine ("bar " + Tail (bar.gameObject, 4) + ": " + bar.fillAmount.ToString ("0.00", CultureInfo.InvariantCulture));
 		}
 		var buttons = objects.SelectMany (go => go.GetComponents<UIButton> ()).Where (b => b.enabled && b.isEnabled);
 		text.AppendLine ("buttons: " + string.Join (", ", buttons.Select (b => b.name)));

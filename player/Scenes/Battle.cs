@@ -109,8 +109,11 @@ public static partial class Scenes
 			slot.isMine = team == 1;
 			// The slots a hero here may swap with: beside it in its row and across the rows.
 			slot.possibleSwipeID = Enumerable.Range (0, 6).Where (j => j != i && (j / 3 == i / 3 && System.Math.Abs (j - i) == 1 || System.Math.Abs (j - i) == 3)).ToArray ();
+			// The life bars, and the attack bars on the canvas that hides them.
+			var canvas = Child (slot.gameObject, "attackCanvas", typeof (Canvas));
+			Set (slot, "attackCanvas", canvas.GetComponent<Canvas> ());
 			foreach (var bar in new[] { "lifeUI", "lifeUICircle", "attackUI", "attackUICircle" }) {
-				Set (slot, bar, new[] { Child (slot.gameObject, bar, typeof (Image)).GetComponent<Image> () });
+				Set (slot, bar, new[] { Child (bar.StartsWith ("life") ? slot.gameObject : canvas, bar, typeof (Image)).GetComponent<Image> () });
 			}
 			foreach (var feedback in new[] { "mouseOverEffect", "swapFeedback", "cardFeedback", "negativeCardFeedback" }) {
 				Set (slot, feedback, InactiveChild (slot.gameObject, feedback));

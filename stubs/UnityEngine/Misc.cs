@@ -164,6 +164,7 @@ namespace UnityEngine
 	{
 		float alpha = 1f;
 		public void SetAlpha(float alpha) { this.alpha = alpha; }
+		public float GetAlpha() { return alpha; }
 	}
 
 	public class Collider : Component { public bool enabled { get; set; } = true; }

@@ -54,10 +54,10 @@ public class BattleTests
 	// The strongest heroes as the player's team: they outlast the AI's through normal time.
 	static readonly int[] strongTeam = { 18, 9, 16, 17, 13, 7 };
 
-	static void Team (JsonNode account, int[] heroes)
+	static void StrongTeam (JsonNode account)
 	{
-		account ["data"] ["heroes"] ["allHeroes"] = new JsonArray (heroes.Select (id => (JsonNode) new JsonObject { ["heroID"] = id }).ToArray ());
-		account ["data"] ["heroes"] ["levels"] = new JsonArray (heroes.Select (id => (JsonNode) new JsonObject { ["heroID"] = id, ["level"] = 0 }).ToArray ());
+		account ["data"] ["heroes"] ["allHeroes"] = new JsonArray (strongTeam.Select (id => (JsonNode) new JsonObject { ["heroID"] = id }).ToArray ());
+		account ["data"] ["heroes"] ["levels"] = new JsonArray (strongTeam.Select (id => (JsonNode) new JsonObject { ["heroID"] = id, ["level"] = 0 }).ToArray ());
 	}
 
 	// The first living hero's slot on the board, where an instant card is dropped.
@@ -99,7 +99,7 @@ public class BattleTests
 	[Fact]
 	public void TheClockRunsNormalTimeThenOvertimeAndATimeoutIsDecidedByTheLivingHeroes ()
 	{
-		using var game = Match (account => Team (account, strongTeam));
+		using var game = Match (StrongTeam);
 		Started ();
 		Assert.Equal ("01:19", game.Text ("timerLabel"));
 		Assert.Equal ("Time", game.Text ("timeTitleLabel"));
@@ -197,7 +197,7 @@ public class BattleTests
 		using var game = Match (account => account ["ranking"] ["stars"] = 28);
 		Started ();
 		game.Wait (2.5f);
-		Assert.InRange (Commands.Find ("T1/Slot0/attackUICircle").GetComponent<Image> ().fillAmount, 0.1f, 0.5f);
+		Assert.InRange (Commands.Find ("T1/Slot0/attackCanvas/attackUICircle").GetComponent<Image> ().fillAmount, 0.1f, 0.5f);
 		var texts = new System.Collections.Generic.HashSet<string> ();
 		Until (() => {
 			foreach (var text in Object.FindObjectsOfType<Text> ()) {
@@ -206,7 +206,7 @@ public class BattleTests
 			return texts.Contains ("(Block)") && texts.Contains ("(2)");
 		}, 60);
 		Assert.All (new[] { Slot (1, 0), Slot (2, 0) }, slot => Assert.True (slot.heroModel.hp < slot.heroModel.maxHp));
-		Assert.Contains ("bar T1/Slot0/lifeUICircle: 0.", game.Screen ());
+		Assert.Contains ("bar Targets/T1/Slot0/lifeUICircle: 0.", game.Screen ());
 	}
 
 	[Fact]
@@ -214,24 +214,24 @@ public class BattleTests
 	{
 		using var game = Match ();
 		Started ();
-		Hero guard = Hero.Of (Slot (1, 0)), archer = Hero.Of (Slot (1, 1));
+		HeroModel guard = Slot (1, 0).heroModel, archer = Slot (1, 1).heroModel, druid = Slot (1, 2).heroModel;
 		Drag ("T1/Slot0", "T1/Slot1");
 		Assert.True (game.Shown ("noEnergyLabel"));
 		game.Wait (0.5f);
-		Assert.Equal (guard.Model, Slot (1, 0).heroModel);
+		Assert.Equal (guard, Slot (1, 0).heroModel);
 
 		Until (() => AP > 2, 10);
 		float before = AP;
 		Drag ("T1/Slot0", "T1/Slot1");
-		Until (() => Slot (1, 0).heroModel == archer.Model, 3);
+		Until (() => Slot (1, 0).heroModel == archer, 3);
 		Assert.InRange (AP, before - 1.05f, before - 0.7f);
-		Assert.Equal (guard.Model, Slot (1, 1).heroModel);
-		Assert.Same (Slot (1, 1).transform, guard.Model.transform.parent);
-		// Slots 2 and 3 are not neighbours.
+		Assert.Equal (guard, Slot (1, 1).heroModel);
+		Assert.Same (Slot (1, 1).transform, guard.transform.parent);
+		// Slots 2 and 3 are not neighbours: nothing moves and no AP is spent.
 		before = AP;
 		Drag ("T1/Slot2", "T1/Slot3");
 		game.Wait (0.5f);
-		Assert.Equal (2, Hero.Of (Slot (1, 2)).Model.SlotID);
+		Assert.Equal (druid, Slot (1, 2).heroModel);
 		Assert.True (AP >= before);
 	}
 
@@ -298,7 +298,7 @@ public class BattleTests
 	{
 		// The strong team, with a deck of meteors (burns every enemy, 4 AP) played as the AP allows.
 		using var game = Match (account => {
-			Team (account, strongTeam);
+			StrongTeam (account);
 			Deck (10) (account);
 		});
 		var before = Play.Account ();
@@ -387,11 +387,5 @@ public class BattleTests
 		Assert.Equal (Vector3.one, Commands.Find ("playerEmoji").transform.localScale);
 		game.Wait (2);
 		Assert.Equal (Vector3.zero, Commands.Find ("playerEmoji").transform.localScale);
-	}
-
-	sealed class Hero
-	{
-		public HeroModel Model;
-		public static Hero Of (Slot slot) => new Hero { Model = slot.heroModel };
 	}
 }
