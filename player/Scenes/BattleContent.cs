@@ -159,13 +159,19 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// A hero prefab's attack: one hit on the enemy in front, and the model its animations play on.
+	/// A hero prefab's attack: one hit on the enemy in front, with a visual that goes away after a second, and the
+	/// model its animations play on.
 	/// </summary>
 	static void HeroAttackOf (GameObject hero)
 	{
-		hero.AddComponent<HeroAttack> ().attackOrder = new[] {
+		var attack = hero.AddComponent<HeroAttack> ();
+		attack.attackOrder = new[] {
 			new HeroAttack.AttackOrder { type = AttackType.DAMAGE, teamType = TeamType.ENEMY, targetType = TargetType.FRONT }
 		};
+		var visual = new GameObject ("attackVisual").AddComponent<DestroyOnTime> ();
+		visual.TimeToDestroy = 1;
+		visual.onlyDisable = false;
+		attack.attackVisual = visual.gameObject;
 		Child (hero, "model", typeof (Animator));
 	}
 }
