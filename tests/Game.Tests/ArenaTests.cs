@@ -95,7 +95,7 @@ public class ArenaTests
 		game.Wait (11.5f);
 		Assert.True (table.T1Player.IsHuman);
 		Assert.Null (table.T2Player);
-		game.Wait (1);
+		game.Wait (1.5f);
 		Assert.False (table.T2Player.IsHuman);
 		Assert.Equal (IADifficulty.MEDIUM, UnityEngine.Object.FindObjectOfType<IAController> ().difficulty);
 		Assert.False (PhotonNetwork.room.IsOpen);

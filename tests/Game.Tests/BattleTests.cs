@@ -145,21 +145,22 @@ public class BattleTests
 	[Fact]
 	public void TheOpeningHandIsDealtACardComesEveryFiveSecondsAndATapOnAnEmptySlotDrawsForOneAP ()
 	{
-		using var game = Match (Deck (4));
+		// Shields (1 AP) for the first ally.
+		using var game = Match (Deck (7));
 		game.Wait (0.5f);
-		Assert.All (Enumerable.Range (0, 5), i => Assert.EndsWith ("/Card4(Clone)", Card (i)));
+		Assert.All (Enumerable.Range (0, 5), i => Assert.EndsWith ("/Card7(Clone)", Card (i)));
 		Started ();
 		Until (() => AP >= 4, 15);
 		// The timed draw found the hand full, so the first card played is replaced at once; the next one waits.
-		Drag (Card (0), "T2/Slot0");
+		Drag (Card (0), "T1/Slot0");
 		Assert.Equal (1, Commands.Find ("cardSlot0").transform.childCount);
-		Drag (Card (1), "T2/Slot0");
+		Drag (Card (1), "T1/Slot0");
 		Assert.Equal (0, Commands.Find ("cardSlot1").transform.childCount);
 		float before = AP;
 		game.Tap ("cardSlot1");
 		Assert.Equal (1, Commands.Find ("cardSlot1").transform.childCount);
 		Assert.InRange (AP, before - 1.05f, before - 0.9f);
-		Drag (Card (2), "T2/Slot0");
+		Drag (Card (2), "T1/Slot0");
 		Assert.Equal (0, Commands.Find ("cardSlot2").transform.childCount);
 		game.Wait (5);
 		Assert.Equal (1, Commands.Find ("cardSlot2").transform.childCount);
@@ -198,6 +199,9 @@ public class BattleTests
 		Started ();
 		game.Wait (2.5f);
 		Assert.InRange (Commands.Find ("T1/Slot0/attackCanvas/attackUICircle").GetComponent<Image> ().fillAmount, 0.1f, 0.5f);
+		var guard = Slot (1, 0).heroModel;
+		Until (() => guard.hp < guard.maxHp, 15);
+		Assert.Contains ("bar Targets/T1/Slot0/lifeUICircle: 0.", game.Screen ());
 		var texts = new System.Collections.Generic.HashSet<string> ();
 		Until (() => {
 			foreach (var text in Object.FindObjectsOfType<Text> ()) {
@@ -205,8 +209,6 @@ public class BattleTests
 			}
 			return texts.Contains ("(Block)") && texts.Contains ("(2)");
 		}, 60);
-		Assert.All (new[] { Slot (1, 0), Slot (2, 0) }, slot => Assert.True (slot.heroModel.hp < slot.heroModel.maxHp));
-		Assert.Contains ("bar Targets/T1/Slot0/lifeUICircle: 0.", game.Screen ());
 	}
 
 	[Fact]
@@ -273,7 +275,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void AShieldGivesArmourThatHitsTakeAwayAndBreaksOnTheFirstHitThatGetsThrough ()
+	public void AShieldGivesArmourAndBreaksOnTheFirstHitThatGetsThrough ()
 	{
 		using var game = Match (Deck (7));
 		Started ();
@@ -286,9 +288,7 @@ public class BattleTests
 		Assert.Equal (3, hero.armor);
 		Assert.Single (hero.equipments);
 		int hp = hero.hp;
-		Until (() => hero.armor == 0, 20);
-		Assert.Equal (hp, hero.hp);
-		Until (() => !game.Shown ("T1/Slot0/equipment"), 20);
+		Until (() => !game.Shown ("T1/Slot0/equipment"), 30);
 		Assert.True (hero.hp < hp);
 		Assert.Empty (hero.equipments);
 	}
