@@ -1,5 +1,6 @@
 // The game's content in Resources: a card model per card id and a hero per hero id, as many as the backend's
-// card and hero stats hold (their stats come from the backend once signed in), and the built-in localization
+// card and hero stats hold (their stats come from the backend once signed in; what they do in battle is in
+// BattleContent.cs), and the built-in localization
 // that NGUI reads until the backend's LOCALIZATION property replaces it (the texts shown before sign-in).
 using UnityEngine;
 
@@ -8,13 +9,13 @@ public static partial class Scenes
 	// The action points each card costs, by card id from 1.
 	static readonly int[] cardApCosts = { 2, 2, 3, 1, 2, 2, 1, 3, 3, 4, 2, 3, 4 };
 	// What the card description shows of each card: its effect, the effect's value at level 1 (a tenth more each level)
-	// and the board slots it targets.
+	// and the board slots it targets, as its actions in BattleContent.cs do.
 	static readonly CardEffects[] cardEffects = {
-		CardEffects.Damaged, CardEffects.LifeAddition, CardEffects.Damaged, CardEffects.Damaged, CardEffects.Damaged,
+		CardEffects.Damaged, CardEffects.LifeAddition, CardEffects.Damaged, CardEffects.Damaged, CardEffects.StatsPenalty,
 		CardEffects.Damaged, CardEffects.StatsBonus, CardEffects.Damaged, CardEffects.LifeAddition, CardEffects.Damaged,
 		CardEffects.Damaged, CardEffects.Damaged, CardEffects.Damaged
 	};
-	static readonly int[] cardEffectValues = { 30, 20, 15, 25, 10, 5, 10, 35, 15, 40, 30, 20, 50 };
+	static readonly int[] cardEffectValues = { 10, 15, 8, 15, 3, 3, 3, 20, 10, 12, 20, 18, 30 };
 	static readonly CardTargets[] cardTargets = {
 		CardTargets.FrontSingle, CardTargets.All, CardTargets.All, CardTargets.FrontSingle, CardTargets.FrontSingle,
 		CardTargets.FrontSingle, CardTargets.FrontSingle, CardTargets.All, CardTargets.All, CardTargets.All,
@@ -42,15 +43,16 @@ public static partial class Scenes
 				model.cardEffectDatas = new[] { Set (effect, "_levelMultiplier", 0.1f) };
 				model.cardTarget = cardTargets [cardID - 1];
 				model.targetAttackType = effect.CardEffect == CardEffects.LifeAddition ? AttackType.HEAL : AttackType.DAMAGE;
+				CardActions (card, cardID);
 				return card;
 			});
 		}
 		for (int id = 1; id <= heroCount; id++) {
 			int heroID = id;
 			Resources.Register ("Heroes/Hero" + heroID, () => {
-				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats), typeof (HeroAttack));
+				var hero = new GameObject ("Hero" + heroID, typeof (HeroStats));
 				hero.GetComponent<HeroStats> ().heroID = heroID;
-				hero.GetComponent<HeroAttack> ().attackOrder = new[] { new HeroAttack.AttackOrder () };
+				HeroAttackOf (hero);
 				return hero;
 			});
 		}

@@ -161,7 +161,7 @@ public class DeckScreenTests
 		var screen = game.Screen ();
 		Assert.Contains ("label cardName: Fireball", screen);
 		Assert.Contains ("label effectTitle: Damaged", screen);
-		Assert.Contains ("label effectValue: 30", screen);
+		Assert.Contains ("label effectValue: 10", screen);
 		Assert.True (game.Shown ("ShowCardDescription(Clone)/target1"));
 		Assert.False (game.Shown ("ShowCardDescription(Clone)/target0"));
 
@@ -171,7 +171,7 @@ public class DeckScreenTests
 		game.Wait (0.5f);
 
 		screen = game.Screen ();
-		Assert.Contains ("label effectValue: 33", screen);
+		Assert.Contains ("label effectValue: 11", screen);
 		Assert.Contains ("label upgradeCostLabel: 100", screen);
 		Assert.Contains ("label gold: 950", screen);
 		Assert.Equal ("Level 2", game.Text (Grid (1) + "/ActionCard(Clone)/cardContainer/ActionCardVisual(Clone)/levelLabel"));
@@ -195,7 +195,7 @@ public class DeckScreenTests
 		game.Wait (0.5f);
 
 		Assert.Contains ("label bodyText: Not enough gold", game.Screen ());
-		Assert.Contains ("label effectValue: 30", game.Screen ());
+		Assert.Contains ("label effectValue: 10", game.Screen ());
 		var account = Play.Account ();
 		Assert.Equal (40, (int) account ["balance"] ["gold"]);
 		Assert.Equal (0, (int) account ["data"] ["deck"] ["levels"] [0] ["level"]);
