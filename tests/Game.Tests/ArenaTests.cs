@@ -65,13 +65,18 @@ public class ArenaTests
 		Assert.Equal (SceneLoader.sceneDeckScreen, SceneManager.GetActiveScene ().name);
 		Assert.True (SceneLoader.I.CanReturnToArena);
 
-		// The deck screen's way back clears the flag and returns through the loading scene.
-		SceneLoader.I.CanReturnToArena = false;
-		SceneLoader.Load (SceneLoader.sceneGameplay);
-		game.Wait (6);
+		// Each screen's back saves and returns to the arena through the loading scene.
+		game.Wait (2);
+		game.Tap ("Heading/btnBack");
+		game.Wait (7);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 		game.Tap ("btnEditTeam");
 		Assert.Equal (SceneLoader.sceneTavern, SceneManager.GetActiveScene ().name);
 		Assert.True (SceneLoader.I.CanReturnToArena);
+		game.Wait (2);
+		game.Tap ("Heading/btnBack");
+		game.Wait (7);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 	}
 
 	[Fact]
