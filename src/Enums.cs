@@ -162,5 +162,18 @@ public enum LangKeys
     Chance,
     CardUltraRareGuaranteed,
     CardRareGuaranteed,
-    Booster1Desc
+    Booster1Desc,
+    TutorialTavern,
+    TutorialSwap,
+    TutorialBack,
+    TutorialCaravan,
+    TutorialHire,
+    TutorialBlacksmith,
+    TutorialForge,
+    TutorialCollect,
+    TutorialArena,
+    TutorialNickname,
+    TutorialHeroUpgrade,
+    TutorialHeroInfo,
+    TutorialCardUpgrade
 }

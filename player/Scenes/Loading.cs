@@ -1,5 +1,5 @@
 // The loading scene: the loading screen under the UI root, the GameSparks and Photon connections and the
-// singletons that are kept across scenes.
+// singletons that are kept across scenes, the tutorial's among them.
 using UnityEngine;
 
 public static partial class Scenes
@@ -16,7 +16,12 @@ public static partial class Scenes
 
 		var singletons = new GameObject ("Singletons", typeof (Modals), typeof (TutorialManager), typeof (TutorialController),
 			typeof (SceneLoader), typeof (SoundManager), typeof (AnalyticsController), typeof (InitIAP), typeof (com.zaltelio.standards.GamePlatform));
-		singletons.GetComponent<TutorialManager> ().controller = singletons.GetComponent<TutorialController> ();
+		var tutorial = singletons.GetComponent<TutorialController> ();
+		singletons.GetComponent<TutorialManager> ().controller = tutorial;
+		// The hand that points at what the tutorial asks for, kept across scenes with the controller; the free booster's
+		// cards.
+		tutorial.HandPanel = InactiveChild (singletons, "HandPanel");
+		Set (tutorial, "boosterCards", new System.Collections.Generic.List<int> { 3, 4, 5 });
 		ModalsPopups (singletons.GetComponent<Modals> ());
 	}
 }

@@ -26,8 +26,10 @@ public static partial class Scenes
 		// The title: a tap anywhere on it starts; the login panel asks for Facebook or a guest nickname.
 		var tapToStart = PopupButton (view.gameObject, "TapToStart", view, "ActivateLoginPanel");
 		Set (view, "blockPanel", tapToStart);
-		Set (view, "introTextLabel", Child (tapToStart, "introTextLabel", typeof (UILabel)).GetComponent<UILabel> ());
-		Set (view, "scrollView", Child (view.gameObject, "scrollView", typeof (UIScrollView), typeof (UIPanel)).GetComponent<UIScrollView> ());
+		var intro = Child (tapToStart, "introTextLabel", typeof (UILabel)).GetComponent<UILabel> ();
+		Set (view, "introTextLabel", intro);
+		var scrollView = Child (view.gameObject, "scrollView", typeof (UIScrollView), typeof (UIPanel)).GetComponent<UIScrollView> ();
+		Set (view, "scrollView", scrollView);
 		var loginPanel = InactiveChild (view.gameObject, "loginPanel");
 		var loginBox = Child (loginPanel, "loginBox");
 		Set (view, "loginPanel", loginPanel);
@@ -46,13 +48,17 @@ public static partial class Scenes
 		var sceneBtns = new UIButton[mainScreenBuildings.Length];
 		for (int i = 0; i < mainScreenBuildings.Length; i++) {
 			sceneBtns [i] = Child (town, mainScreenBuildings [i], typeof (UIWidget), typeof (UIButton)).GetComponent<UIButton> ();
+			Label (sceneBtns [i].gameObject, "nameLabel");
 		}
 		Set (view, "sceneBtns", sceneBtns);
 		// The shop's promo alert: the alerts show it, the shop button clears it.
 		var storeAlertIcon = InactiveChild (sceneBtns [0].gameObject, "storeAlertIcon");
 		Set (view, "storeAlertIcon", storeAlertIcon);
-		Set (view, "btnLeaderboard", InactiveChild (view.gameObject, "btnLeaderboard", typeof (UIButton)).GetComponent<UIButton> ());
-		Set (view, "btnAchievements", InactiveChild (view.gameObject, "btnAchievements", typeof (UIButton)).GetComponent<UIButton> ());
+		// The game services' buttons: the tutorial hides them until the nickname.
+		var services = Child (view.gameObject, "gameServicesPanel");
+		Set (view, "btnServicesLogin", Child (services, "btnServicesLogin", typeof (UIButton)).GetComponent<UIButton> ());
+		Set (view, "btnLeaderboard", InactiveChild (services, "btnLeaderboard", typeof (UIButton)).GetComponent<UIButton> ());
+		Set (view, "btnAchievements", InactiveChild (services, "btnAchievements", typeof (UIButton)).GetComponent<UIButton> ());
 
 		// The debug panel (shown off the prod key): its test options open with their own button.
 		var debugPanel = InactiveChild (view.gameObject, "debugPanel");
@@ -67,7 +73,7 @@ public static partial class Scenes
 			PopupButton (testOptions, "btn" + method.Substring (7), view, method);
 		}
 
-		MainScreenConfig (config, view);
+		var btnConfig = MainScreenConfig (config, view);
 
 		// Building and quest alerts, and a tooltip beside the quests.
 		var alerts = Child (manager.gameObject, "Alerts", typeof (MainScreenAlertController)).GetComponent<MainScreenAlertController> ();
@@ -84,15 +90,30 @@ public static partial class Scenes
 		Child (quests.gameObject, "questsTooltip", typeof (BoxCollider), typeof (ButtonShowTooltip)).GetComponent<ButtonShowTooltip> ().tagText = "TooltipDailyMission";
 
 		// Back closes settings panels, then asks to quit.
-		Heading (root, view, "OnClickedExit");
+		var heading = Heading (root, view, "OnClickedExit");
+
+		// The first play's guide: the title and the town it scrolls, the buildings it shows one at a time, the login panel.
+		var tutorial = Child (manager.gameObject, "Tutorial", typeof (TutorialMainScreenHandler)).GetComponent<TutorialMainScreenHandler> ();
+		var title = Child (view.gameObject, "titleWidget", typeof (UIWidget)).GetComponent<UIWidget> ();
+		var dummy = Child (view.gameObject, "dummyContainer", typeof (UIWidget));
+		Set (Set (view, "titleWidget", title), "dummyContainer", dummy);
+		Set (Set (tutorial, "titleWidget", title), "dummyWidget", dummy.GetComponent<UIWidget> ());
+		Set (Set (tutorial, "sceneBtns", sceneBtns), "buildings", System.Array.ConvertAll (sceneBtns, b => b.GetComponent<UIWidget> ()));
+		Set (Set (tutorial, "blockPanel", tapToStart), "introObj", intro.gameObject);
+		Set (Set (Set (tutorial, "loginPanel", loginPanel), "mainSV", scrollView), "gameServicesPanel", services);
+		var btnProfile = Child (heading.gameObject, "btnProfile", typeof (UIButton)).GetComponent<UIButton> ();
+		Set (heading, "btnProfile", btnProfile);
+		Set (Set (tutorial, "btnProfile", btnProfile), "btnConfig", btnConfig);
 
 		new GameObject ("PhotonConnection", typeof (PhotonConnection));
 	}
 
-	static void MainScreenConfig (ConfigViewController config, MainScreenViewController view)
+	// The settings button and its popup; it returns the button.
+	static UIButton MainScreenConfig (ConfigViewController config, MainScreenViewController view)
 	{
 		var go = config.gameObject;
-		Set (config, "btnConfig", Child (go, "btnConfig", typeof (UIButton)).GetComponent<UIButton> ());
+		var btnConfig = Child (go, "btnConfig", typeof (UIButton)).GetComponent<UIButton> ();
+		Set (config, "btnConfig", btnConfig);
 		var popup = InactiveChild (go, "configPopup");
 		Set (config, "configPopup", popup);
 		var overlay = PopupButton (go, "btnCloseOverlay", view, "OnClickedExit");
@@ -135,6 +156,7 @@ public static partial class Scenes
 		EventDelegate.Set (Child (popup, "btnRecoverAccount", typeof (UIButton)).GetComponent<UIButton> ().onClick, () => recover.SetActive (true));
 		var recoverInput = InputChild (recover, "recoverIdInput");
 		EventDelegate.Set (recoverInput.onSubmit, () => config.RecoverAccount (recoverInput.value));
+		return btnConfig;
 	}
 
 	static GameObject InactiveChild (GameObject parent, string name, params System.Type[] components)

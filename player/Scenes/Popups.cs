@@ -6,7 +6,7 @@ public static partial class Scenes
 {
 	static readonly string[] dialogs = {
 		"ShowLoadingPopup", "ShowWarningPopup", "ShowNoMoneyPopup", "ShowPaymentConfirmation",
-		"ShowCoinVideoPopup", "ShowQuestionPopup", "ShowWatchVideo", "ShowTutorialPopup"
+		"ShowCoinVideoPopup", "ShowQuestionPopup", "ShowWatchVideo"
 	};
 
 	static void Popups ()
@@ -15,5 +15,13 @@ public static partial class Scenes
 			string name = dialog;
 			Resources.Register ("PopupModals/" + name, () => new GameObject (name, typeof (PopupModal)));
 		}
+		// The King's tutorial popup is left only by its one button: it has no close or second button.
+		Resources.Register ("PopupModals/ShowTutorialPopup", () => {
+			var popup = new GameObject ("ShowTutorialPopup", typeof (PopupModal));
+			foreach (var button in new[] { "closeBtn", "negBtn" }) {
+				Set (popup.GetComponent<PopupModal> (), button, InactiveChild (popup, button, typeof (UIButton)).GetComponent<UIButton> ());
+			}
+			return popup;
+		});
 	}
 }

@@ -25,7 +25,7 @@ public static partial class Scenes
 		var controller = Child (manager.gameObject, "Controller", typeof (TavernController)).GetComponent<TavernController> ();
 		Set (Set (Set (manager, "_model", model), "_view", view), "_controller", controller);
 		// Before the description panels, so that on Escape the heading sees a panel open before the panel closes.
-		Heading (root, controller, "ExitCheck");
+		var heading = Heading (root, controller, "ExitCheck");
 
 		// The six team surfaces: the touch finds them by their collider and tag; the hero and info button show when full.
 		var surfaces = new DragDropHeroSurface[6];
@@ -38,6 +38,12 @@ public static partial class Scenes
 				InactiveChild (surface, "buttonInfo", typeof (UIButton)).GetComponent<UIButton> ());
 		}
 		Set (controller, "surfaces", surfaces);
+		// The tutorial: the swap that the back button waits for, and the hero upgrade through the first surface's info.
+		var tutorial = Child (manager.gameObject, "Tutorial", typeof (TutorialTavernHandler)).GetComponent<TutorialTavernHandler> ();
+		Set (tutorial, "surfaceInfoButtons", System.Array.ConvertAll (surfaces, surface => surface.ButtonInfo.transform));
+		var back = Child (heading.gameObject, "btnBack", typeof (UIButton)).GetComponent<UIButton> ();
+		Set (heading, "btnBack", back);
+		Set (tutorial, "btnBack", back);
 
 		// One tab per Faction, and the main and two secondary plates; the controller wires their buttons.
 		var tabs = new UIToggle[6];
@@ -60,7 +66,7 @@ public static partial class Scenes
 		Set (view, "heroFeedback", InactiveChild (view.gameObject, "heroFeedback"));
 		Set (view, "surfaceHighlight", InactiveChild (view.gameObject, "surfaceHighlight"));
 
-		var heroInfo = TavernHeroDescription (manager.gameObject);
+		var heroInfo = TavernHeroDescription (manager.gameObject, tutorial);
 		Set (model, "heroDescription", heroInfo);
 		Set (view, "panelInfo", heroInfo.gameObject);
 
@@ -71,9 +77,10 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The hero description panel, hidden until shown: it is its own panelHeroInfo, which its Close hides.
+	/// The hero description panel, hidden until shown: it is its own panelHeroInfo, which its Close hides. A tap on its
+	/// overlay closes it too; the tutorial turns both off, and its upgrade button to its own.
 	/// </summary>
-	static HeroDescriptionHandler TavernHeroDescription (GameObject parent)
+	static HeroDescriptionHandler TavernHeroDescription (GameObject parent, TutorialTavernHandler tutorial)
 	{
 		var handler = HeroDescription (parent);
 		var panel = handler.gameObject;
@@ -82,7 +89,11 @@ public static partial class Scenes
 		var buyButton = Child (panel, "buyButton", typeof (UIButton));
 		Label (buyButton, "buyPriceLabel");
 		Set (handler, "buyButton", buyButton.GetComponent<UIButton> ());
-		PopupButton (panel, "btnClose", handler, "Close");
+		Set (tutorial, "heroDescCloseButton", PopupButton (panel, "btnClose", handler, "Close").GetComponent<UIButton> ());
+		Set (tutorial, "heroDescOverlayButton", PopupButton (panel, "overlay", handler, "Close").GetComponent<UIButton> ());
+		var upgrade = Child (panel, "upgradeButton", typeof (UIButton)).GetComponent<UIButton> ();
+		Set (handler, "upgradeButton", upgrade);
+		Set (tutorial, "heroDescUpgradeButton", upgrade);
 		return handler;
 	}
 }

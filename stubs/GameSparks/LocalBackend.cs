@@ -163,6 +163,8 @@ namespace GameSparks.Core
                 case ".ChangeUserDetailsRequest":
                     var a = ReadFile(AccountFile(CurrentUserId));
                     a["displayName"] = Str(r, "displayName");
+                    // The nickname is the tutorial's last step: the game's server ends the first play with it.
+                    Sec(a, "general")["firstPlay"] = false;
                     WriteFile(AccountFile(CurrentUserId), a);
                     return Response(".ChangeUserDetailsResponse", null);
                 case ".GetPropertyRequest":
