@@ -286,14 +286,16 @@ public class TutorialController : MonoBehaviour
 		Modals.ShowTutorialPopup(null, King.Happy, LangKeys.TutorialBack);
 	}
 
+	/// <summary>
+	/// The heading that the tutorial turned off when its scene loaded works again.
+	/// </summary>
 	private void End()
 	{
 		Modals.Instance.HasInitTutorial = false;
-		_isHeroUpgrade = _isCardUpgrade = false;
 		HandPanel.SetActive(false);
-		var heading = FindObjectOfType<HeadingUI>();
-		if (heading != null)
-			heading.ActivateButtons();
+		if (!_isCardUpgrade)
+			FindObjectOfType<HeadingUI>().ActivateButtons();
+		_isHeroUpgrade = _isCardUpgrade = false;
 	}
 
 	private void Point(Vector3 position)
