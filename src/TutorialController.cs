@@ -234,6 +234,27 @@ public class TutorialController : MonoBehaviour
 		{
 			FindObjectOfType<BlacksmithManager>().StartCoroutine(ForgeTutorial(FindObjectOfType<BlacksmithManager>()));
 		}
+		else if (scene.name == SceneLoader.sceneGameplay)
+		{
+			StartCoroutine(TutorialBattle());
+		}
+	}
+
+	/// <summary>
+	/// The arena's battle of part 4, in the tutorial room against the tutorial's AI, with the
+	/// tutorial's cards. Closing its result ends the part; the arena it reloads leads to the town.
+	/// </summary>
+	private IEnumerator TutorialBattle()
+	{
+		if (CurrentTutorialPart != 4)
+		{
+			SceneLoader.Load(SceneLoader.sceneMainScreen);
+			yield break;
+		}
+		// The matchmaker and the table start first.
+		yield return null;
+		FindObjectOfType<VictoryShowdown>().onGameClosed += ChangeTutorialPart;
+		FindObjectOfType<SimpleMatchMaker>().StartTutorialIA();
 	}
 
 	/// <summary>

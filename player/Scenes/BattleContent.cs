@@ -21,6 +21,7 @@ public static partial class Scenes
 		AIOpponent ("IA_Player_Easy", IADifficulty.EASY, 2, 4, false);
 		AIOpponent ("IA_Player_Medium", IADifficulty.MEDIUM, 1.5f, 3, true);
 		AIOpponent ("IA_Player_Hard", IADifficulty.HARD, 1, 2, true);
+		AIOpponent ("IA_Player_Tutorial", IADifficulty.EASY, 3, 5, false);
 
 		// Each second a burn or poison hurts for its damage, and a stun stops the attacks, for `duration` seconds.
 		foreach (var (name, type, duration, damage) in new[] { ("Burn", eCondition.BURN, 3, 5), ("Poison", eCondition.POISON, 5, 3), ("Stun", eCondition.STUN, 3, 0) }) {

@@ -19,9 +19,10 @@ public static partial class Scenes
 		var tutorial = singletons.GetComponent<TutorialController> ();
 		singletons.GetComponent<TutorialManager> ().controller = tutorial;
 		// The hand that points at what the tutorial asks for, kept across scenes with the controller; the free booster's
-		// cards.
+		// cards, and the deck of the tutorial's battle.
 		tutorial.HandPanel = InactiveChild (singletons, "HandPanel");
 		Set (tutorial, "boosterCards", new System.Collections.Generic.List<int> { 3, 4, 5 });
+		tutorial.tutorialArena.initialCards = new[] { 4, 4, 3, 1, 2, 4, 3, 1, 10, 13 };
 		ModalsPopups (singletons.GetComponent<Modals> ());
 	}
 }

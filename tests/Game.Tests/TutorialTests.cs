@@ -137,15 +137,21 @@ public class TutorialTests
 		Assert.Equal (4, Controller.CurrentTutorialPart);
 		Assert.NotNull (PhotonNetwork.room);
 
-		// A start in the middle of the battle goes back to it.
+		// A start in the middle of the battle goes back to it: the tutorial's AI is seated and the tutorial's cards dealt.
 		using var again = new Play (game.DataDir);
-		again.Wait (7);
+		again.Wait (9);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+		Assert.Contains ("IA_Player_Tutorial", UnityEngine.Object.FindObjectOfType<IAController> ().name);
+		var hand = UnityEngine.Object.FindObjectsOfType<CardModel> ().Where (card => card.transform.parent.name.StartsWith ("cardSlot")).Select (card => card.CardID);
+		Assert.Subset (Controller.tutorialArena.initialCards.ToHashSet (), hand.ToHashSet ());
 
-		// The battle's end, as it moves the tutorial on and leaves the arena.
-		Controller.ChangeTutorialPart ();
-		SceneLoader.Load (SceneLoader.sceneMainScreen);
-		again.Wait (6);
+		// The clock ends the battle; closing its result leads to the town and the nickname.
+		for (int second = 0; second < 200 && !again.Shown ("Result/defeat/btnClose") && !again.Shown ("Result/victory/btnClose"); second++) {
+			again.Wait (1);
+		}
+		again.Tap (again.Shown ("Result/victory") ? "victory/btnClose" : "defeat/btnClose");
+		again.Wait (7);
+		Assert.Equal (5, Controller.CurrentTutorialPart);
 		King (again, "What a battle! Now tell me your name.");
 	}
 
