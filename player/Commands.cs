@@ -252,6 +252,9 @@ public static class Commands
 		foreach (var bar in graphics.SelectMany (go => go.GetComponents<UnityEngine.UI.Image> ()).Where (i => i.fillAmount < 1)) {
 			text.AppendLine ("bar " + Tail (bar.gameObject, 4) + ": " + bar.fillAmount.ToString ("0.00", CultureInfo.InvariantCulture));
 		}
+		foreach (var bar in objects.SelectMany (go => go.GetComponents<UIBasicSprite> ()).Where (s => s.enabled && s.alpha > 0 && s.fillAmount < 1)) {
+			text.AppendLine ("bar " + Tail (bar.gameObject, 4) + ": " + bar.fillAmount.ToString ("0.00", CultureInfo.InvariantCulture));
+		}
 		var buttons = objects.SelectMany (go => go.GetComponents<UIButton> ()).Where (b => b.enabled && b.isEnabled);
 		text.AppendLine ("buttons: " + string.Join (", ", buttons.Select (b => b.name)));
 		var draggable = objects.SelectMany (go => go.GetComponents<UIDragDropItem> ()).Where (d => d.enabled).ToList ();

@@ -153,14 +153,19 @@ public static partial class Scenes
 	}
 
 	// The result: the victory and defeat panels with their coins, the coin counter, the ad that doubles the reward and
-	// the close button; the duel and timeout titles.
+	// the close button; the event battle's score panel; the duel and timeout titles.
 	static VictoryShowdown Result (GameObject root)
 	{
 		var showdown = Child (root, "Result", typeof (VictoryShowdown)).GetComponent<VictoryShowdown> ();
 		var go = showdown.gameObject;
-		foreach (var panel in new[] { "draw", "opponentLeftWarning", "scorePanel" }) {
+		foreach (var panel in new[] { "draw", "opponentLeftWarning" }) {
 			Set (showdown, panel, InactiveChild (go, panel));
 		}
+		// The event battle's score, shown in place of the coins.
+		var score = InactiveChild (go, "scorePanel");
+		Set (showdown, "scorePanel", score);
+		Set (showdown, "scoreLabel", Label (score, "scoreLabel"));
+		PopupButton (score, "btnClose", showdown, "CloseMatch");
 		showdown.duelLabel = InactiveChild (go, "duelLabel", typeof (UILabel));
 		showdown.timeoutLabel = InactiveChild (go, "timeoutLabel", typeof (UILabel));
 		var panels = new[] { showdown.victory = InactiveChild (go, "victory"), showdown.defeat = InactiveChild (go, "defeat") };
@@ -184,7 +189,7 @@ public static partial class Scenes
 		return Enumerable.Range (0, 10).Select (i => InactiveChild (panel, "coin" + i).transform).ToArray ();
 	}
 
-	// The pre-match banners: each side's name and faction.
+	// The pre-match banners: each side's name and faction, or the event's banner on top.
 	static void PreMatch (GameObject root, TableController table, MatchFSM fsm)
 	{
 		var preMatch = Child (root, "PreMatch", typeof (PreMatchPanel)).GetComponent<PreMatchPanel> ();
@@ -194,9 +199,13 @@ public static partial class Scenes
 		Set (preMatch, "prematchPanel", panel);
 		var container = InactiveChild (panel, "container");
 		Set (preMatch, "container", container);
+		// The event battle's banner takes the top player's place.
+		Set (preMatch, "eventWidget", InactiveChild (container, "eventWidget", typeof (UIWidget)).GetComponent<UIWidget> ());
 		foreach (var side in new[] { "top", "bottom" }) {
-			Set (preMatch, side + "PlayerName", Label (container, side + "PlayerName"));
-			Set (preMatch, side + "PlayerIcon", Child (container, side + "PlayerIcon", typeof (UISprite)).GetComponent<UISprite> ());
+			var banner = Child (container, side + "PlayerWidget", typeof (UIWidget));
+			Set (preMatch, side + "PlayerWidget", banner.GetComponent<UIWidget> ());
+			Set (preMatch, side + "PlayerName", Label (banner, side + "PlayerName"));
+			Set (preMatch, side + "PlayerIcon", Child (banner, side + "PlayerIcon", typeof (UISprite)).GetComponent<UISprite> ());
 		}
 		Set (preMatch, "factionColors", factionColors);
 	}

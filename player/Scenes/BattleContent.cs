@@ -56,8 +56,9 @@ public static partial class Scenes
 		return go;
 	}
 
-	static void AIOpponent (string name, IADifficulty difficulty, float minDelay, float maxDelay, bool shielded)
+	static void AIOpponent (string name, IADifficulty difficulty, float minDelay, float maxDelay, bool shielded, (Faction faction, int[] heroes, int[] deck)[] teams = null)
 	{
+		teams = teams ?? aiTeams;
 		Resources.Register (name, () => {
 			var ai = new GameObject (name, typeof (IAController), typeof (IAModel));
 			var controller = ai.GetComponent<IAController> ();
@@ -67,12 +68,12 @@ public static partial class Scenes
 			controller.equipmentModifier = shielded ? new[] { Resources.Load<Equipment> ("Equipments/Shield") } : new Equipment[0];
 			var model = ai.GetComponent<IAModel> ();
 			model.playerName = aiNames;
-			model.configuration = aiTeams.Select (team => new IAModel.IATeam {
+			model.configuration = teams.Select (team => new IAModel.IATeam {
 				faction = team.faction, heroListID = team.heroes, deck = team.deck.Select (id => Resources.Load<GameObject> ("Cards/Card" + id)).ToArray ()
 			}).ToArray ();
 			// The AI's cards are laid under the parent of these slots, which gives them their size.
 			var cards = Child (ai, "Cards", typeof (UIWidget));
-			model.cardSlots = Enumerable.Range (0, aiTeams.Max (team => team.deck.Length)).Select (i => Child (cards, "cardSlot" + i).transform).ToArray ();
+			model.cardSlots = Enumerable.Range (0, teams.Max (team => team.deck.Length)).Select (i => Child (cards, "cardSlot" + i).transform).ToArray ();
 			return ai;
 		});
 	}

@@ -81,7 +81,15 @@ public static partial class Scenes
 		var photon = root.GetComponent<PhotonConnection> ();
 		photon.AutoConnect = false;
 		Set (halloween, "photonConnection", photon);
-		Set (halloween, "fightButtonContainer", PopupButton (root, "btnFight", halloween, "OnClickFight"));
+		var fight = PopupButton (root, "btnFight", halloween, "OnClickFight");
+		Set (halloween, "fightButtonContainer", fight);
+		// The fight button shows the cooldown and its rush price until the event opens the fight (the free plays, or
+		// the cooldown's end).
+		Set (halloween, "fightContainer", InactiveChild (fight, "fightContainer"));
+		var cooldown = Child (fight, "awaitContainer");
+		Set (halloween, "awaitContainer", cooldown);
+		Set (halloween, "waitTimeLabel", Label (cooldown, "waitTimeLabel"));
+		Set (halloween, "cooldownCostLabel", Label (cooldown, "cooldownCostLabel"));
 		var reward = PopupButton (root, "rewardItem", halloween, "OnClickCollect");
 		reward.AddComponent<UIButtonScale> ();
 		Set (halloween, "rewardItem", reward);
