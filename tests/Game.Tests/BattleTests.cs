@@ -22,7 +22,7 @@ public class BattleTests
 	}
 
 	// Runs frames until `done`, at most `seconds` of game time.
-	static void Until (Func<bool> done, float seconds)
+	internal static void Until (Func<bool> done, float seconds)
 	{
 		for (int frame = 0; frame < seconds / Host.FrameTime && !done (); frame++) {
 			Host.Frame ();
