@@ -20,7 +20,11 @@ public static partial class Scenes
 	{
 		var root = new GameObject ("UIRoot", typeof (UIRoot));
 		// The battle's objects come first: HalloweenBattle starts the match in its Awake, on the wired matchmaker.
-		Battle (root);
+		var matchmaker = Battle (root);
+		// The arena's panel, with its fight button, stays hidden in a single-player match.
+		var arena = InactiveChild (root, "Arena");
+		Set (matchmaker, "matchmakingPanel", arena);
+		Set (matchmaker, "fightButton", Child (arena, "btnFight", typeof (UIButton)).GetComponent<UIButton> ());
 		var halloween = Child (root, "Halloween", typeof (HalloweenBattle)).GetComponent<HalloweenBattle> ();
 
 		// The result shows the score in place of the coins, and its close leaves the event.
