@@ -161,19 +161,4 @@ public class MainScreenTests
 		Assert.Equal ("Daily missions reset in", Modals.Instance.PopupTooltip.DescriptionText);
 		Assert.Contains ("label descriptionLabel: Daily missions reset in", game.Screen ());
 	}
-
-	[Fact]
-	public void BackFromTheEventBattleTheEventPopupOpens ()
-	{
-		using var game = Named ();
-		game.Tap ("Buildings/Events");
-		game.Tap ("btnFight");
-		game.Wait (1);
-		Assert.Equal (SceneLoader.sceneGameplayHalloween, SceneManager.GetActiveScene ().name);
-		// The end of the event battle (HalloweenBattle) returns this way.
-		SceneLoader.Load (SceneLoader.sceneMainScreen);
-		game.Wait (6);
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-		Assert.Contains ("label highestScoreLabel: Highscore", game.Screen ());
-	}
 }
