@@ -121,6 +121,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void WithOneHeroLeftOnEachSideTheClockTurnsToTheDuel ()
+	{
+		using var game = Match ();
+		Started ();
+		// A blow knocks a hero out, the next one kills it.
+		foreach (var slot in Table.t1.Skip (1).Concat (Table.t2.Skip (1))) {
+			slot.heroController.DamageHp (10000, false, false);
+			slot.heroController.DamageHp (10000, false, false);
+		}
+		game.Wait (2);
+		Assert.Equal (FSMState.Duel, Fsm.state);
+		Assert.Equal ("Duel", game.Text ("timeTitleLabel"));
+		Assert.Equal (Color.red, Commands.Find ("timeTitleLabel").GetComponent<UILabel> ().color);
+		Assert.StartsWith ("00:2", game.Text ("timerLabel"));
+	}
+
+	[Fact]
 	public void AtTheStartTheAPBarFillsTheOpponentShowsTheAIsEquipmentIsOnAndTheFactionSkillFiresOnce ()
 	{
 		// Rank 10 meets the medium AI, which shields its heroes.
