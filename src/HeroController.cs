@@ -303,11 +303,11 @@ public class HeroController : Photon.PunBehaviour
 			return;
 		}
 
-    if (hero1.heroID < 3 && hero1.isDead && !hero1.slot.backSlot.heroModel.isDead) {
+    if (hero1.SlotID < 3 && hero1.isDead && !hero1.slot.backSlot.heroModel.isDead) {
 			return;
 		}
 
-		if (hero2.heroID < 3 && hero2.isDead && !hero2.slot.backSlot.heroModel.isDead) {
+		if (hero2.SlotID < 3 && hero2.isDead && !hero2.slot.backSlot.heroModel.isDead) {
 			return;
 		}
 

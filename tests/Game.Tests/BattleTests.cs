@@ -255,6 +255,25 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AHeroSwapsOntoADeadHeroInTheBackRow ()
+	{
+		// Hero 1 stands in the back row (slot 3), and falls; its neighbour takes its place.
+		using var game = Match (account => account ["data"] ["heroes"] ["selectedIndexes"] = new JsonArray (3, 4, 5, 0, 1, 2));
+		Started ();
+		HeroModel fallen = Slot (1, 3).heroModel, neighbour = Slot (1, 4).heroModel;
+		Assert.Equal (1, fallen.heroID);
+		Slot (1, 3).heroController.DamageHp (10000, false, false);
+		Slot (1, 3).heroController.DamageHp (10000, false, false);
+		// A hero in the middle of an attack would wait for it, and then not swap with the dead: the drag comes just after one.
+		Until (() => AP > 2 && fallen.isDead && !fallen.deathAnimationPlaying, 10);
+		Until (() => neighbour.isAttacking, 5);
+		Until (() => !neighbour.isAttacking, 5);
+		Drag ("T1/Slot4", "T1/Slot3");
+		Until (() => Slot (1, 3).heroModel == neighbour, 3);
+		Assert.Equal (fallen, Slot (1, 4).heroModel);
+	}
+
+	[Fact]
 	public void PoisonHurtsTheHeroEachSecondForItsDuration ()
 	{
 		using var game = Match (Deck (6));
