@@ -10,10 +10,14 @@ public class UIButton : UIButtonColor
 
 	bool mIsEnabled = true;
 
-	// False while the component is disabled; setting it also switches the object's collider, if any.
+	// False while the component or the object's collider, if any, is disabled; setting it also switches that collider.
 	public virtual bool isEnabled
 	{
-		get { return enabled && mIsEnabled; }
+		get
+		{
+			Collider col = GetComponent<Collider>();
+			return enabled && mIsEnabled && (col == null || col.enabled);
+		}
 		set
 		{
 			mIsEnabled = value;

@@ -190,6 +190,9 @@ public class BlacksmithTests
 			Assert.False (game.Shown ("closeCollectButton"));
 			game.Tap ("collectCard" + i);
 			Assert.False (Commands.Find ("collectCard" + i).GetComponent<UISprite> ().enabled);
+			// A revealed card takes no second tap and is no button on the screen.
+			Assert.False (Commands.Tap ("collectCard" + i));
+			Assert.DoesNotMatch ("buttons:.*collectCard" + i, game.Screen ());
 		}
 		game.Wait (1);
 		game.Tap ("closeCollectButton");
