@@ -48,9 +48,8 @@ public class UpgradeCard : MonoBehaviour {
         var cardData = LocalGameData.DeckData.TotalCardsList.FirstOrDefault(x => x.CardID == _cardID);
         var cardAmount = cardData.GetUpgradableCardAmount();
         var requiredAmount = cardData.RequiredAmount;
-        // Every tenth level (10, 20, ...) is paid in diamonds; other levels, and level 0, are paid
-        // in gold.
-        _isDiamondCost = _cardLevel > 0 && _cardLevel % 10 == 0;
+        // Levels 8, 18 and 28 are paid in diamonds; every other level is paid in gold.
+        _isDiamondCost = _cardLevel == 8 || _cardLevel == 18 || _cardLevel == 28;
 
         //Check if is diamond cost
         var upgradeValue = _isDiamondCost

@@ -217,7 +217,11 @@ public class BlacksmithTests
 	[Fact]
 	public void TheUpgradeListShowsCardsWithMoreThanFourCopiesAndAnUpgradeRedrawsIt ()
 	{
-		using var game = InBlacksmith ();
+		// Fireball at level 8, which costs diamonds, with its 10 copies to spare.
+		using var game = InBlacksmith (account => {
+			account ["data"] ["deck"] ["levels"] [0] ["level"] = 8;
+			account ["data"] ["deck"] ["allCards"] [0] ["amount"] = 14;
+		});
 		game.Tap ("btnUpgrade");
 		game.Wait (0.5f);
 		var screen = game.Screen ();
@@ -238,6 +242,12 @@ public class BlacksmithTests
 		screen = game.Screen ();
 		Assert.DoesNotContain ("label cardNameLabel: Healing", screen);
 		Assert.Contains ("label cardNameLabel: Fireball", screen);
+		Assert.Contains ("label costLabel: 45", screen);
+		game.Tap ("upgradeTag");
+		Assert.Contains ("label diamondCostText: 45", game.Screen ());
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (0.5f);
+		Assert.Equal ((950, 55), (Balance ("gold"), Balance ("diamond")));
 	}
 
 	[Fact]
