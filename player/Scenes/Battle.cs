@@ -153,7 +153,7 @@ public static partial class Scenes
 	}
 
 	// The result: the victory and defeat panels with their coins, the coin counter, the ad that doubles the reward and
-	// the close button; the event battle's score panel; the duel and timeout titles.
+	// the close button; the event battle's score panel with its ad too; the duel and timeout titles.
 	static VictoryShowdown Result (GameObject root)
 	{
 		var showdown = Child (root, "Result", typeof (VictoryShowdown)).GetComponent<VictoryShowdown> ();
@@ -173,7 +173,7 @@ public static partial class Scenes
 		Set (showdown, "defeatCoins", Coins (panels [1]));
 		Set (showdown, "coinsTarget", panels.Select (panel => Child (panel, "coinsTarget").transform).ToArray ());
 		Set (showdown, "labelsCoin", panels.Select (panel => Label (panel, "coinsLabel")).ToArray ());
-		Set (showdown, "adButtons", panels.Select (panel => {
+		Set (showdown, "adButtons", panels.Append (score).Select (panel => {
 			var ad = PopupButton (panel, "btnWatchAd", showdown, "WatchAd");
 			ad.AddComponent<UIWidget> ();
 			return ad;

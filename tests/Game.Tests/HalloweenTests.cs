@@ -76,12 +76,19 @@ public class HalloweenTests
 		Assert.Equal (score, (int) e ["highestScore"]);
 		Assert.Equal (1, (int) e ["playedCount"]);
 
+		// The ad doubles the score on the panel, and the event's score grows by it once more.
+		game.Tap ("scorePanel/btnWatchAd");
+		game.Wait (1);
+		Assert.Equal ((score * 2).ToString (), game.Text ("scorePanel/scoreLabel"));
+		Assert.Equal (score * 2, (int) Play.Account () ["data"] ["specialEvent"] ["score"]);
+		Assert.False (game.Shown ("scorePanel/btnWatchAd"));
+
 		game.Tap ("scorePanel/btnClose");
 		BattleTests.Until (() => SceneManager.GetActiveScene ().name == SceneLoader.sceneMainScreen, 10);
 		game.Wait (1);
 		Assert.False (PhotonNetwork.inRoom);
 		Assert.Contains ("label highestScoreLabel: Highscore " + score, game.Screen ());
-		Assert.Contains ($"label progressLabel: {score}/100", game.Screen ());
+		Assert.Contains ($"label progressLabel: {score * 2}/100", game.Screen ());
 		Assert.True (Tappable ("btnFight"));
 	}
 
