@@ -1,4 +1,4 @@
-// Stand-in for Ultimate Mobile billing and its Android/IOS Native parts: plain; purchases come back unpaid, the clipboard is a field.
+// Stand-in for Ultimate Mobile billing and its Android/IOS Native parts: plain; purchases come back unpaid, the clipboard says what it is given.
 using System;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -43,8 +43,6 @@ public class UM_InAppPurchaseManager
 		Host.Resetting += () =>
 		{
 			client = new Billing();
-			AndroidNative.Clipboard = null;
-			IOSNativeUtility.Clipboard = null;
 		};
 	}
 
@@ -63,14 +61,10 @@ public class UM_InAppPurchaseManager
 
 public class AndroidNative
 {
-	public static string Clipboard;
-
-	public static void CopyToClipboard(string text) { Clipboard = text; }
+	public static void CopyToClipboard(string text) { Debug.Log("AndroidNative.CopyToClipboard: " + text); }
 }
 
 public class IOSNativeUtility
 {
-	public static string Clipboard;
-
-	public static void CopyToClipboard(string text) { Clipboard = text; }
+	public static void CopyToClipboard(string text) { Debug.Log("IOSNativeUtility.CopyToClipboard: " + text); }
 }

@@ -42,7 +42,7 @@ public class MainPopupTests
 	}
 
 	[Fact]
-	public void SettingsSwitchSoundMusicBatteryShadowsLanguageAndShowTheRecoverId ()
+	public void SettingsSwitchSoundMusicBatteryShadowsLanguageAndShowAndCopyTheRecoverId ()
 	{
 		using var game = Play.Returning (seconds: 6);
 		game.Start ("Neo");
@@ -50,6 +50,8 @@ public class MainPopupTests
 		game.Tap ("btnConfig");
 		game.Tap ("btnShowRecoverId");
 		Assert.Contains ($"label recoverIdLabel: {LocalBackend.CurrentUserId} - {Localization.Get ("TapToCopy")}", game.Screen ());
+		var printed = Play.Printed (() => game.Tap ("btnShowRecoverId"));
+		Assert.Contains ("AndroidNative.CopyToClipboard: " + LocalBackend.CurrentUserId + Environment.NewLine, printed);
 		bool battery = LocalSaveData.LocalData.CanSaveBattery, shadows = LocalSaveData.LocalData.CanShowShadows;
 		string language = Localization.language;
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -92,15 +91,8 @@ public class OfferAndRateTests
 		Assert.Equal ("3", game.Text ("Ranking/rankLabel"));
 		Assert.Equal ("rei2", Commands.Find ("PopupRate(Clone)/kingSprite").GetComponent<UISprite> ().spriteName);
 
-		var log = new StringWriter ();
-		var stdout = Console.Out;
-		Console.SetOut (log);
-		try {
-			game.Tap ("PopupRate(Clone)/posBtn");
-		} finally {
-			Console.SetOut (stdout);
-		}
-		Assert.Contains ("Application.OpenURL: " + BatlURL.GetStoreURL () + Environment.NewLine, log.ToString ());
+		var printed = Play.Printed (() => game.Tap ("PopupRate(Clone)/posBtn"));
+		Assert.Contains ("Application.OpenURL: market://details?id=com.zaltelio.batlgame" + Environment.NewLine, printed);
 		Assert.Null (Commands.Find ("PopupRate(Clone)"));
 
 		// Booting again and entering the arena again: it is not asked twice.

@@ -98,6 +98,22 @@ public sealed class Play : IDisposable
 
 	public string Screen () => Commands.Screen ();
 
+	/// <summary>
+	/// What the game prints to the console while it does `action`.
+	/// </summary>
+	public static string Printed (Action action)
+	{
+		var log = new StringWriter ();
+		var stdout = Console.Out;
+		Console.SetOut (log);
+		try {
+			action ();
+		} finally {
+			Console.SetOut (stdout);
+		}
+		return log.ToString ();
+	}
+
 	public bool Shown (string path) => Commands.Find (path) != null;
 
 	public string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
