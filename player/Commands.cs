@@ -206,10 +206,11 @@ public static class Commands
 	}
 
 	/// <summary>
-	/// The device's network: off takes the backend and Photon offline, on brings them back.
+	/// The device's network: off takes the backend and Photon offline and the device unreachable, on brings them back.
 	/// </summary>
 	public static void Network (bool on)
 	{
+		Host.Reachable (on);
 		GameSparks.Core.LocalBackend.Online = on;
 		PhotonNetwork.Online = on;
 		Host.Frame ();

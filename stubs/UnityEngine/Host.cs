@@ -20,6 +20,7 @@ namespace UnityEngine
 			Directory.CreateDirectory(persistentDataPath);
 			PlayerPrefs.Load();
 			QuitRequested = false;
+			Reachable(true);
 			Resetting?.Invoke();
 		}
 
@@ -51,6 +52,8 @@ namespace UnityEngine
 		public static void Press(string key) { Input.held.Add(key); Input.pressed.Add(key); }
 		public static void Release(string key) { Input.held.Remove(key); }
 		public static void Pointer(Vector3 position) { Input.mousePosition = position; }
+		// The device's network, as Application.internetReachability reports it.
+		public static void Reachable(bool on) { Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
 		// What a ray from the screen hit, as the input reads it: the object's collider at its position.
 		public static RaycastHit HitOn(GameObject go)
 		{

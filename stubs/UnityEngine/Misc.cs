@@ -17,7 +17,7 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static NetworkReachability internetReachability { get; internal set; }
 		public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-standin");
 		public static int targetFrameRate { get; set; } = -1;
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }

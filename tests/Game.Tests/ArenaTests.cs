@@ -164,6 +164,16 @@ public class ArenaTests
 	}
 
 	[Fact]
+	public void EnteredWithTheNetworkOffTheArenaShowsNoConnectionWithoutTryingToConnect ()
+	{
+		using var game = Arena ();
+		var printed = Play.Printed (() => Commands.Network (false));
+		Assert.Contains ("PhotonNetwork.connected: False", printed);
+		Assert.DoesNotContain ("ConnectUsingSettings", printed);
+		Assert.Equal ("No connection", game.Text ("ShowWarningPopup(Clone)/bodyText"));
+	}
+
+	[Fact]
 	public void ALostConnectionShowsAWarningWhoseButtonBringsTheArenaBackOnceTheNetworkIsOn ()
 	{
 		using var game = Arena ();
