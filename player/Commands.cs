@@ -1,4 +1,4 @@
-// The typed commands: wait S, tap NAME, drag FROM TO, type NAME TEXT, key NAME [S], click X Y, touch X Y, stick NAME DX DY [S],
+// The typed commands: wait S, tap NAME, drag FROM TO, type NAME [TEXT], key NAME [S], click X Y, touch X Y, stick NAME DX DY [S],
 // network on|off, screen, where NAME, quit.
 using System;
 using System.Collections.Generic;
@@ -32,7 +32,7 @@ public static class Commands
 			Report (parts.Length > 2 && Drag (parts [1], parts [2]), line, output);
 			break;
 		case "type":
-			Report (parts.Length > 2 && Type (parts [1], parts [2]), line, output);
+			Report (parts.Length > 1 && Type (parts [1], parts.Length > 2 ? parts [2] : ""), line, output);
 			break;
 		case "key":
 			Key (parts.Length > 1 ? parts [1] : "", parts.Length > 2 ? float.Parse (parts [2], CultureInfo.InvariantCulture) : 0);

@@ -4,6 +4,7 @@
 // 1, 1, 2, 2, 3, 3, 4, 4, 5, 6.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -138,12 +139,16 @@ public class DeckScreenTests
 	}
 
 	[Fact]
-	public void TheEditButtonAndTheNameInputRenameTheDeck ()
+	public void TheEditButtonAndTheNameInputRenameTheDeckButAnEmptyNameKeepsIt ()
 	{
 		using var game = DeckScreen ();
 		game.Tap ("DeckTab3");
 		game.Tap ("editBtn");
-		game.Type ("deckNameInput", "");
+		var typed = new StringWriter ();
+		Commands.Run ("type deckNameInput", typed);
+		game.Wait (0.5f);
+		Assert.Equal ("", typed.ToString ());
+		Assert.Equal ("Deck 3", (string) Deck (2) ["name"]);
 		game.Type ("deckNameInput", "Fire Deck");
 		game.Wait (0.5f);
 
