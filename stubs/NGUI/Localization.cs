@@ -38,6 +38,7 @@ public static class Localization
 		}
 	}
 
+	// Replaces the loaded dictionary (the game never merges).
 	public static bool LoadCSV(byte[] bytes, bool merge = false)
 	{
 		List<List<string>> rows = ParseCsv(Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'));
@@ -48,13 +49,8 @@ public static class Localization
 		while (count > 0 && header[count].Trim().Length == 0) count--;
 
 		string current = language;
-		if (!merge)
-		{
-			mDictionary.Clear();
-			mLanguages = new string[0];
-		}
-
-		List<string> langs = new List<string>(mLanguages);
+		mDictionary.Clear();
+		List<string> langs = new List<string>();
 		int[] column = new int[count];
 		for (int c = 0; c < count; c++)
 		{
@@ -66,15 +62,6 @@ public static class Localization
 				idx = langs.Count - 1;
 			}
 			column[c] = idx;
-		}
-		if (langs.Count > mLanguages.Length)
-		{
-			foreach (string key in mDictionary.Keys.ToList())
-			{
-				string[] vals = mDictionary[key];
-				Array.Resize(ref vals, langs.Count);
-				mDictionary[key] = vals;
-			}
 		}
 		mLanguages = langs.ToArray();
 

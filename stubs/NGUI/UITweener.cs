@@ -5,8 +5,8 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn }
+	public enum Style { Once, PingPong }
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
@@ -26,7 +26,7 @@ public abstract class UITweener : MonoBehaviour
 		EventDelegate.Add(onFinished, del);
 	}
 
-	// Once: reaches 1 at duration, then disables itself and runs onFinished. Loop and PingPong never finish.
+	// Once: reaches 1 at duration, then disables itself and runs onFinished. PingPong never finishes.
 	void Update()
 	{
 		mElapsed += Time.deltaTime;
@@ -44,7 +44,6 @@ public abstract class UITweener : MonoBehaviour
 			}
 			Sample(p);
 		}
-		else if (style == Style.Loop) Sample(p - (float)Math.Floor(p));
 		else
 		{
 			p = p % 2f;
@@ -95,7 +94,6 @@ public abstract class UITweener : MonoBehaviour
 			case Method.EaseOut: return (float)Math.Sin(0.5 * Math.PI * f);
 			case Method.EaseInOut: return f - (float)(Math.Sin(2.0 * Math.PI * f) / (2.0 * Math.PI));
 			case Method.BounceIn: return 1f - BounceOut(1f - f);
-			case Method.BounceOut: return BounceOut(f);
 			default: return f;
 		}
 	}

@@ -6,15 +6,11 @@ namespace Spine
 	public class TrackEntry
 	{
 		public string AnimationName { get; }
-		public bool Loop { get; }
 
-		internal TrackEntry(string animationName, bool loop)
+		internal TrackEntry(string animationName)
 		{
 			AnimationName = animationName;
-			Loop = loop;
 		}
-
-		public override string ToString() { return AnimationName; }
 	}
 
 	public class AnimationState
@@ -23,13 +19,13 @@ namespace Spine
 
 		public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			return current[trackIndex] = new TrackEntry(animationName, loop);
+			return current[trackIndex] = new TrackEntry(animationName);
 		}
 
 		// Queued after the track's current animation; nothing plays here, so it only becomes current on an empty track.
 		public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
 		{
-			var entry = new TrackEntry(animationName, loop);
+			var entry = new TrackEntry(animationName);
 			if (!current.ContainsKey(trackIndex))
 				current[trackIndex] = entry;
 			return entry;

@@ -69,8 +69,7 @@ namespace UnityEngine
 				return r;
 			}
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (need != null && GetComponent(need) == null) AddComponent(need);
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			Engine.Refresh(c);

@@ -86,7 +86,6 @@ namespace UnityEngine
 		sealed class Data
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		static Data data;
@@ -101,9 +100,9 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return D.ints.TryGetValue(key, out var v) ? v : defaultValue; }
 		public static string GetString(string key, string defaultValue) { return D.strings.TryGetValue(key, out var v) ? v : defaultValue; }
-		public static void SetInt(string key, int value) { DeleteKey(key, false); D.ints[key] = value; Save(); }
-		public static void SetString(string key, string value) { DeleteKey(key, false); D.strings[key] = value ?? ""; Save(); }
-		static void DeleteKey(string key, bool save) { D.ints.Remove(key); D.floats.Remove(key); D.strings.Remove(key); if (save) Save(); }
+		public static void SetInt(string key, int value) { DeleteKey(key); D.ints[key] = value; Save(); }
+		public static void SetString(string key, string value) { DeleteKey(key); D.strings[key] = value ?? ""; Save(); }
+		static void DeleteKey(string key) { D.ints.Remove(key); D.strings.Remove(key); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -179,7 +178,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}
 
@@ -274,10 +273,9 @@ namespace UnityEngine
 	public sealed class ParticleSystem : Component
 	{
 		MinMaxGradient startColorValue = new MinMaxGradient(Color.white);
-		public bool isPlaying { get; private set; }
 		public MainModule main { get { return new MainModule(this); } }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 
 		public struct MainModule
 		{

@@ -109,10 +109,8 @@ public class iTween : MonoBehaviour
 	{
 		switch (name)
 		{
-			case "linear": return t;
 			case "easeinquad": return t * t;
 			case "easeoutquad": return t * (2f - t);
-			case "easeinoutquad": return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
 			case "easeoutcirc": return (float)Math.Sqrt(1.0 - (t - 1.0) * (t - 1.0));
 			case "easeoutquint": return 1f - (float)Math.Pow(1.0 - t, 5.0);
 			case "easeinback": return t * t * (2.70158f * t - 1.70158f);
