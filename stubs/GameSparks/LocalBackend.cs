@@ -67,13 +67,11 @@ namespace GameSparks.Core
             return Path.Combine(StateDir, userId + ".json");
         }
 
-#pragma warning disable CA2255
         [ModuleInitializer]
         internal static void Init()
         {
             Host.Resetting += Reset;
         }
-#pragma warning restore CA2255
 
         // AchievementEarnedMessage.Listener is left alone: the game's static data subscribes to it once per process.
         static void Reset()
