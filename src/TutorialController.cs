@@ -59,6 +59,8 @@ public class TutorialController : MonoBehaviour
 		_isCardUpgrade = isCardUpgrade;
 		if (isFirstPlay)
 		{
+			// The title's tap, which reads the balance, does not come in the first play.
+			LocalGameData.CurrencyData.Refresh(null);
 			// A finished tutorial forced again (the debug test tutorial) starts over.
 			if (CurrentTutorialPart > 5)
 				LocalSaveData.TutorialData.TutorialPart = 0;

@@ -26,9 +26,11 @@ public class TutorialTests
 	/// </summary>
 	static Play AtPart (int part, string text)
 	{
-		var game = new Play ();
+		var first = new Play ();
+		first.Wait (6);
 		LocalSaveData.TutorialData.TutorialPart = part;
-		game.Wait (7);
+		var game = new Play (first.DataDir);
+		game.Wait (10);
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
 		King (game, text);
 		return game;
@@ -56,9 +58,7 @@ public class TutorialTests
 	[Fact]
 	public void InTheTavernTwoHeroesSwapThenBackLeadsToTheCaravan ()
 	{
-		using var game = new Play ();
-		game.Wait (10);
-		King (game, "Welcome");
+		using var game = AtPart (0, "Welcome");
 		game.Tap ("Tavern");
 		game.Wait (0.5f);
 		King (game, "Drag a hero onto another one to swap their places.");
