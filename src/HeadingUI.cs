@@ -110,6 +110,7 @@ public class HeadingUI : MonoBehaviour
     {
         UIUtils.SetButtonChildrenStates(btnBack, _active, false);
         UIUtils.SetButtonChildrenStates(btnStore, _active, false);
+        UIUtils.SetButtonChildrenStates(btnProfile, _active, false);
     }
     #endregion
 

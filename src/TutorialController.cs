@@ -220,6 +220,9 @@ public class TutorialController : MonoBehaviour
 
 	private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
+		// The card upgrade tutorial ends when the Blacksmith is left.
+		if (_isCardUpgrade)
+			End();
 		if (!Modals.Instance.HasInitTutorial || !LocalGameData.GeneralData.FirstPlay)
 			return;
 
@@ -310,14 +313,15 @@ public class TutorialController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The heading that the tutorial turned off when its scene loaded works again.
+	/// The heading that the tutorial turned off works again (the loading scene has none).
 	/// </summary>
 	private void End()
 	{
 		Modals.Instance.HasInitTutorial = false;
 		HandPanel.SetActive(false);
-		if (!_isCardUpgrade)
-			FindObjectOfType<HeadingUI>().ActivateButtons();
+		var heading = FindObjectOfType<HeadingUI>();
+		if (heading != null)
+			heading.ActivateButtons();
 		_isHeroUpgrade = _isCardUpgrade = false;
 	}
 

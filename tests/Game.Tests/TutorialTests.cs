@@ -216,10 +216,12 @@ public class TutorialTests
 		Assert.Contains ("btnBack", Buttons (game));
 	}
 
-	[Fact]
-	public void ACollectThatMakesACardUpgradableLeadsOnceToACardUpgrade ()
+	/// <summary>
+	/// A returning player's collect in the Blacksmith that makes a card upgradable: the King leads to the upgrade.
+	/// </summary>
+	static Play CardUpgradeTutorial ()
 	{
-		using var game = Play.Returning (account => {
+		var game = Play.Returning (account => {
 			// Forge 1 ends its free booster in half a minute.
 			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterType"] = 0;
 			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterPurchaseTime"] = DateTime.UtcNow.AddSeconds (30 - 4 * 3600).ToString ("o");
@@ -236,7 +238,13 @@ public class TutorialTests
 		game.Tap ("closeCollectButton");
 		King (game, "You have enough copies to upgrade a card. Tap Upgrade!");
 		Assert.False (LocalSaveData.TutorialData.CanShowTutorialCardUpgrade);
+		return game;
+	}
 
+	[Fact]
+	public void ACollectThatMakesACardUpgradableLeadsOnceToACardUpgrade ()
+	{
+		using var game = CardUpgradeTutorial ();
 		game.Tap ("btnUpgrade");
 		game.Wait (0.5f);
 		game.Tap ("upgradeTag");
@@ -245,5 +253,20 @@ public class TutorialTests
 		Assert.Contains (Play.Account () ["data"] ["deck"] ["levels"].AsArray (), c => (int) c ["level"] == 1);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (Pointing);
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+	}
+
+	[Fact]
+	public void TheCardUpgradeTutorialEndsWhenTheBlacksmithIsLeftAndTheHeadingWorksAgain ()
+	{
+		using var game = CardUpgradeTutorial ();
+		game.Tap ("btnBack");
+		game.Wait (6);
+		Assert.False (Modals.Instance.HasInitTutorial);
+		Assert.False (Pointing);
+		Assert.Contains ("btnConfig, btnProfile, btnBack, btnStore", Buttons (game));
+		game.Tap ("Blacksmith");
+		game.Wait (1);
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
 	}
 }
