@@ -204,6 +204,8 @@ public class TutorialController : MonoBehaviour
 		else
 		{
 			End();
+			// The Tavern as it is outside the tutorial: its description's upgrade and close its own.
+			SceneManager.LoadScene(SceneLoader.sceneTavern);
 		}
 	}
 

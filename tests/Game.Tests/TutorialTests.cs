@@ -213,7 +213,18 @@ public class TutorialTests
 		Assert.Equal (gold, (int) Play.Account () ["balance"] ["gold"]);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (game.Shown ("HeroInfo"));
-		Assert.Contains ("btnBack", Buttons (game));
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+
+		// The Tavern as outside the tutorial: the next upgrade is paid, and the description closes.
+		game.Tap ("Surface1/buttonInfo");
+		game.Wait (0.1f);
+		game.Tap ("upgradeButton");
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (1);
+		Assert.Equal (1, (int) Play.Account () ["data"] ["heroes"] ["levels"] [1] ["level"]);
+		Assert.Equal (gold - 100, (int) Play.Account () ["balance"] ["gold"]);
+		game.Tap ("HeroInfo/btnClose");
+		Assert.False (game.Shown ("HeroInfo"));
 	}
 
 	/// <summary>
