@@ -86,10 +86,13 @@ public class TutorialController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The next part of the first play. The arena's building leads to the battle of part 4.
+	/// The next part of the first play. The arena's building leads to the battle of part 4;
+	/// the nickname's part ends with the name alone.
 	/// </summary>
 	public void ChangeTutorialPart()
 	{
+		if (CurrentTutorialPart == 5)
+			return;
 		LocalSaveData.TutorialData.TutorialPart = CurrentTutorialPart + 1;
 		_step = 0;
 		HandPanel.SetActive(false);
@@ -173,7 +176,7 @@ public class TutorialController : MonoBehaviour
 		while (string.IsNullOrEmpty(LocalGameData.PersonalData.PlayerName))
 			yield return null;
 
-		ChangeTutorialPart();
+		LocalSaveData.TutorialData.TutorialPart = 6;
 		LocalSaveData.TutorialData.IsTestTutorialActive = false;
 		LocalGameData.GeneralData.Refresh();
 		End();

@@ -159,6 +159,10 @@ public class TutorialTests
 	public void TheNicknameEndsTheFirstPlayAndTheNextStartIsAReturningPlayers ()
 	{
 		using var game = AtPart (5, "What a battle!");
+		// The arena's building, on beside the login panel, leaves the part to the name.
+		game.Tap ("Gameplay");
+		game.Wait (1);
+		Assert.Equal (5, Controller.CurrentTutorialPart);
 		game.Tap ("btnGuest");
 		game.Type ("nameInput", "Neo");
 		game.Wait (1);
