@@ -59,6 +59,8 @@ public class TutorialController : MonoBehaviour
 		_isCardUpgrade = isCardUpgrade;
 		if (isFirstPlay)
 		{
+			// The title's tap, which reads the balance, does not come in the first play.
+			LocalGameData.CurrencyData.Refresh(null);
 			// A finished tutorial forced again (the debug test tutorial) starts over.
 			if (CurrentTutorialPart > 5)
 				LocalSaveData.TutorialData.TutorialPart = 0;
@@ -84,10 +86,13 @@ public class TutorialController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The next part of the first play. The arena's building leads to the battle of part 4.
+	/// The next part of the first play. The arena's building leads to the battle of part 4;
+	/// the nickname's part ends with the name alone.
 	/// </summary>
 	public void ChangeTutorialPart()
 	{
+		if (CurrentTutorialPart == 5)
+			return;
 		LocalSaveData.TutorialData.TutorialPart = CurrentTutorialPart + 1;
 		_step = 0;
 		HandPanel.SetActive(false);
@@ -171,7 +176,7 @@ public class TutorialController : MonoBehaviour
 		while (string.IsNullOrEmpty(LocalGameData.PersonalData.PlayerName))
 			yield return null;
 
-		ChangeTutorialPart();
+		LocalSaveData.TutorialData.TutorialPart = 6;
 		LocalSaveData.TutorialData.IsTestTutorialActive = false;
 		LocalGameData.GeneralData.Refresh();
 		End();
@@ -202,6 +207,8 @@ public class TutorialController : MonoBehaviour
 		else
 		{
 			End();
+			// The Tavern as it is outside the tutorial: its description's upgrade and close its own.
+			SceneManager.LoadScene(SceneLoader.sceneTavern);
 		}
 	}
 
@@ -218,6 +225,9 @@ public class TutorialController : MonoBehaviour
 
 	private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
 	{
+		// The card upgrade tutorial ends when the Blacksmith is left.
+		if (_isCardUpgrade)
+			End();
 		if (!Modals.Instance.HasInitTutorial || !LocalGameData.GeneralData.FirstPlay)
 			return;
 
@@ -308,14 +318,15 @@ public class TutorialController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The heading that the tutorial turned off when its scene loaded works again.
+	/// The heading that the tutorial turned off works again (the loading scene has none).
 	/// </summary>
 	private void End()
 	{
 		Modals.Instance.HasInitTutorial = false;
 		HandPanel.SetActive(false);
-		if (!_isCardUpgrade)
-			FindObjectOfType<HeadingUI>().ActivateButtons();
+		var heading = FindObjectOfType<HeadingUI>();
+		if (heading != null)
+			heading.ActivateButtons();
 		_isHeroUpgrade = _isCardUpgrade = false;
 	}
 

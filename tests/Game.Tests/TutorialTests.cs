@@ -26,9 +26,11 @@ public class TutorialTests
 	/// </summary>
 	static Play AtPart (int part, string text)
 	{
-		var game = new Play ();
+		var first = new Play ();
+		first.Wait (6);
 		LocalSaveData.TutorialData.TutorialPart = part;
-		game.Wait (7);
+		var game = new Play (first.DataDir);
+		game.Wait (10);
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
 		King (game, text);
 		return game;
@@ -56,9 +58,7 @@ public class TutorialTests
 	[Fact]
 	public void InTheTavernTwoHeroesSwapThenBackLeadsToTheCaravan ()
 	{
-		using var game = new Play ();
-		game.Wait (10);
-		King (game, "Welcome");
+		using var game = AtPart (0, "Welcome");
 		game.Tap ("Tavern");
 		game.Wait (0.5f);
 		King (game, "Drag a hero onto another one to swap their places.");
@@ -159,6 +159,10 @@ public class TutorialTests
 	public void TheNicknameEndsTheFirstPlayAndTheNextStartIsAReturningPlayers ()
 	{
 		using var game = AtPart (5, "What a battle!");
+		// The arena's building, on beside the login panel, leaves the part to the name.
+		game.Tap ("Gameplay");
+		game.Wait (1);
+		Assert.Equal (5, Controller.CurrentTutorialPart);
 		game.Tap ("btnGuest");
 		game.Type ("nameInput", "Neo");
 		game.Wait (1);
@@ -213,13 +217,26 @@ public class TutorialTests
 		Assert.Equal (gold, (int) Play.Account () ["balance"] ["gold"]);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (game.Shown ("HeroInfo"));
-		Assert.Contains ("btnBack", Buttons (game));
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+
+		// The Tavern as outside the tutorial: the next upgrade is paid, and the description closes.
+		game.Tap ("Surface1/buttonInfo");
+		game.Wait (0.1f);
+		game.Tap ("upgradeButton");
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (1);
+		Assert.Equal (1, (int) Play.Account () ["data"] ["heroes"] ["levels"] [1] ["level"]);
+		Assert.Equal (gold - 100, (int) Play.Account () ["balance"] ["gold"]);
+		game.Tap ("HeroInfo/btnClose");
+		Assert.False (game.Shown ("HeroInfo"));
 	}
 
-	[Fact]
-	public void ACollectThatMakesACardUpgradableLeadsOnceToACardUpgrade ()
+	/// <summary>
+	/// A returning player's collect in the Blacksmith that makes a card upgradable: the King leads to the upgrade.
+	/// </summary>
+	static Play CardUpgradeTutorial ()
 	{
-		using var game = Play.Returning (account => {
+		var game = Play.Returning (account => {
 			// Forge 1 ends its free booster in half a minute.
 			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterType"] = 0;
 			account ["data"] ["blacksmith"] ["forges"] [0] ["boosterPurchaseTime"] = DateTime.UtcNow.AddSeconds (30 - 4 * 3600).ToString ("o");
@@ -236,7 +253,13 @@ public class TutorialTests
 		game.Tap ("closeCollectButton");
 		King (game, "You have enough copies to upgrade a card. Tap Upgrade!");
 		Assert.False (LocalSaveData.TutorialData.CanShowTutorialCardUpgrade);
+		return game;
+	}
 
+	[Fact]
+	public void ACollectThatMakesACardUpgradableLeadsOnceToACardUpgrade ()
+	{
+		using var game = CardUpgradeTutorial ();
 		game.Tap ("btnUpgrade");
 		game.Wait (0.5f);
 		game.Tap ("upgradeTag");
@@ -245,5 +268,20 @@ public class TutorialTests
 		Assert.Contains (Play.Account () ["data"] ["deck"] ["levels"].AsArray (), c => (int) c ["level"] == 1);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (Pointing);
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+	}
+
+	[Fact]
+	public void TheCardUpgradeTutorialEndsWhenTheBlacksmithIsLeftAndTheHeadingWorksAgain ()
+	{
+		using var game = CardUpgradeTutorial ();
+		game.Tap ("btnBack");
+		game.Wait (6);
+		Assert.False (Modals.Instance.HasInitTutorial);
+		Assert.False (Pointing);
+		Assert.Contains ("btnConfig, btnProfile, btnBack, btnStore", Buttons (game));
+		game.Tap ("Blacksmith");
+		game.Wait (1);
+		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
 	}
 }
