@@ -139,7 +139,8 @@ public class CaravanTests
 		Assert.NotEqual (refreshed, (string) Stored () ["refreshedTime"]);
 		Assert.All (Stored () ["slots"].AsArray (), slot => Assert.True ((bool) slot ["isActive"]));
 
-		game.Tap ("slot0");
+		// The new slots are drawn at random: a hero's card opens its description, which closes.
+		game.Tap ("slot" + Enumerable.Range (0, 3).First (i => game.Shown ("slot" + i + "/HeroCard(Clone)")));
 		game.Tap ("btnClose");
 		game.Wait (1);
 		game.Tap ("btnRenew");
