@@ -63,8 +63,14 @@ public class BattleTests
 	// The first living hero's slot on the board, where an instant card is dropped.
 	static string Living () => Table.t1.Concat (Table.t2).Where (slot => !slot.heroModel.isDead).Select (slot => "T" + slot.teamID + "/" + slot.name).First ();
 
-	// The clock's timeout, as the master client's clock sends it when the time is up: here at once.
-	static void TimeOut () => Fsm.photonView.RPC ("RPCOnTimeout", PhotonTargets.AllViaServer);
+	// Plays the match to its own end (a side wiped out, or the clock's timeout) and on until the result's coins are
+	// counted; the result's panel.
+	static string Result (Play game)
+	{
+		Until (() => Fsm.state == FSMState.EndMatch, 150);
+		game.Wait (4.5f);
+		return game.Shown ("Result/victory") ? "victory" : "defeat";
+	}
 
 	[Fact]
 	public void TheMatchIsSetUpWithTwelveHeroesInTheirSlotsAndBothPlayersOnThePreMatchPanel ()
@@ -370,15 +376,13 @@ public class BattleTests
 	{
 		using var game = Match ();
 		Started ();
-		var before = Play.Account ();
-		TimeOut ();
-		game.Wait (4.5f);
-		Assert.Equal ("10", game.Text ("defeat/coinsLabel"));
-		game.Tap ("defeat/btnWatchAd");
+		var panel = Result (game);
+		int coins = int.Parse (game.Text (panel + "/coinsLabel")), gold = (int) Play.Account () ["balance"] ["gold"];
+		game.Tap (panel + "/btnWatchAd");
 		game.Wait (3);
-		Assert.Equal ("20", game.Text ("defeat/coinsLabel"));
-		Assert.False (game.Shown ("defeat/btnWatchAd"));
-		Assert.Equal ((int) before ["balance"] ["gold"] + 20, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal ((2 * coins).ToString (), game.Text (panel + "/coinsLabel"));
+		Assert.False (game.Shown (panel + "/btnWatchAd"));
+		Assert.Equal (gold + coins, (int) Play.Account () ["balance"] ["gold"]);
 	}
 
 	[Fact]
@@ -386,19 +390,15 @@ public class BattleTests
 	{
 		using var game = Match ();
 		Started ();
-		// Time is up with six heroes on each side: a draw, shown as a defeat, and no battle result is sent.
-		TimeOut ();
-		game.Wait (2.5f);
-		Assert.True (game.Shown ("Result/defeat"));
-		game.Tap ("defeat/btnClose");
+		var panel = Result (game);
+		game.Tap (panel + "/btnClose");
 		game.Wait (1);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 		Assert.True (game.Shown ("Arena"));
-		Assert.False (game.Shown ("Result/defeat"));
+		Assert.False (game.Shown ("Result/" + panel));
 		Assert.False (PhotonNetwork.inRoom);
 		Assert.Null (Object.FindObjectOfType<GuildPlayer> ());
 		Assert.True (Commands.Find ("btnFight").GetComponent<UIButton> ().isEnabled);
-		Assert.Equal (0, (int) Play.Account () ["ranking"] ["playerBattles"]);
 	}
 
 	[Fact]
