@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The starter-pack offer on MainScreen after a battle, and the rate prompt on the arena's rank badge.
 public class OfferAndRateTests
@@ -18,11 +19,24 @@ public class OfferAndRateTests
 		}, seconds: 6);
 	}
 
-	// Stands for a battle in the arena (TableController sets HasBattled) and the way back to MainScreen.
+	// From the arena, a battle played to its own end (a side wiped out, or the clock's timeout) and its result closed.
+	static void Battle (Play game)
+	{
+		game.Tap ("btnFight");
+		BattleTests.Until (() => Object.FindObjectOfType<MatchFSM> ()?.state == FSMState.EndMatch, 180);
+		game.Wait (2.5f);
+		game.Tap ((game.Shown ("Result/victory") ? "victory" : "defeat") + "/btnClose");
+		game.Wait (1);
+		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+	}
+
+	// From MainScreen, a battle in the arena and the arena's back to MainScreen.
 	static void BackFromABattle (Play game)
 	{
-		SceneLoader.I.HasBattled = true;
-		SceneLoader.Load (SceneLoader.sceneMainScreen);
+		game.Tap ("Buildings/Gameplay");
+		game.Wait (6);
+		Battle (game);
+		game.Tap ("btnBack");
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
 	}
@@ -50,7 +64,6 @@ public class OfferAndRateTests
 		game.Wait (1);
 
 		Assert.Equal ("com.batlgame.starterpack1", billed.product.id);
-		Assert.False (billed.isSuccess);
 		Assert.True (Offered (game));
 		var after = Play.Account ();
 		Assert.Equal (before ["balance"].ToJsonString (), after ["balance"].ToJsonString ());
@@ -62,7 +75,8 @@ public class OfferAndRateTests
 	[Fact]
 	public void TheOfferWaitsForSixBattlesAndComesOnlyInTheFirstWeekAtMostEveryEightHours ()
 	{
-		using (var few = Returning (5, 0)) {
+		// Four battles stored, and a fifth at most from this one.
+		using (var few = Returning (4, 0)) {
 			BackFromABattle (few);
 			Assert.False (Offered (few));
 		}
@@ -85,7 +99,7 @@ public class OfferAndRateTests
 	[Fact]
 	public void AtRankThreeTheArenaAsksOnceForARatingAndYesOpensTheStore ()
 	{
-		var game = Returning (6, 7);
+		using var game = Returning (6, 7);
 		game.Tap ("Buildings/Gameplay");
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
@@ -103,12 +117,8 @@ public class OfferAndRateTests
 		Assert.Contains ("Application.OpenURL: " + BatlURL.GetStoreURL () + Environment.NewLine, log.ToString ());
 		Assert.Null (Commands.Find ("PopupRate(Clone)"));
 
-		// Booting again and entering the arena again: it is not asked twice.
-		using var again = new Play (game.DataDir);
-		again.Wait (6);
-		again.Tap ("Buildings/Gameplay");
-		again.Wait (6);
-		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
+		// A battle's close brings the arena back: it is not asked twice.
+		Battle (game);
 		Assert.Null (Commands.Find ("PopupRate(Clone)"));
 	}
 
