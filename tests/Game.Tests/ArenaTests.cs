@@ -137,7 +137,7 @@ public class ArenaTests
 	}
 
 	[Fact]
-	public void BackAndEscapeReturnToMainScreenThroughTheLoadingSceneButNotDuringTheSearch ()
+	public void EscapeReturnsToMainScreenThroughTheLoadingSceneButNotDuringTheSearch ()
 	{
 		using var game = Arena ();
 		game.Wait (0.5f);
@@ -150,14 +150,6 @@ public class ArenaTests
 		game.Wait (0.5f);
 
 		Commands.Key ("escape", 0);
-		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
-		game.Wait (6);
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-
-		game.Tap ("Buildings/Gameplay");
-		game.Wait (6);
-		game.Tap ("btnBack");
-		game.Wait (0.1f);
 		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);

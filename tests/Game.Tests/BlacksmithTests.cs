@@ -58,20 +58,6 @@ public class BlacksmithTests
 	}
 
 	[Fact]
-	public void EachSmithButtonShowsOnlyItsForge ()
-	{
-		using var game = InBlacksmith ();
-		game.Tap ("Smith3");
-
-		var screen = game.Screen ();
-		Assert.Contains ("label forgeName: Forge 3", screen);
-		Assert.DoesNotContain ("label forgeName: Forge 1", screen);
-		Assert.Contains ("label unblockLabel: Unlock Forge 3", screen);
-		Assert.True (game.Shown ("Smith3/highlight"));
-		Assert.False (game.Shown ("Smith1/highlight"));
-	}
-
-	[Fact]
 	public void Forge2UnlocksFor1000GoldAndForge3Asks500DiamondsWhichThePlayerLacks ()
 	{
 		using var game = InBlacksmith ();

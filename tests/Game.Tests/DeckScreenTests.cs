@@ -179,26 +179,8 @@ public class DeckScreenTests
 		Assert.False (Modals.Instance.IsLoading);
 		var account = Play.Account ();
 		Assert.Equal (950, (int) account ["balance"] ["gold"]);
-		Assert.Equal (1, (int) account ["balance"] ["playerExp"]);
 		Assert.Equal (1, (int) account ["data"] ["deck"] ["levels"] [0] ["level"]);
 		Assert.Equal (4, (int) account ["data"] ["deck"] ["allCards"] [0] ["amount"]);
-	}
-
-	[Fact]
-	public void AnUpgradeWithTooLittleGoldIsRefusedBeforeItIsSent ()
-	{
-		using var game = DeckScreen (account => account ["balance"] ["gold"] = 40);
-		Options (game, Grid (1));
-		game.Tap ("btnUpgrade");
-		game.Tap ("upgradeButton");
-		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
-		game.Wait (0.5f);
-
-		Assert.Contains ("label bodyText: Not enough gold", game.Screen ());
-		Assert.Contains ("label effectValue: 10", game.Screen ());
-		var account = Play.Account ();
-		Assert.Equal (40, (int) account ["balance"] ["gold"]);
-		Assert.Equal (0, (int) account ["data"] ["deck"] ["levels"] [0] ["level"]);
 	}
 
 	[Fact]

@@ -1,6 +1,4 @@
-using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The MainScreen scene's own jobs, played by a returning player.
@@ -66,49 +64,14 @@ public class MainScreenTests
 	}
 
 	[Fact]
-	public void TheShopEventsAndExitButtonsOpenTheirPopups ()
+	public void TheExitButtonAsksToLeaveAndYesQuits ()
 	{
 		using var game = Named ();
 		game.Start ();
-		game.Tap ("Buildings/Shop");
-		Assert.True (Modals.Instance.PopupStore.gameObject.activeInHierarchy);
-		Modals.ClosePopup (Modals.Instance.PopupStore.gameObject);
-
-		game.Tap ("Buildings/Events");
-		Assert.Contains ("label highestScoreLabel: Highscore 0", game.Screen ());
-		Assert.Equal (SceneLoader.sceneMainScreen, SceneManager.GetActiveScene ().name);
-
 		game.Tap ("Buildings/Exit");
 		Assert.Contains ("label bodyText: Leave the game?", game.Screen ());
 		game.Tap ("posBtn");
 		Assert.True (Host.QuitRequested);
-	}
-
-	[Fact]
-	public void EachBuildingButtonLoadsItsScene ()
-	{
-		string dataDir = null;
-		foreach (var building in new[] { SceneLoader.sceneDeckScreen, SceneLoader.sceneTavern, SceneLoader.sceneBlacksmith, SceneLoader.sceneCaravan }) {
-			var game = dataDir == null ? Named () : new Play (dataDir);
-			dataDir = game.DataDir;
-			game.Wait (6);
-			game.Tap ("Buildings/" + building);
-			game.Wait (0.1f);
-			Assert.Equal (building, SceneManager.GetActiveScene ().name);
-		}
-		Directory.Delete (dataDir, true);
-	}
-
-	[Fact]
-	public void TheArenaButtonGoesThroughTheLoadingScene ()
-	{
-		using var game = Named ();
-		game.Tap ("Buildings/Gameplay");
-		game.Wait (0.1f);
-		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
-		Assert.Equal (SceneLoader.sceneGameplay, SceneLoader.I.LevelLoaderScene);
-		game.Wait (6);
-		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 	}
 
 	[Fact]

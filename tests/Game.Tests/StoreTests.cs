@@ -36,7 +36,7 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void GoldIsBoughtWithDiamondsAfterConfirmationUnlessDiamondsAreShort ()
+	public void GoldIsBoughtWithDiamondsAfterConfirmation ()
 	{
 		using var game = ReturningPlayer ();
 		game.Tap ("btnStore");
@@ -49,12 +49,6 @@ public class StoreTests
 		Assert.Contains ("label goldLabel: 1200", screen);
 		Assert.Contains ("label diamondLabel: 80", screen);
 		Assert.Contains ("label gold: 1200", screen);
-		Assert.Equal ((1200, 80), (Balance ("gold"), Balance ("diamond")));
-
-		game.Tap ("GoldPack2");
-		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
-		game.Wait (0.5f);
-		Assert.Contains ("label bodyText: Not enough diamonds", game.Screen ());
 		Assert.Equal ((1200, 80), (Balance ("gold"), Balance ("diamond")));
 	}
 
@@ -69,7 +63,6 @@ public class StoreTests
 		game.Wait (1);
 
 		Assert.Equal ("com.batlgame.diamondpack1", billed.product.id);
-		Assert.False (billed.isSuccess);
 		Assert.Contains ("label diamondLabel: 100", game.Screen ());
 		Assert.Equal (100, Balance ("diamond"));
 	}

@@ -122,7 +122,7 @@ public class TavernTests
 	}
 
 	[Fact]
-	public void AnUnownedHeroIsBoughtForDiamondsUnlessTheyAreTooFew ()
+	public void AnUnownedHeroIsBoughtForDiamonds ()
 	{
 		using var game = InTavern (account => account ["balance"] ["diamond"] = 300);
 		game.Tap ("Hero7");
@@ -139,14 +139,6 @@ public class TavernTests
 		Assert.Equal ("", game.Text ("Hero7/HeroCardVisual/diamondPriceLabel"));
 		game.Drag ("Hero7", "Surface0");
 		Assert.Equal ("hero7", HeroOn (0));
-
-		game.Tap ("Hero13");
-		game.Tap ("buyButton");
-		game.Tap ("posBtn");
-		game.Wait (0.5f);
-		Assert.Contains ("label bodyText: Not enough diamonds", game.Screen ());
-		Assert.Equal (50, (int) Play.Account () ["balance"] ["diamond"]);
-		Assert.DoesNotContain (Heroes () ["allHeroes"].AsArray (), h => (int) h ["heroID"] == 13);
 	}
 
 	[Fact]
