@@ -53,14 +53,6 @@ namespace GameSparks.Core
         // The user of the current session (set by device authentication), null before it.
         public static string CurrentUserId { get; private set; }
 
-        // Test hook: turns the stored general.firstPlay of a player on or off.
-        public static void SetFirstPlay(string userId, bool firstPlay)
-        {
-            var a = ReadFile(AccountFile(userId));
-            Sec(a, "general")["firstPlay"] = firstPlay;
-            WriteFile(AccountFile(userId), a);
-        }
-
         // The file that holds a player's state.
         public static string AccountFile(string userId)
         {

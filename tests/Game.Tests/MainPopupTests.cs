@@ -94,8 +94,10 @@ public class MainPopupTests
 		var old = new Play ();
 		old.Wait (6);
 		string oldId = LocalBackend.CurrentUserId;
-		LocalBackend.SetFirstPlay (oldId, false);
-		Play.EditAccount (a => a ["deviceId"] = "other-phone", oldId);
+		Play.EditAccount (a => {
+			a ["data"] ["general"] ["firstPlay"] = false;
+			a ["deviceId"] = "other-phone";
+		}, oldId);
 		File.WriteAllText (Path.Combine (Path.GetDirectoryName (LocalBackend.AccountFile (oldId)), "devices.json"),
 			new JsonObject { ["other-phone"] = oldId }.ToJsonString ());
 		LocalSaveData.LocalData.DeviceId = "";

@@ -54,11 +54,10 @@ public sealed class Play : IDisposable
 	/// </summary>
 	public Play ComeBack (Action<JsonNode> change = null)
 	{
-		var userId = LocalBackend.CurrentUserId;
-		LocalBackend.SetFirstPlay (userId, false);
-		if (change != null) {
-			EditAccount (change, userId);
-		}
+		EditAccount (account => {
+			account ["data"] ["general"] ["firstPlay"] = false;
+			change?.Invoke (account);
+		});
 		return new Play (DataDir);
 	}
 
