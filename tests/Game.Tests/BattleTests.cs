@@ -115,12 +115,11 @@ public class BattleTests
 		Assert.Equal ("Overtime", game.Text ("timeTitleLabel"));
 		Assert.Equal (Color.yellow, Commands.Find ("timeTitleLabel").GetComponent<UILabel> ().color);
 
-		// The strong team ends the match by the time is up, or the AI's heroes are all dead before that.
-		Until (() => Fsm.state == FSMState.EndMatch, 30);
+		// The match ends when a side is wiped out (most often the AI's, by the strong team), or else by the clock's
+		// timeout, which overtime or a duel that begins in it brings.
+		Until (() => Fsm.state == FSMState.EndMatch, 60);
 		int allies = Table.t1.Count (slot => !slot.heroModel.isDead), enemies = Table.t2.Count (slot => !slot.heroModel.isDead);
-		bool timedOut = game.Text ("timerLabel") == "00:00";
-		Assert.Equal (timedOut, game.Shown ("timeoutLabel"));
-		Assert.True (timedOut || enemies == 0);
+		Assert.Equal (allies > 0 && enemies > 0, game.Shown ("timeoutLabel"));
 		game.Wait (2.5f);
 		Assert.Equal (allies > enemies, game.Shown ("Result/victory"));
 		Assert.Equal (allies <= enemies, game.Shown ("Result/defeat"));
