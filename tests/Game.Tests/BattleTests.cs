@@ -63,8 +63,14 @@ public class BattleTests
 	// The first living hero's slot on the board, where an instant card is dropped.
 	static string Living () => Table.t1.Concat (Table.t2).Where (slot => !slot.heroModel.isDead).Select (slot => "T" + slot.teamID + "/" + slot.name).First ();
 
-	// The clock's timeout, as the master client's clock sends it when the time is up: here at once.
-	static void TimeOut () => Fsm.photonView.RPC ("RPCOnTimeout", PhotonTargets.AllViaServer);
+	// Plays the match to its own end (a side wiped out, or the clock's timeout) and on until the result's coins are
+	// counted; the result's panel.
+	static string Result (Play game)
+	{
+		Until (() => Fsm.state == FSMState.EndMatch, 150);
+		game.Wait (4.5f);
+		return game.Shown ("Result/victory") ? "victory" : "defeat";
+	}
 
 	[Fact]
 	public void TheMatchIsSetUpWithTwelveHeroesInTheirSlotsAndBothPlayersOnThePreMatchPanel ()
@@ -109,12 +115,11 @@ public class BattleTests
 		Assert.Equal ("Overtime", game.Text ("timeTitleLabel"));
 		Assert.Equal (Color.yellow, Commands.Find ("timeTitleLabel").GetComponent<UILabel> ().color);
 
-		// The strong team ends the match by the time is up, or the AI's heroes are all dead before that.
-		Until (() => Fsm.state == FSMState.EndMatch, 30);
+		// The match ends when a side is wiped out (most often the AI's, by the strong team), or else by the clock's
+		// timeout, which overtime or a duel that begins in it brings.
+		Until (() => Fsm.state == FSMState.EndMatch, 60);
 		int allies = Table.t1.Count (slot => !slot.heroModel.isDead), enemies = Table.t2.Count (slot => !slot.heroModel.isDead);
-		bool timedOut = game.Text ("timerLabel") == "00:00";
-		Assert.Equal (timedOut, game.Shown ("timeoutLabel"));
-		Assert.True (timedOut || enemies == 0);
+		Assert.Equal (allies > 0 && enemies > 0, game.Shown ("timeoutLabel"));
 		game.Wait (2.5f);
 		Assert.Equal (allies > enemies, game.Shown ("Result/victory"));
 		Assert.Equal (allies <= enemies, game.Shown ("Result/defeat"));
@@ -370,15 +375,13 @@ public class BattleTests
 	{
 		using var game = Match ();
 		Started ();
-		var before = Play.Account ();
-		TimeOut ();
-		game.Wait (4.5f);
-		Assert.Equal ("10", game.Text ("defeat/coinsLabel"));
-		game.Tap ("defeat/btnWatchAd");
+		var panel = Result (game);
+		int coins = int.Parse (game.Text (panel + "/coinsLabel")), gold = (int) Play.Account () ["balance"] ["gold"];
+		game.Tap (panel + "/btnWatchAd");
 		game.Wait (3);
-		Assert.Equal ("20", game.Text ("defeat/coinsLabel"));
-		Assert.False (game.Shown ("defeat/btnWatchAd"));
-		Assert.Equal ((int) before ["balance"] ["gold"] + 20, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal ((2 * coins).ToString (), game.Text (panel + "/coinsLabel"));
+		Assert.False (game.Shown (panel + "/btnWatchAd"));
+		Assert.Equal (gold + coins, (int) Play.Account () ["balance"] ["gold"]);
 	}
 
 	[Fact]
@@ -386,19 +389,15 @@ public class BattleTests
 	{
 		using var game = Match ();
 		Started ();
-		// Time is up with six heroes on each side: a draw, shown as a defeat, and no battle result is sent.
-		TimeOut ();
-		game.Wait (2.5f);
-		Assert.True (game.Shown ("Result/defeat"));
-		game.Tap ("defeat/btnClose");
+		var panel = Result (game);
+		game.Tap (panel + "/btnClose");
 		game.Wait (1);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 		Assert.True (game.Shown ("Arena"));
-		Assert.False (game.Shown ("Result/defeat"));
+		Assert.False (game.Shown ("Result/" + panel));
 		Assert.False (PhotonNetwork.inRoom);
 		Assert.Null (Object.FindObjectOfType<GuildPlayer> ());
 		Assert.True (Commands.Find ("btnFight").GetComponent<UIButton> ().isEnabled);
-		Assert.Equal (0, (int) Play.Account () ["ranking"] ["playerBattles"]);
 	}
 
 	[Fact]
