@@ -27,7 +27,7 @@ public class ArenaTests
 		return game;
 	}
 
-	static bool Tappable (Play game, string button) => Commands.Find (button)?.GetComponent<UIButton> ().isEnabled == true;
+	internal static bool Tappable (string button) => Commands.Find (button)?.GetComponent<UIButton> ().isEnabled == true;
 
 	[Fact]
 	public void TheArenaShowsTheFactionRankAndRewardsAndFightOnceTheRankedLobbyIsJoined ()
@@ -36,9 +36,9 @@ public class ArenaTests
 			account ["data"] ["heroes"] ["chosenFaction"] = "GREEN";
 			account ["data"] ["general"] ["rewardsWin"] = 2;
 		});
-		Assert.False (Tappable (game, "btnFight"));
+		Assert.False (Tappable ("btnFight"));
 		game.Wait (0.5f);
-		Assert.True (Tappable (game, "btnFight"));
+		Assert.True (Tappable ("btnFight"));
 		Assert.Equal ("rankedLobby", PhotonNetwork.lobby.Name);
 
 		Assert.Equal (BatlURL.factionSpriteNames [(int) Faction.GREEN], Commands.Find ("Arena/factionIcon").GetComponent<UISprite> ().spriteName);
@@ -94,7 +94,7 @@ public class ArenaTests
 		Assert.StartsWith ("Ranked_", PhotonNetwork.room.Name);
 		Assert.Equal (10, PhotonNetwork.room.CustomProperties ["C0"]);
 		Assert.Matches ("^matchmaking_[1-8]$", MatchmakingKey (game.Text ("matchmakingPopup/bodyText")));
-		Assert.True (Tappable (game, "matchmakingPopup/posBtn"));
+		Assert.True (Tappable ("matchmakingPopup/posBtn"));
 
 		var table = UnityEngine.Object.FindObjectOfType<TableController> ();
 		game.Wait (11.5f);
@@ -131,7 +131,7 @@ public class ArenaTests
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 		Assert.NotSame (arena, Commands.Find ("Arena"));
 		Assert.False (game.Shown ("matchmakingPopup"));
-		Assert.True (Tappable (game, "btnFight"));
+		Assert.True (Tappable ("btnFight"));
 		game.Wait (15);
 		Assert.Null (UnityEngine.Object.FindObjectOfType<GuildPlayer> ());
 	}
@@ -182,6 +182,6 @@ public class ArenaTests
 		Commands.Network (true);
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
-		Assert.True (Tappable (game, "btnFight"));
+		Assert.True (Tappable ("btnFight"));
 	}
 }

@@ -51,21 +51,23 @@ public class BattleTests
 
 	static void Drag (string from, string to) => Assert.True (Commands.Drag (from, to), "nothing to drag: " + from);
 
-	// The strongest heroes as the player's team: they outlast the AI's through normal time.
-	static readonly int[] strongTeam = { 18, 9, 16, 17, 13, 7 };
+	// Runs frames until `done`, at most `seconds` of game time, playing the first card in hand on `target` whenever the
+	// AP reaches `cost`.
+	static void Playing (int cost, Func<string> target, Func<bool> done, float seconds) => Until (() => {
+		var hand = Enumerable.Range (0, 5).Where (i => Commands.Find ("cardSlot" + i).transform.childCount > 0);
+		if (AP >= cost && Fsm.state != FSMState.EndMatch && hand.Any ()) {
+			Commands.Drag (Card (hand.First ()), target ());
+		}
+		return done ();
+	}, seconds);
 
-	static void StrongTeam (JsonNode account)
-	{
-		account ["data"] ["heroes"] ["allHeroes"] = new JsonArray (strongTeam.Select (id => (JsonNode) new JsonObject { ["heroID"] = id }).ToArray ());
-		account ["data"] ["heroes"] ["levels"] = new JsonArray (strongTeam.Select (id => (JsonNode) new JsonObject { ["heroID"] = id, ["level"] = 0 }).ToArray ());
-	}
-
-	// The first living hero's slot on the board, where an instant card is dropped.
+	// The first living hero's slot on the board (an ally's while one lives), where a card for an ally or an instant card is
+	// dropped.
 	static string Living () => Table.t1.Concat (Table.t2).Where (slot => !slot.heroModel.isDead).Select (slot => "T" + slot.teamID + "/" + slot.name).First ();
 
 	// Plays the match to its own end (a side wiped out, or the clock's timeout) and on until the result's coins are
 	// counted; the result's panel.
-	static string Result (Play game)
+	internal static string Result (Play game)
 	{
 		Until (() => Fsm.state == FSMState.EndMatch, 150);
 		game.Wait (4.5f);
@@ -105,24 +107,24 @@ public class BattleTests
 	[Fact]
 	public void TheClockRunsNormalTimeThenOvertimeAndATimeoutIsDecidedByTheLivingHeroes ()
 	{
-		using var game = Match (StrongTeam);
+		// Shields (1 AP) on the first living ally as the AP allows: neither side is wiped out in time.
+		using var game = Match (Deck (7));
 		Started ();
 		Assert.Equal ("01:19", game.Text ("timerLabel"));
 		Assert.Equal ("Time", game.Text ("timeTitleLabel"));
-		game.Wait (80.5f);
-		Assert.Equal (FSMState.Fast, Fsm.state);
+		Playing (1, Living, () => Fsm.state == FSMState.Fast, 81);
 		Assert.Equal ("00:29", game.Text ("timerLabel"));
 		Assert.Equal ("Overtime", game.Text ("timeTitleLabel"));
 		Assert.Equal (Color.yellow, Commands.Find ("timeTitleLabel").GetComponent<UILabel> ().color);
 
-		// The match ends when a side is wiped out (most often the AI's, by the strong team), or else by the clock's
-		// timeout, which overtime or a duel that begins in it brings.
-		Until (() => Fsm.state == FSMState.EndMatch, 60);
+		Playing (1, Living, () => Fsm.state == FSMState.EndMatch, 60);
+		Assert.True (game.Shown ("timeoutLabel"));
 		int allies = Table.t1.Count (slot => !slot.heroModel.isDead), enemies = Table.t2.Count (slot => !slot.heroModel.isDead);
-		Assert.Equal (allies > 0 && enemies > 0, game.Shown ("timeoutLabel"));
 		game.Wait (2.5f);
 		Assert.Equal (allies > enemies, game.Shown ("Result/victory"));
 		Assert.Equal (allies <= enemies, game.Shown ("Result/defeat"));
+		// A draw sends no result.
+		Assert.Equal (allies == enemies ? 0 : 1, (int) Play.Account () ["ranking"] ["playerBattles"]);
 	}
 
 	[Fact]
@@ -337,20 +339,16 @@ public class BattleTests
 	[Fact]
 	public void AMatchPlayedToItsEndIsWonAndTheResultAndRewardsReachTheAccount ()
 	{
-		// The strong team, with a deck of meteors (burns every enemy, 4 AP) played as the AP allows.
+		// The strongest heroes as the player's team, with a deck of meteors (burns every enemy, 4 AP) played as the AP allows.
 		using var game = Match (account => {
-			StrongTeam (account);
+			var team = new[] { 18, 9, 16, 17, 13, 7 };
+			account ["data"] ["heroes"] ["allHeroes"] = new JsonArray (team.Select (id => (JsonNode) new JsonObject { ["heroID"] = id }).ToArray ());
+			account ["data"] ["heroes"] ["levels"] = new JsonArray (team.Select (id => (JsonNode) new JsonObject { ["heroID"] = id, ["level"] = 0 }).ToArray ());
 			Deck (10) (account);
 		});
 		var before = Play.Account ();
 		Started ();
-		Until (() => {
-			var hand = Enumerable.Range (0, 5).Where (i => Commands.Find ("cardSlot" + i).transform.childCount > 0);
-			if (AP >= 4 && Fsm.state != FSMState.EndMatch && hand.Any ()) {
-				Drag (Card (hand.First ()), Living ());
-			}
-			return Fsm.state == FSMState.EndMatch;
-		}, 110);
+		Playing (4, Living, () => Fsm.state == FSMState.EndMatch, 110);
 		Assert.All (Table.t2, slot => Assert.True (slot.heroModel.isDead));
 		game.Wait (2.5f);
 		Assert.True (game.Shown ("Result/victory"));

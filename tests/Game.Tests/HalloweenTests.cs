@@ -21,8 +21,6 @@ public class HalloweenTests
 		return game;
 	}
 
-	static bool Tappable (string button) => Commands.Find (button)?.GetComponent<UIButton> ().isEnabled == true;
-
 	static string Ago (double minutes) => DateTime.UtcNow.AddMinutes (-minutes).ToString ("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
 
 	[Fact]
@@ -40,7 +38,7 @@ public class HalloweenTests
 		Assert.Contains ("label progressLabel: 30/100", screen);
 		Assert.Contains ("bar UIRoot/PopupEvent(Clone)/progressBar: 0.30", screen);
 		Assert.True (PhotonNetwork.insideLobby);
-		Assert.True (Tappable ("btnFight"));
+		Assert.True (ArenaTests.Tappable ("btnFight"));
 		Assert.True (game.Shown ("btnFight/fightContainer"));
 		Assert.False (game.Shown ("btnFight/awaitContainer"));
 	}
@@ -89,7 +87,7 @@ public class HalloweenTests
 		Assert.False (PhotonNetwork.inRoom);
 		Assert.Contains ("label highestScoreLabel: Highscore " + score, game.Screen ());
 		Assert.Contains ($"label progressLabel: {score * 2}/100", game.Screen ());
-		Assert.True (Tappable ("btnFight"));
+		Assert.True (ArenaTests.Tappable ("btnFight"));
 	}
 
 	[Fact]

@@ -22,9 +22,8 @@ public class OfferAndRateTests
 	static void Battle (Play game)
 	{
 		game.Tap ("btnFight");
-		BattleTests.Until (() => Object.FindObjectOfType<MatchFSM> ()?.state == FSMState.EndMatch, 180);
-		game.Wait (2.5f);
-		game.Tap ((game.Shown ("Result/victory") ? "victory" : "defeat") + "/btnClose");
+		BattleTests.Until (() => Object.FindObjectOfType<MatchFSM> ()?.state == FSMState.StartMatch, 30);
+		game.Tap (BattleTests.Result (game) + "/btnClose");
 		game.Wait (1);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
 	}

@@ -146,9 +146,7 @@ public class TutorialTests
 		Assert.Subset (Controller.tutorialArena.initialCards.ToHashSet (), hand.ToHashSet ());
 
 		// The clock ends the battle; closing its result leads to the town and the nickname.
-		for (int second = 0; second < 200 && !again.Shown ("Result/defeat/btnClose") && !again.Shown ("Result/victory/btnClose"); second++) {
-			again.Wait (1);
-		}
+		BattleTests.Until (() => again.Shown ("Result/defeat/btnClose") || again.Shown ("Result/victory/btnClose"), 200);
 		again.Tap (again.Shown ("Result/victory") ? "victory/btnClose" : "defeat/btnClose");
 		again.Wait (7);
 		Assert.Equal (5, Controller.CurrentTutorialPart);
