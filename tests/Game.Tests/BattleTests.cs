@@ -49,10 +49,7 @@ public class BattleTests
 	// The card in a hand slot, by the path a drag names.
 	static string Card (int slot) => "cardSlot" + slot + "/" + Commands.Find ("cardSlot" + slot).transform.GetChild (0).name;
 
-	static void Drag (string from, string to) => Assert.True (Commands.Drag (from, to), "nothing to drag: " + from);
-
-	// Runs frames until `done`, at most `seconds` of game time, playing the first card in hand on `target` whenever the
-	// AP reaches `cost`.
+	// Until `done` (at most `seconds`), plays the first card in hand on `target` whenever the AP reaches `cost`.
 	static void Playing (int cost, Func<string> target, Func<bool> done, float seconds) => Until (() => {
 		var hand = Enumerable.Range (0, 5).Where (i => Commands.Find ("cardSlot" + i).transform.childCount > 0);
 		if (AP >= cost && Fsm.state != FSMState.EndMatch && hand.Any ()) {
@@ -61,8 +58,7 @@ public class BattleTests
 		return done ();
 	}, seconds);
 
-	// The first living hero's slot on the board (an ally's while one lives), where a card for an ally or an instant card is
-	// dropped.
+	// The first living hero's slot on the board: an ally's while one lives.
 	static string Living () => Table.t1.Concat (Table.t2).Where (slot => !slot.heroModel.isDead).Select (slot => "T" + slot.teamID + "/" + slot.name).First ();
 
 	// Plays the match to its own end (a side wiped out, or the clock's timeout) and on until the result's coins are
@@ -176,15 +172,15 @@ public class BattleTests
 		Started ();
 		Until (() => AP >= 4, 15);
 		// The timed draw found the hand full, so the first card played is replaced at once; the next one waits.
-		Drag (Card (0), "T1/Slot0");
+		game.Drag (Card (0), "T1/Slot0");
 		Assert.Equal (1, Commands.Find ("cardSlot0").transform.childCount);
-		Drag (Card (1), "T1/Slot0");
+		game.Drag (Card (1), "T1/Slot0");
 		Assert.Equal (0, Commands.Find ("cardSlot1").transform.childCount);
 		float before = AP;
 		game.Tap ("cardSlot1");
 		Assert.Equal (1, Commands.Find ("cardSlot1").transform.childCount);
 		Assert.InRange (AP, before - 1.05f, before - 0.9f);
-		Drag (Card (2), "T1/Slot0");
+		game.Drag (Card (2), "T1/Slot0");
 		Assert.Equal (0, Commands.Find ("cardSlot2").transform.childCount);
 		game.Wait (5);
 		Assert.Equal (1, Commands.Find ("cardSlot2").transform.childCount);
@@ -197,7 +193,7 @@ public class BattleTests
 		using var game = Match (Deck (4));
 		Started ();
 		var card = Card (0);
-		Drag (card, "T2/Slot0");
+		game.Drag (card, "T2/Slot0");
 		Assert.True (game.Shown ("noEnergyLabel"));
 		Assert.Equal (card, Card (0));
 
@@ -206,10 +202,10 @@ public class BattleTests
 		var hits = new System.Collections.Generic.List<int> ();
 		enemy.OnHpChange += (change, effect) => hits.Add (change);
 		// Only the front enemy facing the first slot is a target.
-		Drag (card, "T2/Slot1");
+		game.Drag (card, "T2/Slot1");
 		Assert.Equal (card, Card (0));
 		float before = AP;
-		Drag (card, "T2/Slot0");
+		game.Drag (card, "T2/Slot0");
 		Assert.Contains (15, hits);
 		Assert.InRange (AP, before - 1.05f, before - 0.9f);
 		Assert.Contains ("label textUI: 15", game.Screen ());
@@ -241,21 +237,21 @@ public class BattleTests
 		using var game = Match ();
 		Started ();
 		HeroModel guard = Slot (1, 0).heroModel, archer = Slot (1, 1).heroModel, druid = Slot (1, 2).heroModel;
-		Drag ("T1/Slot0", "T1/Slot1");
+		game.Drag ("T1/Slot0", "T1/Slot1");
 		Assert.True (game.Shown ("noEnergyLabel"));
 		game.Wait (0.5f);
 		Assert.Equal (guard, Slot (1, 0).heroModel);
 
 		Until (() => AP > 2, 10);
 		float before = AP;
-		Drag ("T1/Slot0", "T1/Slot1");
+		game.Drag ("T1/Slot0", "T1/Slot1");
 		Until (() => Slot (1, 0).heroModel == archer, 3);
 		Assert.InRange (AP, before - 1.05f, before - 0.7f);
 		Assert.Equal (guard, Slot (1, 1).heroModel);
 		Assert.Same (Slot (1, 1).transform, guard.transform.parent);
 		// Slots 2 and 3 are not neighbours: nothing moves and no AP is spent.
 		before = AP;
-		Drag ("T1/Slot2", "T1/Slot3");
+		game.Drag ("T1/Slot2", "T1/Slot3");
 		game.Wait (0.5f);
 		Assert.Equal (druid, Slot (1, 2).heroModel);
 		Assert.True (AP >= before);
@@ -275,7 +271,7 @@ public class BattleTests
 		Until (() => AP > 2 && fallen.isDead && !fallen.deathAnimationPlaying, 10);
 		Until (() => neighbour.isAttacking, 5);
 		Until (() => !neighbour.isAttacking, 5);
-		Drag ("T1/Slot4", "T1/Slot3");
+		game.Drag ("T1/Slot4", "T1/Slot3");
 		Until (() => Slot (1, 3).heroModel == neighbour, 3);
 		Assert.Equal (fallen, Slot (1, 4).heroModel);
 	}
@@ -289,7 +285,7 @@ public class BattleTests
 		var enemy = Slot (2, 0).heroModel;
 		var ticks = new System.Collections.Generic.List<int> ();
 		enemy.OnHpChange += (change, effect) => { if (effect == EffectType.POISON) ticks.Add (change); };
-		Drag (Card (0), "T2/Slot0");
+		game.Drag (Card (0), "T2/Slot0");
 		game.Wait (0.5f);
 		Assert.Single (enemy.conditions, condition => condition is Poison);
 		game.Wait (5);
@@ -304,7 +300,7 @@ public class BattleTests
 		Started ();
 		Until (() => AP >= 2, 10);
 		var enemy = Slot (2, 0).heroModel;
-		Drag (Card (0), "T2/Slot0");
+		game.Drag (Card (0), "T2/Slot0");
 		game.Wait (0.5f);
 		Assert.True (enemy.isStunned);
 		int attacks = 0;
@@ -324,7 +320,7 @@ public class BattleTests
 		Started ();
 		Until (() => AP >= 1, 10);
 		var hero = Slot (1, 0).heroModel;
-		Drag (Card (0), "T1/Slot0");
+		game.Drag (Card (0), "T1/Slot0");
 		game.Wait (0.1f);
 		Assert.True (game.Shown ("T1/Slot0/equipment"));
 		Assert.Equal ("Equip", Commands.Find ("T1/Slot0/equipment").GetComponent<Animator> ().currentState);
@@ -374,12 +370,12 @@ public class BattleTests
 		using var game = Match ();
 		Started ();
 		var panel = Result (game);
-		int coins = int.Parse (game.Text (panel + "/coinsLabel")), gold = (int) Play.Account () ["balance"] ["gold"];
+		int coins = int.Parse (game.Text (panel + "/coinsLabel")), gold = Play.Balance ("gold");
 		game.Tap (panel + "/btnWatchAd");
 		game.Wait (3);
 		Assert.Equal ((2 * coins).ToString (), game.Text (panel + "/coinsLabel"));
 		Assert.False (game.Shown (panel + "/btnWatchAd"));
-		Assert.Equal (gold + coins, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (gold + coins, Play.Balance ("gold"));
 	}
 
 	[Fact]

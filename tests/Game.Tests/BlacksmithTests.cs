@@ -29,8 +29,6 @@ public class BlacksmithTests
 		Forge (account, i) ["boosterPurchaseTime"] = DateTime.UtcNow.AddSeconds (left - (type < 2 ? 4 : 8) * 3600).ToString ("o");
 	}
 
-	static int Balance (string currency) => (int) Play.Account () ["balance"] [currency];
-
 	static int Copies (int cardId) => (int) Play.Account () ["data"] ["deck"] ["allCards"].AsArray ().Single (c => (int) c ["cardID"] == cardId) ["amount"];
 
 	[Fact]
@@ -68,7 +66,7 @@ public class BlacksmithTests
 		game.Wait (0.5f);
 
 		Assert.Contains ("label gold: 0", game.Screen ());
-		Assert.Equal (0, Balance ("gold"));
+		Assert.Equal (0, Play.Balance ("gold"));
 		Assert.True ((bool) Forge (Play.Account (), 1) ["isUnlocked"]);
 		Assert.False (game.Shown ("smithLock2"));
 		Assert.True (game.Shown ("btnForge"));
@@ -79,7 +77,7 @@ public class BlacksmithTests
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (0.5f);
 		Assert.Contains ("label bodyText: Not enough diamonds", game.Screen ());
-		Assert.Equal (100, Balance ("diamond"));
+		Assert.Equal (100, Play.Balance ("diamond"));
 		Assert.False ((bool) Forge (Play.Account (), 2) ["isUnlocked"]);
 		Assert.True (game.Shown ("smithLock3"));
 	}
@@ -93,7 +91,7 @@ public class BlacksmithTests
 		Assert.True ((bool) Forge (Play.Account (), 3) ["isUnlocked"]);
 		Assert.False ((bool) Forge (Play.Account (), 4) ["isUnlocked"]);
 		Assert.False (game.Shown ("smithLock4"));
-		Assert.Equal ((1000, 100), (Balance ("gold"), Balance ("diamond")));
+		Assert.Equal ((1000, 100), (Play.Balance ("gold"), Play.Balance ("diamond")));
 	}
 
 	[Fact]
@@ -117,7 +115,7 @@ public class BlacksmithTests
 		Assert.Matches ("label timeLabel: 07:59:5\\d", screen);
 		Assert.Contains ("label diamondsLabel: 79", screen);
 		Assert.Contains ("label smithTime1: 07:59", screen);
-		Assert.Equal (500, Balance ("gold"));
+		Assert.Equal (500, Play.Balance ("gold"));
 		Assert.Equal (2, (int) Forge (Play.Account (), 0) ["boosterType"]);
 
 		// The video booster: the video is watched, nothing is paid.
@@ -128,7 +126,7 @@ public class BlacksmithTests
 		game.Wait (1);
 		Assert.Matches ("label timeLabel: 03:59:5\\d", game.Screen ());
 		Assert.Equal (1, (int) Forge (Play.Account (), 1) ["boosterType"]);
-		Assert.Equal ((500, 100), (Balance ("gold"), Balance ("diamond")));
+		Assert.Equal ((500, 100), (Play.Balance ("gold"), Play.Balance ("diamond")));
 	}
 
 	[Fact]
@@ -141,7 +139,7 @@ public class BlacksmithTests
 		game.Wait (3);
 
 		Assert.Contains ("label diamond: 21", game.Screen ());
-		Assert.Equal (21, Balance ("diamond"));
+		Assert.Equal (21, Play.Balance ("diamond"));
 		Assert.True (game.Shown ("collectCard4"));
 		Assert.Equal (-1, (int) Forge (Play.Account (), 0) ["boosterType"]);
 	}
@@ -155,7 +153,7 @@ public class BlacksmithTests
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (3);
 
-		Assert.Equal (99, Balance ("diamond"));
+		Assert.Equal (99, Play.Balance ("diamond"));
 		Assert.True (game.Shown ("collectCard2"));
 	}
 
@@ -222,7 +220,7 @@ public class BlacksmithTests
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (0.5f);
 
-		Assert.Equal (950, Balance ("gold"));
+		Assert.Equal (950, Play.Balance ("gold"));
 		Assert.Equal (4, Copies (2));
 		Assert.Equal (1, (int) Play.Account () ["data"] ["deck"] ["levels"].AsArray ().Single (c => (int) c ["cardID"] == 2) ["level"]);
 		screen = game.Screen ();
@@ -233,7 +231,7 @@ public class BlacksmithTests
 		Assert.Contains ("label diamondCostText: 45", game.Screen ());
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (0.5f);
-		Assert.Equal ((950, 55), (Balance ("gold"), Balance ("diamond")));
+		Assert.Equal ((950, 55), (Play.Balance ("gold"), Play.Balance ("diamond")));
 	}
 
 	[Fact]

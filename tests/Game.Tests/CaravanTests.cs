@@ -31,10 +31,6 @@ public class CaravanTests
 
 	static JsonNode Stored () => Play.Account () ["data"] ["caravan"];
 
-	static int Balance (string currency) => (int) Play.Account () ["balance"] [currency];
-
-	static string Buttons (Play game) => game.Screen ().Split ('\n').First (line => line.StartsWith ("buttons: "));
-
 	[Fact]
 	public void TheCaravanShowsItsSlotsTheTimerAndTheRenewCost ()
 	{
@@ -45,7 +41,7 @@ public class CaravanTests
 		Assert.Matches ("label timeText: 3:59:5[0-9]", screen);
 		// Four hours left at 10 diamonds an hour, less the seconds gone.
 		Assert.Contains ("label renewCost: 39", screen);
-		Assert.StartsWith ("buttons: slot0, slot1, btnRenew", Buttons (game));
+		Assert.StartsWith ("buttons: slot0, slot1, btnRenew", game.Buttons ());
 		Assert.Equal (Color.grey, Commands.Find ("slot2/HeroCard(Clone)/heroSprite").GetComponent<UISprite> ().color);
 	}
 
@@ -58,12 +54,12 @@ public class CaravanTests
 		using var game = InTheCaravan (account => account ["data"] ["caravan"] ["refreshedTime"] = end.AddSeconds (-14400).ToString ("o"));
 		Assert.Matches ("label timeText: 0:00:0[0-2]", game.Screen ());
 		// Within the last minute the caravan cannot be renewed.
-		Assert.DoesNotContain ("btnRenew", Buttons (game));
+		Assert.DoesNotContain ("btnRenew", game.Buttons ());
 
 		Thread.Sleep (end - DateTime.UtcNow + TimeSpan.FromMilliseconds (100));
 		game.Wait (2);
 		Assert.Matches ("label timeText: 3:59:5[0-9]", game.Screen ());
-		Assert.StartsWith ("buttons: slot0, slot1, slot2, btnRenew", Buttons (game));
+		Assert.StartsWith ("buttons: slot0, slot1, slot2, btnRenew", game.Buttons ());
 		Assert.True (DateTime.Parse ((string) Stored () ["refreshedTime"]).ToUniversalTime () > end);
 		Assert.All (Stored () ["slots"].AsArray (), slot => Assert.True ((bool) slot ["isActive"]));
 	}
@@ -89,8 +85,8 @@ public class CaravanTests
 		game.Tap ("posBtn");
 		game.Wait (2);
 		Assert.Contains ("label gold: 400", game.Screen ());
-		Assert.StartsWith ("buttons: slot1, btnRenew", Buttons (game));
-		Assert.Equal (400, Balance ("gold"));
+		Assert.StartsWith ("buttons: slot1, btnRenew", game.Buttons ());
+		Assert.Equal (400, Play.Balance ("gold"));
 		Assert.Contains (7, Play.Account () ["data"] ["heroes"] ["allHeroes"].AsArray ().Select (hero => (int) hero ["heroID"]));
 		Assert.False ((bool) Stored () ["slots"] [0] ["isActive"]);
 	}
@@ -104,7 +100,7 @@ public class CaravanTests
 		game.Tap ("btnHire");
 		game.Tap ("posBtn");
 		Assert.Contains ("label bodyText: Not enough gold", game.Screen ());
-		Assert.Equal (100, Balance ("gold"));
+		Assert.Equal (100, Play.Balance ("gold"));
 		Assert.Equal (6, Play.Account () ["data"] ["heroes"] ["allHeroes"].AsArray ().Count);
 		Assert.True ((bool) Stored () ["slots"] [0] ["isActive"]);
 	}
@@ -116,9 +112,9 @@ public class CaravanTests
 		game.Tap ("slot1");
 		game.Wait (3);
 		Assert.Contains ("label gold: 1150", game.Screen ());
-		Assert.Equal (1150, Balance ("gold"));
+		Assert.Equal (1150, Play.Balance ("gold"));
 		Assert.Equal ("baus2", Commands.Find ("slot1/Chest(Clone)/chestSprite").GetComponent<UISprite> ().spriteName);
-		Assert.StartsWith ("buttons: slot0, btnRenew", Buttons (game));
+		Assert.StartsWith ("buttons: slot0, btnRenew", game.Buttons ());
 		Assert.False ((bool) Stored () ["slots"] [1] ["isActive"]);
 		Assert.Equal (6, Play.Account () ["data"] ["heroes"] ["allHeroes"].AsArray ().Count);
 	}
@@ -134,8 +130,8 @@ public class CaravanTests
 		game.Tap ("posBtn");
 		game.Wait (3);
 		Assert.Contains ("label diamond: 61", game.Screen ());
-		Assert.Equal (61, Balance ("diamond"));
-		Assert.StartsWith ("buttons: slot0, slot1, slot2, btnRenew", Buttons (game));
+		Assert.Equal (61, Play.Balance ("diamond"));
+		Assert.StartsWith ("buttons: slot0, slot1, slot2, btnRenew", game.Buttons ());
 		Assert.NotEqual (refreshed, (string) Stored () ["refreshedTime"]);
 		Assert.All (Stored () ["slots"].AsArray (), slot => Assert.True ((bool) slot ["isActive"]));
 
@@ -146,7 +142,7 @@ public class CaravanTests
 		game.Tap ("btnRenew");
 		game.Tap ("posBtn");
 		game.Wait (3);
-		Assert.Equal (61, Balance ("diamond"));
+		Assert.Equal (61, Play.Balance ("diamond"));
 		Assert.False ((bool) Stored () ["canUseVideo"]);
 		// The video is used: the next renew only asks for diamonds.
 		game.Tap ("btnRenew");
@@ -173,7 +169,7 @@ public class CaravanTests
 		Assert.DoesNotContain ("Play 3 battles\n", screen);
 		Assert.Contains ("label gold: 1050", screen);
 		Assert.Contains ("label heroExpLabel: 60", screen);
-		Assert.Equal ((1050, 60), (Balance ("gold"), Balance ("heroExp")));
+		Assert.Equal ((1050, 60), (Play.Balance ("gold"), Play.Balance ("heroExp")));
 		Assert.True ((bool) Play.Account () ["data"] ["general"] ["missions"] [0] ["hasEarned"]);
 		Assert.False (game.Shown ("questsAlertIcon"));
 
@@ -202,7 +198,7 @@ public class CaravanTests
 		game.Wait (4);
 		Assert.Contains ("label descriptionLabel: Hire 3 heroes\nlabel expRewardLabel: 20\nlabel coinRewardLabel: 200\n" +
 			"label diamondRewardLabel: 5\nlabel progressLabel: 1/3", game.Screen ());
-		Assert.Equal ((500, 60), (Balance ("gold"), Balance ("heroExp")));
+		Assert.Equal ((500, 60), (Play.Balance ("gold"), Play.Balance ("heroExp")));
 		Assert.Contains ("hire_1", Play.Account () ["earned"].AsArray ().Select (code => (string) code));
 	}
 

@@ -211,7 +211,6 @@ public class DeckScreenTests
 
 		game.Tap ("btnCloseCard");
 		Options (game, Grid (2));
-		Assert.True (game.Shown ("detailsContainer/btnDetails"));
 		game.Tap ("btnDetails");
 		Assert.Equal ("Level 30", game.Text ("ShowCardDescription(Clone)/ActionCard/cardContainer/ActionCardVisual(Clone)/levelLabel"));
 		Assert.False (game.Shown ("upgradeButton"));

@@ -109,7 +109,7 @@ public class HalloweenTests
 		game.Wait (0.5f);
 		Assert.True (game.Shown ("btnFight/fightContainer"));
 		Assert.False (game.Shown ("btnFight/awaitContainer"));
-		Assert.Equal (diamonds - 20, (int) Play.Account () ["balance"] ["diamond"]);
+		Assert.Equal (diamonds - 20, Play.Balance ("diamond"));
 		Assert.Contains ("label diamond: " + (diamonds - 20), game.Screen ());
 
 		game.Tap ("btnFight");
@@ -128,7 +128,7 @@ public class HalloweenTests
 		int diamonds = LocalGameData.CurrencyData.Diamond;
 		game.Tap ("PopupEvent(Clone)/rewardItem");
 		game.Wait (0.5f);
-		Assert.Equal (diamonds + 10, (int) Play.Account () ["balance"] ["diamond"]);
+		Assert.Equal (diamonds + 10, Play.Balance ("diamond"));
 		Assert.Contains ("label progressLabel: 800/300", game.Screen ());
 		Assert.True (game.Shown ("PopupEvent(Clone)/cardsPack"));
 

@@ -138,7 +138,7 @@ public class MainPopupTests
 		game.Tap ("btnAddGold");
 		game.Wait (0.5f);
 		Assert.Contains ("label bodyText: Added 5000 Gold", game.Screen ());
-		Assert.Equal (gold + 5000, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (gold + 5000, Play.Balance ("gold"));
 		Assert.Contains ("label gold: " + (gold + 5000), game.Screen ());
 	}
 
@@ -166,7 +166,7 @@ public class MainPopupTests
 		using var game = Play.Returning (a => a ["data"] ["specialEvent"] ["score"] = 150, seconds: 6);
 		game.Start ("Neo");
 		game.Tap ("PopupNews(Clone)/btnClose");
-		int gold = (int) Play.Account () ["balance"] ["gold"];
+		int gold = Play.Balance ("gold");
 		game.Tap ("Buildings/Events");
 		Assert.Contains ("label progressLabel: 150/100", game.Screen ());
 
@@ -176,7 +176,7 @@ public class MainPopupTests
 		Assert.Contains ("label progressLabel: 50/200", game.Screen ());
 		game.Wait (3);
 		Assert.False (game.Shown ("CurrenciesFeedback(Clone)"));
-		Assert.Equal (gold + 100, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (gold + 100, Play.Balance ("gold"));
 		Assert.Contains ("label gold: " + (gold + 100), game.Screen ());
 	}
 

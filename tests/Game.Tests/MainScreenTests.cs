@@ -40,7 +40,6 @@ public class MainScreenTests
 		using var game = Play.Returning ();
 		game.Wait (1);
 		game.Tap ("TapToStart");
-		Assert.True (game.Shown ("loginPanel/loginBox/btnGuest"));
 		game.Tap ("btnGuest");
 		game.Tap ("btnLogin");
 		Assert.Contains ("label bodyText: Please choose a name", game.Screen ());

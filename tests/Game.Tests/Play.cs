@@ -1,6 +1,7 @@
 // Boots the game through the player's own start in a fresh persistent folder, and plays it with the typed commands.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 using GameSparks.Core;
 using UnityEngine;
@@ -74,6 +75,8 @@ public sealed class Play : IDisposable
 		File.WriteAllText (path, account.ToJsonString ());
 	}
 
+	public static int Balance (string currency) => (int) Account () ["balance"] [currency];
+
 	public void Wait (float seconds) => Host.Run (seconds);
 
 	public void Tap (string name) => Assert.True (Commands.Tap (name), "nothing to tap: " + name);
@@ -96,6 +99,9 @@ public sealed class Play : IDisposable
 	}
 
 	public string Screen () => Commands.Screen ();
+
+	// The screen's line of buttons.
+	public string Buttons () => Screen ().Split ('\n').Single (line => line.StartsWith ("buttons: "));
 
 	/// <summary>
 	/// What the game prints to the console while it does `action`.

@@ -17,8 +17,6 @@ public class StoreTests
 		return game;
 	}
 
-	static int Balance (string currency) => (int) Play.Account () ["balance"] [currency];
-
 	[Fact]
 	public void TheShopBuildingOpensTheStoreWithTheBalanceAndThePacks ()
 	{
@@ -49,7 +47,7 @@ public class StoreTests
 		Assert.Contains ("label goldLabel: 1200", screen);
 		Assert.Contains ("label diamondLabel: 80", screen);
 		Assert.Contains ("label gold: 1200", screen);
-		Assert.Equal ((1200, 80), (Balance ("gold"), Balance ("diamond")));
+		Assert.Equal ((1200, 80), (Play.Balance ("gold"), Play.Balance ("diamond")));
 	}
 
 	[Fact]
@@ -64,7 +62,7 @@ public class StoreTests
 
 		Assert.Equal ("com.batlgame.diamondpack1", billed.product.id);
 		Assert.Contains ("label diamondLabel: 100", game.Screen ());
-		Assert.Equal (100, Balance ("diamond"));
+		Assert.Equal (100, Play.Balance ("diamond"));
 	}
 
 	[Fact]
@@ -86,7 +84,7 @@ public class StoreTests
 		game.Tap ("buyButton");
 		game.Wait (0.5f);
 		Assert.Contains ("label goldLabel: 750", game.Screen ());
-		Assert.Equal (750, Balance ("gold"));
+		Assert.Equal (750, Play.Balance ("gold"));
 		var cards = Play.Account () ["data"] ["deck"] ["allCards"].AsArray ();
 		Assert.Equal (1, (int) cards.Single (card => (int) card ["cardID"] == 7) ["amount"]);
 		Assert.False (Commands.Tap ("Product0"));
@@ -105,7 +103,7 @@ public class StoreTests
 		game.Wait (0.5f);
 
 		Assert.False (Modals.Instance.IsLoading);
-		Assert.Equal (0, Balance ("diamond"));
+		Assert.Equal (0, Play.Balance ("diamond"));
 		var cards = Play.Account () ["data"] ["deck"] ["allCards"].AsArray ();
 		Assert.DoesNotContain (cards, card => (int) card ["cardID"] == 9);
 		Assert.True (Commands.Tap ("Product2"));
@@ -129,7 +127,7 @@ public class StoreTests
 		game.Tap ("RewardButton");
 		game.Wait (0.5f);
 		Assert.Contains ("label goldLabel: 1070", game.Screen ());
-		Assert.Equal (1070, Balance ("gold"));
+		Assert.Equal (1070, Play.Balance ("gold"));
 		Assert.False (Commands.Tap ("RewardButton"));
 
 		// Five minutes on (the cooldown runs on the real clock), the reopened store offers the video again.

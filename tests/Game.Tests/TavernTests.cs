@@ -133,7 +133,7 @@ public class TavernTests
 
 		Assert.False (game.Shown ("HeroInfo"));
 		Assert.Contains ("label diamond: 50", game.Screen ());
-		Assert.Equal (50, (int) Play.Account () ["balance"] ["diamond"]);
+		Assert.Equal (50, Play.Balance ("diamond"));
 		Assert.Contains (Heroes () ["allHeroes"].AsArray (), h => (int) h ["heroID"] == 7);
 		// Owned now: no price, and it can join the team.
 		Assert.Equal ("", game.Text ("Hero7/HeroCardVisual/diamondPriceLabel"));

@@ -19,8 +19,6 @@ public class TutorialTests
 		game.Tap ("ShowTutorialPopup(Clone)/posBtn");
 	}
 
-	static string Buttons (Play game) => game.Screen ().Split ('\n').Single (line => line.StartsWith ("buttons:"));
-
 	/// <summary>
 	/// A new player's first play that stopped at `part` and starts again: on MainScreen, the King tells of the part.
 	/// </summary>
@@ -50,7 +48,7 @@ public class TutorialTests
 		game.Wait (4);
 		King (game, "Welcome to my kingdom! Your heroes wait in the Tavern: tap it.");
 		Assert.False (game.Shown ("TapToStart"));
-		Assert.Equal ("buttons: Tavern", Buttons (game));
+		Assert.Equal ("buttons: Tavern", game.Buttons ());
 		Assert.True (Pointing);
 		Assert.Equal (0, Controller.CurrentTutorialPart);
 	}
@@ -62,7 +60,7 @@ public class TutorialTests
 		game.Tap ("Tavern");
 		game.Wait (0.5f);
 		King (game, "Drag a hero onto another one to swap their places.");
-		Assert.DoesNotContain ("btnBack", Buttons (game));
+		Assert.DoesNotContain ("btnBack", game.Buttons ());
 
 		game.Drag ("Surface0", "Surface1");
 		King (game, "Well done! Now back to the town.");
@@ -71,7 +69,7 @@ public class TutorialTests
 		game.Wait (6);
 		Assert.Equal (new[] { 1, 0, 2, 3, 4, 5 }, Play.Account () ["data"] ["heroes"] ["selectedIndexes"].AsArray ().Select (i => (int) i));
 		King (game, "A caravan has come with heroes for hire. Tap it!");
-		Assert.Equal ("buttons: Caravan", Buttons (game));
+		Assert.Equal ("buttons: Caravan", game.Buttons ());
 	}
 
 	[Fact]
@@ -91,7 +89,7 @@ public class TutorialTests
 		King (game, "Well done! Now back to the town.");
 		Assert.Equal (2, Controller.CurrentTutorialPart);
 		Assert.Equal (6, Play.Account () ["data"] ["heroes"] ["allHeroes"].AsArray ().Count);
-		Assert.Equal (1000, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (1000, Play.Balance ("gold"));
 		game.Tap ("btnBack");
 		game.Wait (6);
 		King (game, "The blacksmith forges new cards. Tap the forge!");
@@ -130,7 +128,7 @@ public class TutorialTests
 	{
 		using var game = AtPart (3, "Your army is ready. To the arena!");
 		game.Wait (0.1f);
-		Assert.Equal ("buttons: Gameplay", Buttons (game));
+		Assert.Equal ("buttons: Gameplay", game.Buttons ());
 		game.Tap ("Gameplay");
 		game.Wait (6);
 		Assert.Equal (SceneLoader.sceneGameplay, SceneManager.GetActiveScene ().name);
@@ -168,8 +166,8 @@ public class TutorialTests
 		Assert.False (LocalGameData.GeneralData.FirstPlay);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.Equal (6, Controller.CurrentTutorialPart);
-		Assert.Contains ("btnBack", Buttons (game));
-		Assert.Contains ("Gameplay, Tavern", Buttons (game));
+		Assert.Contains ("btnBack", game.Buttons ());
+		Assert.Contains ("Gameplay, Tavern", game.Buttons ());
 
 		using var again = new Play (game.DataDir);
 		again.Wait (7);
@@ -200,22 +198,22 @@ public class TutorialTests
 		game.Tap ("Quests/btnClose");
 		game.Tap ("btnBack");
 		game.Wait (6);
-		Assert.Equal ("buttons: Tavern", Buttons (game));
+		Assert.Equal ("buttons: Tavern", game.Buttons ());
 		game.Tap ("Tavern");
 		game.Wait (0.5f);
 		King (game, "Open this hero's info and upgrade it. The gold is on me!");
 		game.Tap ("Surface0/buttonInfo");
 		game.Wait (0.1f);
 		Assert.False (Commands.Tap ("HeroInfo/btnClose"));
-		int gold = (int) Play.Account () ["balance"] ["gold"];
+		int gold = Play.Balance ("gold");
 		game.Tap ("upgradeButton");
 		game.Wait (1);
 
 		Assert.Equal (1, (int) Play.Account () ["data"] ["heroes"] ["levels"] [0] ["level"]);
-		Assert.Equal (gold, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (gold, Play.Balance ("gold"));
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (game.Shown ("HeroInfo"));
-		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+		Assert.Contains ("btnBack, btnProfile, btnStore", game.Buttons ());
 
 		// The Tavern as outside the tutorial: the next upgrade is paid, and the description closes.
 		game.Tap ("Surface1/buttonInfo");
@@ -224,7 +222,7 @@ public class TutorialTests
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (1);
 		Assert.Equal (1, (int) Play.Account () ["data"] ["heroes"] ["levels"] [1] ["level"]);
-		Assert.Equal (gold - 100, (int) Play.Account () ["balance"] ["gold"]);
+		Assert.Equal (gold - 100, Play.Balance ("gold"));
 		game.Tap ("HeroInfo/btnClose");
 		Assert.False (game.Shown ("HeroInfo"));
 	}
@@ -266,7 +264,7 @@ public class TutorialTests
 		Assert.Contains (Play.Account () ["data"] ["deck"] ["levels"].AsArray (), c => (int) c ["level"] == 1);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (Pointing);
-		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+		Assert.Contains ("btnBack, btnProfile, btnStore", game.Buttons ());
 	}
 
 	[Fact]
@@ -277,9 +275,9 @@ public class TutorialTests
 		game.Wait (6);
 		Assert.False (Modals.Instance.HasInitTutorial);
 		Assert.False (Pointing);
-		Assert.Contains ("btnConfig, btnProfile, btnBack, btnStore", Buttons (game));
+		Assert.Contains ("btnConfig, btnProfile, btnBack, btnStore", game.Buttons ());
 		game.Tap ("Blacksmith");
 		game.Wait (1);
-		Assert.Contains ("btnBack, btnProfile, btnStore", Buttons (game));
+		Assert.Contains ("btnBack, btnProfile, btnStore", game.Buttons ());
 	}
 }
