@@ -144,8 +144,7 @@ public class TutorialTests
 		Assert.Subset (Controller.tutorialArena.initialCards.ToHashSet (), hand.ToHashSet ());
 
 		// The clock ends the battle; closing its result leads to the town and the nickname.
-		BattleTests.Until (() => again.Shown ("Result/defeat/btnClose") || again.Shown ("Result/victory/btnClose"), 200);
-		again.Tap (again.Shown ("Result/victory") ? "victory/btnClose" : "defeat/btnClose");
+		again.Tap (BattleTests.Result (again) + "/btnClose");
 		again.Wait (7);
 		Assert.Equal (5, Controller.CurrentTutorialPart);
 		King (again, "What a battle! Now tell me your name.");
