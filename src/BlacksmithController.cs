@@ -31,7 +31,8 @@ public class BlacksmithController : BlacksmithElement {
     private void OnDisable() {
         // If OnDisable runs before InitForges has passed its first frame, updateInfos is still
         // null here.
-        StopCoroutine(updateInfos);
+        if (updateInfos != null)
+            StopCoroutine(updateInfos);
     }
 
 	void Start () {
@@ -169,9 +170,8 @@ public class BlacksmithController : BlacksmithElement {
                         DateTime endTime = Singleton<Modals>.Instance.HasInitTutorial
                             ? data[i].PurchaseTime.AddHours(4) : data[i].FinishJobTime;
                         var timeLeft = endTime - DateTime.UtcNow;
-                        // Hours ignores whole days, so a job with more than 24 hours left shows
-                        // only the remainder. For example, 26h 5m left shows "02:05".
-                        manager.view.SmithTimeLabels[i].text = string.Format("{0:00}:{1:00}", timeLeft.Hours, timeLeft.Minutes);
+                        // Whole hours, days included: 26h 5m left shows "26:05".
+                        manager.view.SmithTimeLabels[i].text = string.Format("{0:00}:{1:00}", (int)timeLeft.TotalHours, timeLeft.Minutes);
                     }
                 }
             }
@@ -259,6 +259,7 @@ public class BlacksmithController : BlacksmithElement {
             }
             else {
                 Debug.Log("NO UNLOCK!!!");
+                Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
             }
         });
     }

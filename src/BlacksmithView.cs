@@ -58,7 +58,7 @@ public class BlacksmithView : BlacksmithElement {
     /// </summary>
     public IEnumerator UnlockAnim(Vector3 _pos) {
         yield return new WaitForSeconds(.4f);
-        var go = Instantiate(unlockParticles[1], _pos, Quaternion.identity);
+        var go = Instantiate(unlockParticles[0], _pos, Quaternion.identity);
         Destroy(go, 2f);
         yield return new WaitForSeconds(.1f);
         var go2 = Instantiate(unlockParticles[1], _pos, Quaternion.identity);

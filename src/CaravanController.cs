@@ -222,7 +222,7 @@ public class CaravanController : CaravanElement
             Modals.ShowLoadingPopup();
             new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((e) => {
                 // Only a "hero" result updates the UI. On an error or any other result the loading
-                // popup is left open.
+                // popup is closed and a warning is shown.
                 if (!e.HasErrors && e.ScriptData.GetString("result") == "hero")
                 {
                     canClose = false;
@@ -251,6 +251,11 @@ public class CaravanController : CaravanElement
                     manager.view.CheckHiredHeroes();
                     Modals.CloseLoading();
                 }
+                else
+                {
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
+                }
             });
         }
     }
@@ -269,7 +274,7 @@ public class CaravanController : CaravanElement
             // The request sends curClickedHero and not index; ClickedSlot sets both to the same
             // value before calling this.
             new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((e) => {
-                // As with hiring, only a "chest" result closes the loading popup.
+                // As with hiring, only a "chest" result updates the UI; anything else warns.
                 if (!e.HasErrors && e.ScriptData.GetString("result") == "chest")
                 {
                     LocalGameData.CaravanData.FromGSData("caravan", e.ScriptData);
@@ -277,6 +282,11 @@ public class CaravanController : CaravanElement
                     SoundManager.Instance.PlayCoinSound(1f);
                     StartCoroutine(manager.view.CoinsAnim(curClickedHero));
                     Modals.CloseLoading();
+                }
+                else
+                {
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
         }
@@ -343,6 +353,11 @@ public class CaravanController : CaravanElement
                 AnalyticsController.Instance.TrackCaravanRefresh("Diamond");
 
                 Modals.CloseLoading();
+            }
+            else
+            {
+                Modals.CloseLoading();
+                Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
             }
         });
     }

@@ -140,8 +140,8 @@ public class CardBoosterViewController : BlacksmithElement {
         borderSprite.color = boosterColors[_clickedBooster];
         glowSprite.color = glowColors[_clickedBooster];
 
-        int time = LocalGameData.MetaData.ForgeBoostersMetadata[_clickedBooster].Interval.Hours;
-        // A zero-hour interval is shown as "-". Days in the interval are not shown.
+        int time = (int)LocalGameData.MetaData.ForgeBoostersMetadata[_clickedBooster].Interval.TotalHours;
+        // A zero-hour interval is shown as "-". Days count as 24 hours each.
         timeLabel.text = time != 0 ? time + "H" : "-";
 
         // Booster Description Display
@@ -216,12 +216,15 @@ public class CardBoosterViewController : BlacksmithElement {
                             break;
                     }
 
-                    if (manager.controller.ForgeObjList != null || manager.controller.ForgeObjList.Count > 0) {
+                    if (manager.controller.ForgeObjList != null && manager.controller.ForgeObjList.Count > 0) {
                         manager.controller.UpdateForgeInfos();
                     }
-                    // The loading popup closes only on success. If the request has errors, it
-                    // stays open.
                     Modals.CloseLoading();
+                }
+                else {
+                    // On errors the loading popup is closed and a warning is shown.
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
         }

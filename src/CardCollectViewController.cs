@@ -94,6 +94,10 @@ public class CardCollectViewController : BlacksmithElement {
                     OpenCollectPanel(cardsIDs.ToList());
                     StoreNewCards(cardsIDs);
                 }
+                else {
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
+                }
             });
 
             if (!LocalGameData.GeneralData.FirstPlay) {
@@ -120,6 +124,10 @@ public class CardCollectViewController : BlacksmithElement {
                 LocalGameData.BlacksmithData.FromGSData("blacksmith", x.ScriptData);
 
                 OnCollectBoosters();
+            }
+            else {
+                Modals.CloseLoading();
+                Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
             }
         });
     }

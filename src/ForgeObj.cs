@@ -187,8 +187,8 @@ public class ForgeObj : MonoBehaviour {
         if (_forgeStatus == ForgeObj.ForgeStatus.FORGING) {
             var time = TimeSpan.FromSeconds(totalSeconds);
             timeLabel.text = string.Format("{0:00}:{1:00}:{2:00}",
-                time.Hours, time.Minutes, time.Seconds);
-            SmithTimeLabel.text = string.Format("{0:00}:{1:00}", time.Hours, time.Minutes);
+                (int) time.TotalHours, time.Minutes, time.Seconds);
+            SmithTimeLabel.text = string.Format("{0:00}:{1:00}", (int) time.TotalHours, time.Minutes);
             // The rush price grows with the time left: 2.5 hours at 10 per hour floors to 25
             // diamonds.
             DiamondsCost = Mathf.FloorToInt((float) time.TotalHours *

@@ -31,6 +31,13 @@ public class BlacksmithTests
 
 	static int Copies (int cardId) => (int) Play.Account () ["data"] ["deck"] ["allCards"].AsArray ().Single (c => (int) c ["cardID"] == cardId) ["amount"];
 
+	// A request that failed closes the loading popup and says so.
+	static void Warned (Play game)
+	{
+		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
+		Assert.False (Modals.Instance.IsLoading);
+	}
+
 	[Fact]
 	public void FiveForgesTheFirstSelectedLocksOnTheLockedOnesTheForgingOnesCountingAndARefreshEveryMinute ()
 	{
@@ -53,6 +60,15 @@ public class BlacksmithTests
 		game.Wait (60);
 		Assert.Matches ("label smithTime1: 00:0[89]", game.Screen ());
 		Assert.True (game.Shown ("forgeAnim1"));
+	}
+
+	[Fact]
+	public void AJobWithMoreThanADayLeftShowsAllItsHours ()
+	{
+		using var game = InBlacksmith (account => Forging (account, 0, 2, 26 * 3600 + 300));
+		var screen = game.Screen ();
+		Assert.Matches ("label timeLabel: 26:0[45]:\\d\\d", screen);
+		Assert.Matches ("label smithTime1: 26:0[45]", screen);
 	}
 
 	[Fact]
@@ -130,6 +146,20 @@ public class BlacksmithTests
 	}
 
 	[Fact]
+	public void ABoosterThatFailsToStartWarnsAndPaysNothing ()
+	{
+		using var game = InBlacksmith ();
+		game.Tap ("btnForge");
+		game.Tap ("booster2");
+		game.Tap ("forgeButton");
+		Commands.Network (false);
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (1);
+		Warned (game);
+		Assert.Equal (1000, Play.Balance ("gold"));
+	}
+
+	[Fact]
 	public void RushPaysTheDiamondsShownAndOpensTheCollect ()
 	{
 		using var game = InBlacksmith (account => Forging (account, 0, 2, 28800));
@@ -142,6 +172,18 @@ public class BlacksmithTests
 		Assert.Equal (21, Play.Balance ("diamond"));
 		Assert.True (game.Shown ("collectCard4"));
 		Assert.Equal (-1, (int) Forge (Play.Account (), 0) ["boosterType"]);
+	}
+
+	[Fact]
+	public void ARushThatFailsWarnsAndPaysNothing ()
+	{
+		using var game = InBlacksmith (account => Forging (account, 0, 2, 3600));
+		game.Tap ("btnFinishNow");
+		Commands.Network (false);
+		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
+		game.Wait (1);
+		Warned (game);
+		Assert.Equal (100, Play.Balance ("diamond"));
 	}
 
 	[Fact]
@@ -196,6 +238,17 @@ public class BlacksmithTests
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (2);
 		Assert.Matches ("label timeLabel: 03:59:5\\d", game.Screen ());
+	}
+
+	[Fact]
+	public void ACollectThatFailsWarnsAndKeepsThePack ()
+	{
+		using var game = InBlacksmith (account => Forging (account, 0, 2, -60));
+		Commands.Network (false);
+		game.Tap ("btnCollect");
+		game.Wait (1);
+		Warned (game);
+		Assert.True (game.Shown ("btnCollect"));
 	}
 
 	[Fact]

@@ -31,6 +31,13 @@ public class CaravanTests
 
 	static JsonNode Stored () => Play.Account () ["data"] ["caravan"];
 
+	// A request that failed closes the loading popup and says so.
+	static void Warned (Play game)
+	{
+		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
+		Assert.False (Modals.Instance.IsLoading);
+	}
+
 	[Fact]
 	public void TheCaravanShowsItsSlotsTheTimerAndTheRenewCost ()
 	{
@@ -62,6 +69,17 @@ public class CaravanTests
 		Assert.StartsWith ("buttons: slot0, slot1, slot2, btnRenew", game.Buttons ());
 		Assert.True (DateTime.Parse ((string) Stored () ["refreshedTime"]).ToUniversalTime () > end);
 		Assert.All (Stored () ["slots"].AsArray (), slot => Assert.True ((bool) slot ["isActive"]));
+	}
+
+	[Fact]
+	public void WhenTheTimerEndsWithTheNetworkDownTheRefreshFailsWithAWarning ()
+	{
+		var end = DateTime.UtcNow.AddSeconds (2);
+		using var game = InTheCaravan (account => account ["data"] ["caravan"] ["refreshedTime"] = end.AddSeconds (-14400).ToString ("o"));
+		Commands.Network (false);
+		Thread.Sleep (end - DateTime.UtcNow + TimeSpan.FromMilliseconds (100));
+		game.Wait (2);
+		Warned (game);
 	}
 
 	[Fact]
@@ -106,6 +124,20 @@ public class CaravanTests
 	}
 
 	[Fact]
+	public void AHireThatFailsWarnsAndPaysNothing ()
+	{
+		using var game = InTheCaravan ();
+		game.Tap ("slot0");
+		game.Wait (1);
+		game.Tap ("btnHire");
+		Commands.Network (false);
+		game.Tap ("posBtn");
+		game.Wait (1);
+		Warned (game);
+		Assert.Equal (1000, Play.Balance ("gold"));
+	}
+
+	[Fact]
 	public void AChestGivesItsCoinsAndShowsOpened ()
 	{
 		using var game = InTheCaravan ();
@@ -117,6 +149,17 @@ public class CaravanTests
 		Assert.StartsWith ("buttons: slot0, btnRenew", game.Buttons ());
 		Assert.False ((bool) Stored () ["slots"] [1] ["isActive"]);
 		Assert.Equal (6, Play.Account () ["data"] ["heroes"] ["allHeroes"].AsArray ().Count);
+	}
+
+	[Fact]
+	public void AChestThatFailsWarnsAndStaysClosed ()
+	{
+		using var game = InTheCaravan ();
+		Commands.Network (false);
+		game.Tap ("slot1");
+		game.Wait (1);
+		Warned (game);
+		Assert.True ((bool) Stored () ["slots"] [1] ["isActive"]);
 	}
 
 	[Fact]
@@ -147,6 +190,19 @@ public class CaravanTests
 		// The video is used: the next renew only asks for diamonds.
 		game.Tap ("btnRenew");
 		Assert.Contains ("label posBtnText: Yes", game.Screen ());
+	}
+
+	[Fact]
+	public void ARenewThatFailsWarnsAndPaysNothing ()
+	{
+		using var game = InTheCaravan ();
+		game.Tap ("btnRenew");
+		game.Tap ("negBtn");
+		Commands.Network (false);
+		game.Tap ("posBtn");
+		game.Wait (1);
+		Warned (game);
+		Assert.Equal (100, Play.Balance ("diamond"));
 	}
 
 	[Fact]

@@ -95,7 +95,10 @@ namespace Game.Backend.DataModels
             {
                 if (x.HasErrors)
                 {
-                    // On error the existing data stays and OnRefresh is never called.
+                    // On error the existing data stays and OnRefresh is never called; the
+                    // caller's loading popup is closed and a warning is shown.
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                     return;
                 }
                 FromGSData("data", x.ScriptData);
