@@ -33,6 +33,7 @@ public class ActionPointsHandler : MonoBehaviour
 			return m_actionPoints * 10f;
 		}
 		set {
+			value = Mathf.Clamp01 (value);
 			// Listeners fire only when the whole displayed point changes, e.g. 0.34 to 0.36 stays
 			// at 3 and fires nothing.
 			if (Mathf.FloorToInt (value * 10f) != currentAPValue) {

@@ -142,7 +142,7 @@ public class CardModel : MonoBehaviour
         string output = string.Format("\"cardID\":{0},\"spriteName\":\"{1}\",\"cardType\":\"{2}\",\"teamTarget\":\"{3}\",\"targetType\":\"{4}\",\"negativeHighlight\":\"{5}\",\"persistentEffect\":{6},\"defaultApCost\":{7},\"attackType\":\"{8}\",\"rarity\":\"{9}\",\"isBlocked\":{10},\"visualEffects\":[{11}]",
             cardID, spriteName, cardType, teamTarget,
             targetType, negativeHighlight.ToString().ToLower(), PersistentEffect.ToString().ToLower(),
-            m_apCost, attackType, rarity, isBlocked.ToString().ToLower(), visualEffects.Length > 0 ? visualEffects.Select(x => x.name).Aggregate((x, y) => x + "," + y) : string.Empty);
+            m_apCost, attackType, rarity, isBlocked.ToString().ToLower(), visualEffects.Length > 0 ? visualEffects.Select(x => x != null ? x.name : "null").Aggregate((x, y) => x + "," + y) : string.Empty);
 
         print("{" + output + "}");
 

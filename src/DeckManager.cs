@@ -343,7 +343,7 @@ public class DeckManager : MonoBehaviour
         if (autoDrawCall) {
             autoDrawCall = false;
             timeToDraw = 0;
-            DrawNextCard(-1, false);
+            DrawNextCard(-1, false, null, true);
         }
     }
 
@@ -381,7 +381,7 @@ public class DeckManager : MonoBehaviour
         if (ActionPointsHandler.instance.actionPoints < 1 && !_autoDrawCall)
             return;
 
-        if (deckCards.Count > 0 && System.Array.Exists(handCards, x => x == null))
+        if (deckCards.Count > 0 && handCards.Take(cardsSlots.Length).Any(x => x == null))
         {
             if (_slot == null)
                 _slot = GetNextEmptySlot();

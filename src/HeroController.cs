@@ -318,7 +318,9 @@ public class HeroController : Photon.PunBehaviour
 			return;
 		}
 
-		heroModel.actionPointsHandler.AddAP (-1);
+		if (hasCost) {
+			heroModel.actionPointsHandler.AddAP (-1);
+		}
 		SwapManager.instance.SwapHero (hero1, hero2);
 	}
 

@@ -315,17 +315,17 @@ public class HeroModel : Photon.PunBehaviour
                     if (onDeath != null) {
                         onDeath (this);
                     }
-                    isDead = true;
-                    isKnockedOut = true;
+                    m_isDead = true;
+                    m_isKnockedOut = true;
                 } else {
                     if (onKnockout != null) {
                         onKnockout ();
                     }
-                    isKnockedOut = true;
+                    m_isKnockedOut = true;
                 }
             }
         } else {            
-            bodyHP -= change;
+            m_bodyHP -= change;
             if (OnHpChange != null) {
                 OnHpChange (change, effectType);
             }
@@ -333,8 +333,8 @@ public class HeroModel : Photon.PunBehaviour
                 if (onDeath != null) {
                     onDeath (this);
                 }
-                isDead = true;
-                isKnockedOut = true;
+                m_isDead = true;
+                m_isKnockedOut = true;
             }
         }
     }
@@ -622,7 +622,7 @@ public class HeroModel : Photon.PunBehaviour
 		}
 
     #region SYNCHRONOUS LOAD
-		GameObject heroModel = Instantiate (Resources.Load ("Heroes/Hero" + heroID)) as GameObject;
+		GameObject heroModel = Instantiate (Resources.Load ("Heroes/Hero" + newHeroID)) as GameObject;
 
 		heroApperance = heroModel;
 		loadedHeroStats = heroModel.GetComponent<HeroStats> ();

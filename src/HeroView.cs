@@ -218,6 +218,8 @@ public class HeroView : MonoBehaviour {
 		// routine is still returning the hero to idle.
 		heroModel.isAttacking = false;
 		yield return new WaitForSecondsRealtime (1f);
+		if (heroModel.isAttacking)
+			yield break;
 		if (!heroModel.isDead)
 		{
 			PlayAnimation ("Idle");

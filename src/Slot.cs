@@ -374,12 +374,14 @@ public class Slot : MonoBehaviour
 
             if (TargetManager.mouseDownSlot.heroController.heroModel.isDead)
             {
+                ClearSwap();
                 return;
             }
 
             // A front-row hero cannot be dragged onto a dead hero in the back row.
             if (TargetManager.mouseDownSlot.SlotID <= 2 && TargetManager.mouseOverSlot.SlotID >= 3 && TargetManager.mouseOverSlot.heroController.heroModel.isDead)
             {
+                ClearSwap();
                 return;
             }
 

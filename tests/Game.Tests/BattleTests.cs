@@ -274,6 +274,15 @@ public class BattleTests
 		game.Drag ("T1/Slot4", "T1/Slot3");
 		Until (() => Slot (1, 3).heroModel == neighbour, 3);
 		Assert.Equal (fallen, Slot (1, 4).heroModel);
+		// A drag from the dead hero, or from the front row onto it, moves nobody and leaves no drag behind: a tap on a
+		// hero that could swap with the slot dragged over then moves nobody either.
+		var heroes = Table.t1.Select (slot => slot.heroModel).ToArray ();
+		game.Drag ("T1/Slot4", "T1/Slot3");
+		game.Tap ("T1/Slot0");
+		game.Drag ("T1/Slot1", "T1/Slot4");
+		game.Tap ("T1/Slot5");
+		game.Wait (2);
+		Assert.Equal (heroes, Table.t1.Select (slot => slot.heroModel));
 	}
 
 	[Fact]
@@ -344,8 +353,14 @@ public class BattleTests
 		});
 		var before = Play.Account ();
 		Started ();
+		// Each enemy is knocked out once before it dies.
+		var knockouts = Table.t2.ToDictionary (slot => slot.heroModel, slot => 0);
+		foreach (var hero in knockouts.Keys.ToArray ()) {
+			hero.onKnockout += () => knockouts [hero]++;
+		}
 		Playing (4, Living, () => Fsm.state == FSMState.EndMatch, 110);
 		Assert.All (Table.t2, slot => Assert.True (slot.heroModel.isDead));
+		Assert.All (knockouts.Values, count => Assert.Equal (1, count));
 		game.Wait (2.5f);
 		Assert.True (game.Shown ("Result/victory"));
 		Assert.False (game.Shown ("Result/defeat"));
