@@ -67,7 +67,7 @@ public class ConfigViewController : MainScreenElement
         recoverIdLabel.text = Localization.Get("ViewRecoverId");
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         creditsSV.onDragStarted -= OnDraggedSV;
     }
@@ -249,6 +249,10 @@ public class ConfigViewController : MainScreenElement
                     LocalGameData.PersonalData.PlayerName = _input.value;
                     _go.SetActive(false);
                     UIUtils.SetButtonChildrenStates(btnChangeName, true, false);
+                }
+                else
+                {
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
         }

@@ -229,12 +229,11 @@ public class DeckScreenController : DeckScreenElement
     private void OnClickUseCard(DeckCard deckCard)
     {
         var nextSlot = GetNextEmptySlot();
+        // Scroll position is saved so it can be restored after slot picking or the placement ends.
+        _sViewLocalY = manager.model.SView.transform.localPosition.y;
+        _sViewOffsetY = manager.model.SView.panel.clipOffset.y;
         if (nextSlot == null)
         {
-            // Scroll position is saved so it can be restored after slot picking ends.
-            _sViewLocalY = manager.model.SView.transform.localPosition.y;
-            _sViewOffsetY = manager.model.SView.panel.clipOffset.y;
-            
             var cards = manager.model.CardsGrid.GetComponentsInChildren<DeckCard>(true);
 
             foreach (var card in cards)
@@ -367,17 +366,22 @@ public class DeckScreenController : DeckScreenElement
             }
         }
 
-        // The scene changes only after the selected-deck request succeeds; on error the loading
-        // popup stays.
+        // The scene changes only after the selected-deck request succeeds and no deck update has
+        // failed (a failure closes the loading popup); on error the player is warned and stays.
         new LogEventRequest()
             .SetEventKey("UPDATE_SELECTED_DECK")
             .SetEventAttribute("deckIndex", curDeck)
             .Send(x =>
             {
-                if (!x.HasErrors)
+                if (!x.HasErrors && Modals.Instance.IsLoading)
                 {
                     LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
                     ChangeScene();
+                }
+                else
+                {
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
     }
@@ -393,6 +397,11 @@ public class DeckScreenController : DeckScreenElement
                 if (!x.HasErrors)
                 {
                     LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
+                }
+                else
+                {
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
     }

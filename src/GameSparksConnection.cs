@@ -277,6 +277,7 @@ public class GameSparksConnection : MonoBehaviour
     private IEnumerator LoadDataFromAuthenticationResponse(AuthenticationResponse response, bool isRecovery = false)
     {
         hasInit = true;
+        IsPlayerDataLoaded = false;
         LocalGameData.GeneralData.SetUserID(response.UserId);
         LocalGameData.PersonalData.PlayerName = response.DisplayName;
 

@@ -46,13 +46,13 @@ public class HeroCardVisual : MonoBehaviour
 
         // Price and stars are exclusive: showing the price hides the stars.
         ShowHidePrice(!isOwned);
+        // Greys every child sprite of an unowned hero, and sets an owned hero's back to white.
+        foreach(var sprite in gameObject.GetComponentsInChildren<UISprite>())
+        {
+            sprite.color = isOwned ? Color.white : Color.gray;
+        }
         if (!isOwned)
         {
-            // Greys every child sprite of an unowned hero; nothing here sets the colour back.
-            foreach(var sprite in gameObject.GetComponentsInChildren<UISprite>())
-            {
-                sprite.color = Color.gray;
-            }
             // Price depends only on rarity; any other rarity leaves no price set.
             switch (stats.rarity)
             {

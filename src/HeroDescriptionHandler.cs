@@ -208,7 +208,7 @@ public class HeroDescriptionHandler : MonoBehaviour
         {
             // Reduction is the damage factor: 0.75 shows 25% resisted, 1.2 a 20% weakness, 1.0
             // shows Immune.
-            int _reductionIndex = Mathf.FloorToInt((1f - _resistences[i].reduction) * 100f);
+            int _reductionIndex = Mathf.RoundToInt((1f - _resistences[i].reduction) * 100f);
             if (_reductionIndex > 0)
                 resistenceUIContents.Append("[34130AFF]" + _reductionIndex + "% ");
             else if (_reductionIndex < 0)
@@ -394,7 +394,8 @@ public class HeroDescriptionHandler : MonoBehaviour
                   }
                   else
                   {
-                      // On error the loading popup stays open.
+                      // On error the popup closes, as on a failed purchase.
+                      Close();
                       Debug.Log(x.JSONString);
                   }
               });

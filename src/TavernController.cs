@@ -383,7 +383,7 @@ public class TavernController : TavernElement
             }
 
 
-            currentFaction = grouped[0].Key;
+            currentFaction = factionPlates[0].Faction;
 
         }
 

@@ -32,8 +32,10 @@ public class TutorialTavernHandler : TavernElement
             manager.controller.Surfaces[i].GetComponent<BoxCollider>().enabled = false;
 
         manager.controller.Surfaces[0].ButtonInfo.gameObject.SetActive(true);
-        EventDelegate.Add(manager.controller.Surfaces[0].ButtonInfo.onClick,
-                          new EventDelegate.Callback(() => OnClickInfo()));
+        // Called again once the description is open: the info button has had its step by then.
+        if (!manager.view.PanelInfo.activeSelf)
+            EventDelegate.Add(manager.controller.Surfaces[0].ButtonInfo.onClick,
+                              new EventDelegate.Callback(OnClickInfo));
         EventDelegate.Set(heroDescUpgradeButton.onClick,
                           new EventDelegate.Callback(() => OnClickUpgrade()));
 
@@ -69,10 +71,8 @@ public class TutorialTavernHandler : TavernElement
 
     private void OnClickInfo()
     {
-        // A new lambda is not the delegate added earlier, so this call may leave the original
-        // handler attached.
         EventDelegate.Remove(manager.controller.Surfaces[0].ButtonInfo.onClick,
-                             new EventDelegate.Callback(() => OnClickInfo()));
+                             new EventDelegate.Callback(OnClickInfo));
         TutorialManager.Instance.controller.Step();
     }
 

@@ -72,7 +72,7 @@ public class UpgradeCard : MonoBehaviour {
         costLabel.text = _cardLevel >= 29 ? LocalizationManager.GetKeys(LangKeys.Max) : $"{upgradeValue}";
 
         //Progress bar
-        var cardDivision = Mathf.Clamp01((float) cardAmount / requiredAmount);
+        var cardDivision = Mathf.Clamp01((float) cardAmount / Mathf.Max(requiredAmount, 1));
         barProgress.value = cardDivision;
 
         // The button appears only once the required number of copies is reached.

@@ -246,4 +246,24 @@ public class DeckScreenTests
 		Assert.True (later.Shown (Slot (0, 6)));
 		Assert.True (later.Shown (Slot (9, 6)));
 	}
+
+	[Fact]
+	public void ASaveThatFailsOnTheWayOutWarnsAndTheNextBackSavesTheDeck ()
+	{
+		using var game = DeckScreen (account => SetDeck (account, 0, 1, 1, 2, 2, 3, 3, 4, 4, 5, -1));
+		Options (game, Grid (6));
+		game.Tap ("btnUse");
+		Commands.Network (false);
+		game.Tap ("btnBack");
+		game.Wait (0.2f);
+		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
+		Assert.False (Modals.Instance.IsLoading);
+		Commands.Network (true);
+		game.Tap ("posBtn");
+
+		game.Tap ("btnBack");
+		game.Wait (0.2f);
+		Assert.Equal (SceneLoader.sceneLoading, SceneManager.GetActiveScene ().name);
+		Assert.Equal (new[] { 1, 1, 2, 2, 3, 3, 4, 4, 5, 6 }, Deck (0) ["cardData"].AsArray ().Select (id => (int) id));
+	}
 }

@@ -57,6 +57,11 @@ public class TavernTests
 		Assert.Equal ("250", game.Text ("Hero7/HeroCardVisual/diamondPriceLabel"));
 		Assert.Equal ("2000", game.Text ("Hero18/HeroCardVisual/diamondPriceLabel"));
 		Assert.Equal (Color.gray, Commands.Find ("Hero7/HeroCardVisual/heroSprite").GetComponent<UISprite> ().color);
+
+		// Leaving saves the team with the neutral faction the plate shows.
+		game.Tap ("Heading/btnBack");
+		game.Wait (0.1f);
+		Assert.Equal ("NEUTRAL", (string) Heroes () ["chosenFaction"]);
 	}
 
 	[Fact]

@@ -203,6 +203,9 @@ public class TutorialTests
 		King (game, "Open this hero's info and upgrade it. The gold is on me!");
 		game.Tap ("Surface0/buttonInfo");
 		game.Wait (0.1f);
+		// A second tap on the info button leaves the tutorial at the upgrade.
+		game.Tap ("Surface0/buttonInfo");
+		Assert.True (Modals.Instance.HasInitTutorial);
 		Assert.False (Commands.Tap ("HeroInfo/btnClose"));
 		int gold = Play.Balance ("gold");
 		game.Tap ("upgradeButton");

@@ -44,6 +44,10 @@ namespace Game.Backend
                 {
                     field.SetValue(obj, gsData.GetFloat(field.Name).Value);
                 }
+                else if (field.FieldType == typeof(double))
+                {
+                    field.SetValue(obj, gsData.GetDouble(field.Name).Value);
+                }
                 else if (field.FieldType == typeof(bool))
                 {
                     field.SetValue(obj, gsData.GetBoolean(field.Name));

@@ -55,6 +55,11 @@ namespace Game.Backend.DataModels
                                       // flags throws on the index.
                                       if (i == text.Count - 1)
                                       {
+                                          // A disabled last language leaves the comma before it.
+                                          if (!enabledLocalizations[i])
+                                          {
+                                              sb.Length--;
+                                          }
                                           sb.Append("\n");
 
                                           break;
