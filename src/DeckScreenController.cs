@@ -401,7 +401,6 @@ public class DeckScreenController : DeckScreenElement
                 else
                 {
                     Modals.CloseLoading();
-                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
     }
