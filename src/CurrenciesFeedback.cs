@@ -24,6 +24,8 @@ public class CurrenciesFeedback : MonoBehaviour
     
 	private List<GameObject> iconsList = new List<GameObject>();
 	private List<GameObject> particlesList = new List<GameObject>();
+	private Dictionary<Transform, Transform> originParents = new Dictionary<Transform, Transform>();
+	private int runningAnimations;
 
 	void Awake()
 	{
@@ -71,7 +73,11 @@ public class CurrenciesFeedback : MonoBehaviour
 	private IEnumerator CurrencyAnimation(int val, int currencyIndex, Vector3 initPos, GameObject targetObj)
 	{
 		var targetContainer = targetObj.transform.parent;
-		var targetOriginParent = targetContainer.parent;
+		// A container that an earlier animation still holds keeps the parent recorded then.
+		if (targetContainer.parent != transform)
+			originParents[targetContainer] = targetContainer.parent;
+		var targetOriginParent = originParents[targetContainer];
+		runningAnimations++;
 		FocusCurrency(targetContainer.gameObject, transform);
 
         // Index 3 also shows playerExpContainer for the length of the animation.
@@ -156,7 +162,9 @@ public class CurrenciesFeedback : MonoBehaviour
 		// call reactivates it through Modals.
 		yield return new WaitForSeconds(0.25f);
 
-		gameObject.SetActive(false);
+		// Only the last running animation hides the object, since hiding stops the others too.
+		if (--runningAnimations == 0)
+			gameObject.SetActive(false);
 	}
 
 	/// <summary>

@@ -118,8 +118,8 @@ public class QuestItem : MonoBehaviour
 
 
     /// <summary>
-    /// Items that are not complete ignore clicks. The loading popup closes only on success; on
-    /// error it is left open and the response is just logged.
+    /// Items that are not complete ignore clicks. On error the loading popup closes, the response
+    /// is logged and a warning is shown, so the quest can be collected again.
     /// </summary>
     public void OnClickedQuestItem()
     {
@@ -152,6 +152,8 @@ public class QuestItem : MonoBehaviour
                 else
                 {
                     Debug.Log(x.JSONString);
+                    Modals.CloseLoading();
+                    Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
             });
     }

@@ -16,16 +16,26 @@ public class RewardsHandler : MonoBehaviour
 	[SerializeField] private UILabel nameLabel = null;
 
 	private bool hasRefreshed;
+	private IEnumerator updateTimeCoroutine;
+	private string[] rewardSpriteNames;
+
+	void OnEnable()
+	{
+		// Resumes the countdown that OnDisable stopped; Start starts it the first time.
+		if (updateTimeCoroutine != null)
+			StartCoroutine(updateTimeCoroutine);
+	}
 
 	void OnDisable()
 	{
 		// Stops the periodic countdown refresh while the board is hidden.
-		StopCoroutine("WaitUpdateTime");
+		StopCoroutine(updateTimeCoroutine);
 	}
 	
 	void Start()
 	{
-		StartCoroutine(WaitUpdateTime());
+		updateTimeCoroutine = WaitUpdateTime();
+		StartCoroutine(updateTimeCoroutine);
 		// Reward slots are filled after the countdown starts. The first UpdateTime call may
 		// already trigger a refresh, and OnRefresh calls CheckRewards again.
 		CheckRewards();
@@ -64,12 +74,16 @@ public class RewardsHandler : MonoBehaviour
 	/// </summary>
 	private void CheckRewards()
 	{
+		// The slots' own sprites, kept so that a refresh can give them back to slots won before.
+		if (rewardSpriteNames == null)
+			rewardSpriteNames = Array.ConvertAll(rewards, x => x.GetComponent<UISprite>().spriteName);
+
 		for (int i = 0; i < 8; i++)
 		{
 			rewardsLabels[i].text = (i == 3 || i == 5 || i == 7) ? LocalGameData.CurrencyData.GetCalculatedBonus(LocalGameData.GeneralData.RewardsResources[i].Diamond).ToString() : LocalGameData.CurrencyData.GetCalculatedBonus(LocalGameData.GeneralData.RewardsResources[i].Gold).ToString();
 
 			// Slots below RewardsWin are already won. The slot equal to RewardsWin is the next one
-			// and is left as is. Slots above it are greyed out.
+			// and shows as it was built. Slots above it are greyed out.
 			if (i < LocalGameData.GeneralData.RewardsWin)
 			{
 				rewards[i].GetComponent<UISprite>().spriteName = _contractCompleteSpriteName;
@@ -86,7 +100,18 @@ public class RewardsHandler : MonoBehaviour
 					GamePlatform.UnlockAchievement("ACHIEVEMENT_ID_ALL_REWARDS");
 				}
 			}
-			else if (i > LocalGameData.GeneralData.RewardsWin)
+			else
+			{
+				// A refresh lowers RewardsWin, so a slot won before gets its sprite and children back.
+				rewards[i].GetComponent<UISprite>().spriteName = rewardSpriteNames[i];
+
+				for (int j = 0; j < rewards[i].transform.childCount; j++)
+				{
+					rewards[i].transform.GetChild(j).gameObject.SetActive(true);
+				}
+			}
+
+			if (i > LocalGameData.GeneralData.RewardsWin)
 			{
 				foreach (UISprite _UISprite in rewards[i].GetComponentsInChildren<UISprite>())
 				{
@@ -123,7 +148,7 @@ public class RewardsHandler : MonoBehaviour
 				minutes = 1;
 			}
 
-			rewardTime.text = string.Format("{0:00}:{1:00}", span.Hours, minutes);
+			rewardTime.text = string.Format("{0:00}:{1:00}", (int)span.TotalHours, minutes);
 		}
 	}
 

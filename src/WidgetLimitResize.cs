@@ -22,14 +22,13 @@ public class WidgetLimitResize : MonoBehaviour
 			if (thisWidget.width > limit) {
 				// A 500 px widget with a 400 px limit gets 50 px on each side.
 				float resizeOffset = (thisWidget.width - limit) * 0.5f;
-				thisWidget.leftAnchor.absolute = (int)resizeOffset;
-				thisWidget.rightAnchor.absolute = (int)(-resizeOffset);
+				thisWidget.leftAnchor.absolute += (int)resizeOffset;
+				thisWidget.rightAnchor.absolute -= (int)resizeOffset;
 			}
 		} else if (constrain == Constrain.Height) {
 			if (thisWidget.height > limit) {
 				float resizeOffset = (thisWidget.height - limit) * 0.5f;
-				// The existing anchor offsets are kept and only shifted, unlike the width branch,
-				// which overwrites them.
+				// The existing anchor offsets are kept and only shifted, as in the width branch.
 				thisWidget.bottomAnchor.Set(0, thisWidget.bottomAnchor.absolute + resizeOffset);
 				thisWidget.topAnchor.Set(1, thisWidget.topAnchor.absolute - resizeOffset);
 			}

@@ -180,6 +180,54 @@ public class MainPopupTests
 		Assert.Contains ("label gold: " + (gold + 100), game.Screen ());
 	}
 
+	// A returning player with the first two daily missions done (50 gold and 10 hero experience, then 5 diamonds),
+	// in the caravan's quests.
+	static Play InTheQuests ()
+	{
+		var game = Play.Returning (account => {
+			account ["data"] ["general"] ["missions"] [0] ["progress"] = 1;
+			account ["data"] ["general"] ["missions"] [1] ["progress"] = 1;
+		}, seconds: 6);
+		game.Start ("Neo");
+		game.Tap ("PopupNews(Clone)/btnClose");
+		game.Tap ("Buildings/Caravan");
+		game.Wait (1);
+		game.Tap ("btnQuests");
+		game.Wait (1);
+		return game;
+	}
+
+	[Fact]
+	public void QuestRewardsFlyingAtOnceAllLandAndLeaveTheHeadingAndTheQuestsInPlace ()
+	{
+		using var game = InTheQuests ();
+		// The diamonds are still flying to the heading when the gold and the hero experience set off.
+		game.Tap ("gridDaily/QuestItem(Clone)#2");
+		game.Wait (1);
+		game.Tap ("gridDaily/QuestItem(Clone)");
+		game.Wait (5);
+		Assert.False (game.Shown ("CurrenciesFeedback(Clone)"));
+		Assert.Contains ("label gold: 1050\nlabel diamond: 105", game.Screen ());
+		Assert.Contains ("label heroExpLabel: 60", game.Screen ());
+	}
+
+	[Fact]
+	public void AQuestThatFailsToCollectSaysSoAndCanBeCollectedAgain ()
+	{
+		using var game = InTheQuests ();
+		Commands.Network (false);
+		game.Tap ("gridDaily/QuestItem(Clone)");
+		game.Wait (0.5f);
+		Assert.False (Modals.Instance.IsLoading);
+		Assert.Contains ("label bodyText: " + LocalizationManager.GetKeys (LangKeys.SomethingWrong), game.Screen ());
+		game.Tap ("ShowWarningPopup(Clone)/posBtn");
+
+		Commands.Network (true);
+		game.Tap ("gridDaily/QuestItem(Clone)");
+		game.Wait (4);
+		Assert.Equal (1050, Play.Balance ("gold"));
+	}
+
 	// A returning player on a test build (the debug panel shows off the prod key), started and past the news.
 	static Play DevStarted (Play first)
 	{

@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The starter-pack offer on MainScreen after a battle, and the rate prompt on the arena's rank badge.
+// The starter-pack offer on MainScreen after a battle, the rate prompt on the arena's rank badge, and the arena's
+// rewards board when its rewards come again.
 public class OfferAndRateTests
 {
 	// A returning player (past the first play, named, with the given battles and stars stored), on MainScreen.
@@ -128,5 +130,30 @@ public class OfferAndRateTests
 		Assert.Equal (new[] { "star_full", "star_full", "star_empty" }, stars);
 		Assert.Null (Commands.Find ("PopupRate(Clone)"));
 		Assert.False (LocalSaveData.LocalData.HasShownRate);
+	}
+
+	[Fact]
+	public void WhenTheBattleRewardsComeAgainTheArenaBoardShowsTheWonOnesAfresh ()
+	{
+		// Two rewards won since the last refresh, a day ago but for the last seconds, which pass for real (the
+		// countdown reads the real clock).
+		var end = DateTime.UtcNow.AddSeconds (3);
+		using var game = Play.Returning (account => {
+			account ["displayName"] = "Arthur";
+			account ["data"] ["general"] ["rewardsWin"] = 2;
+			account ["data"] ["general"] ["rewardsLastRefresh"] = end.AddDays (-1).ToString ("o");
+		}, seconds: 6);
+		game.Tap ("Buildings/Gameplay");
+		game.Wait (6);
+		Assert.Equal ("folha arrancada", Commands.Find ("reward1").GetComponent<UISprite> ().spriteName);
+		Assert.False (game.Shown ("reward1Label"));
+
+		Thread.Sleep (end - DateTime.UtcNow + TimeSpan.FromMilliseconds (100));
+		game.Wait (15);
+		Assert.Equal (0, (int) Play.Account () ["data"] ["general"] ["rewardsWin"]);
+		Assert.NotEqual ("folha arrancada", Commands.Find ("reward0").GetComponent<UISprite> ().spriteName);
+		Assert.Equal (Color.white, Commands.Find ("reward0Label").GetComponent<UILabel> ().color);
+		Assert.NotEqual ("folha arrancada", Commands.Find ("reward1").GetComponent<UISprite> ().spriteName);
+		Assert.Equal (Color.grey, Commands.Find ("reward1Label").GetComponent<UILabel> ().color);
 	}
 }
