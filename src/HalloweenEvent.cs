@@ -382,8 +382,8 @@ public class HalloweenEvent : Photon.PunBehaviour
         }
         else
         {
-            // Hours are not folded into days, so a wait of 25h shows as 1:00:00.
-            waitTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", ts.Hours, ts.Minutes, ts.Seconds);
+            // Days are folded into the hours, so a wait of 25h shows as 25:00:00.
+            waitTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
         }
     }
 
@@ -470,7 +470,7 @@ public class HalloweenEvent : Photon.PunBehaviour
         {
             yield return new WaitForSeconds(0.5f);
             
-            CreateCollectParticles((int)heroStats.rarity);
+            CreateCollectParticles((int)CachedResources.GetCachedHeroes()[heroId].rarity);
             closeCollectButton.SetActive(true);
         }
     }

@@ -102,7 +102,8 @@ public class HeadingUI : MonoBehaviour
 
         levelLabel.text = playerLevel.ToString();
         // Each level takes 5 exp: level 3 with 12 exp gives 12 - 10 = 2, filling the bar to 0.4.
-        int curExp = playerExp - 5 * (playerLevel - 1);
+        // Level 0 (no data yet, or the first play's zeros) has an empty bar.
+        int curExp = playerExp - 5 * Mathf.Max(playerLevel - 1, 0);
         levelBarSprite.fillAmount = curExp / 5f;
     }
 

@@ -25,6 +25,11 @@ public class LevelUpFeedback : MonoBehaviour {
         heroExpLabel.text = perc;
     }
 
+    void OnDisable()
+    {
+        LocalGameData.CurrencyData.OnChangeMoney -= RefreshLevelDisplay;
+    }
+
     public void CloseFeedback()
     {
         gameObject.SetActive(false);

@@ -77,10 +77,7 @@ public class MainScreenAlertController : MonoBehaviour
     {
         IsHeroUpgradeAvailable = LocalGameData.HeroData.AllHeroes.Any(x => (float)LocalGameData.CurrencyData.HeroExp / LocalGameData.MetaData.HeroLevels[LocalGameData.HeroData.GetCurrentLevel(x.HeroID)].HeroExp >= 1);
 
-        if (IsHeroUpgradeAvailable)
-        {
-            tavernAlertIcon.SetActive(true);
-        }
+        tavernAlertIcon.SetActive(IsHeroUpgradeAvailable);
     }
 
     private IEnumerator StoreAlert()

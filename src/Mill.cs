@@ -11,7 +11,8 @@ public class Mill : MonoBehaviour
     {
         while (true)
         {
-            transform.Rotate(new Vector3(0, 0, millSpeed * Time.deltaTime));
+            // Each step turns by the 0.1 s that the wait lasts, not by one frame.
+            transform.Rotate(new Vector3(0, 0, millSpeed * 0.1f));
 
             yield return wait;
         }

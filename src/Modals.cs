@@ -234,11 +234,10 @@ public class Modals : Singleton<Modals>
 	{
 		_storePopup = GetPopup(_storePopup, "PopupModals/ShowStorePopup");
 		PopupStore = _storePopup.GetComponent<StoreModal>();
-		// isPopupOpen is cleared directly, even if another popup is still open.
+		// Hidden as ClosePopup hides, so isPopupOpen still counts another popup that is open.
 		if (!_active)
 		{
-			isPopupOpen = false;
-			_storePopup.SetActive(false);
+			OnClosePopup(_storePopup);
 		}
 	}
 

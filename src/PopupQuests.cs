@@ -213,8 +213,9 @@ public class PopupQuests : MonoBehaviour, IClosable
 
                 if (canLevelUp)
                 {
-                    // This may run once per upgradeable hero, not just once.
+                    // One upgradeable hero is enough to start the tutorial once.
                     Singleton<TutorialManager>.Instance.controller.Init(false, true);
+                    break;
                 }
             }
         }

@@ -8,12 +8,10 @@ public class QuestsAlert : MonoBehaviour
 {	
 	public void CheckQuestsAlert()
 	{
-		if (LocalGameData.AchievementsData.Achievements == null || LocalGameData.AchievementsData.Achievements.Length <= 0)
-			return;
-
 		int alerts = 0;
 		
-		for(int i = 0; i < LocalGameData.AchievementsData.Achievements.Length; i++)
+		// Achievements that are not loaded count none; the missions below are counted all the same.
+		for(int i = 0; LocalGameData.AchievementsData.Achievements != null && i < LocalGameData.AchievementsData.Achievements.Length; i++)
 		{
 			Achievement achievement = LocalGameData.AchievementsData.Achievements[i];
 			

@@ -73,8 +73,8 @@ public class StoreCards : MonoBehaviour
             }
             else
             {
-                // Only the hours part is shown, so waits of a day or more lose the days.
-                subtitleLabel.text = LocalizationManager.GetKeys(LangKeys.ShopCardsRefresh) + string.Format(" {0:0}:{1:00}:{2:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+                // Days are folded into the hours, so a wait of 25h shows as 25:00:00.
+                subtitleLabel.text = LocalizationManager.GetKeys(LangKeys.ShopCardsRefresh) + string.Format(" {0:0}:{1:00}:{2:00}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
             }
 
             yield return new WaitForSecondsRealtime (1);
@@ -186,7 +186,7 @@ public class StoreCards : MonoBehaviour
                     this.UpdateProducts();
 
                     // The rarity value also chooses the particle prefab and the card sound.
-                    int i = (int)this.cardModel.rarity;
+                    int i = (int)LocalGameData.StoreData.CardSlots[this.slotIndex].CardModel.rarity;
                     Vector3 pos = this.actionCards[this.slotIndex].transform.position;
                     // The effect is drawn at z = -1 so it sits in front of the card.
                     pos.z = -1;

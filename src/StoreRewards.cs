@@ -101,5 +101,8 @@ public class StoreRewards : MonoBehaviour
 		LocalGameData.CurrencyData.AddGold (_reward);
 		Modals.ShowWarning (null, LangKeys.VideoCongratulations);
 		CheckRewards ();
+		// Checks again while the panel stays open, so the video comes back after its cooldown.
+		StopCoroutine (coroutineUpdateTime);
+		StartCoroutine (coroutineUpdateTime);
 	}
 }
