@@ -29,7 +29,8 @@ public class RewardsHandler : MonoBehaviour
 	void OnDisable()
 	{
 		// Stops the periodic countdown refresh while the board is hidden.
-		StopCoroutine(updateTimeCoroutine);
+		if (updateTimeCoroutine != null)
+			StopCoroutine(updateTimeCoroutine);
 	}
 	
 	void Start()

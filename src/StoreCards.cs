@@ -183,10 +183,11 @@ public class StoreCards : MonoBehaviour
 					LocalGameData.DeckData.FromGSData("deck", response.ScriptData);
 					LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
 
+                    // The rarity value also chooses the particle prefab and the card sound; it is read
+                    // before UpdateProducts sets cardModel to each slot's card in turn.
+                    int i = (int)this.cardModel.rarity;
                     this.UpdateProducts();
 
-                    // The rarity value also chooses the particle prefab and the card sound.
-                    int i = (int)LocalGameData.StoreData.CardSlots[this.slotIndex].CardModel.rarity;
                     Vector3 pos = this.actionCards[this.slotIndex].transform.position;
                     // The effect is drawn at z = -1 so it sits in front of the card.
                     pos.z = -1;
