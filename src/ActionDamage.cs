@@ -81,9 +81,6 @@ public class ActionDamage : BaseAction
 
                 if (ao.modifier != Modifier.SPECTRAL)
                 {
-                    // levelModifier is applied here and again at the DamageHp call, so physical
-                    // damage scales by its square. Example: 10 × resistance 1 × modifier 2 = 20,
-                    // then 20 × 2 = 40.
                     damage = Mathf.FloorToInt(ao.value * target.heroController.heroModel.GetTotalResistence(ao.modifier) * levelModifier);
                 }
                 else
@@ -94,7 +91,7 @@ public class ActionDamage : BaseAction
 
                 if (ao.type == AttackType.PHYSICAL)
                 {
-                    target.heroController.DamageHp(Mathf.FloorToInt(damage * levelModifier), false, false, effect);
+                    target.heroController.DamageHp(damage, false, false, effect);
                 }
                 else
                 {
@@ -118,8 +115,7 @@ public class ActionDamage : BaseAction
     }
 
     /// <summary>
-    /// Scales by levelModifier only once, so for physical attacks it differs from what DoAttack
-    /// deals.
+    /// Scales by levelModifier once, as DoAttack does for physical attacks.
     /// </summary>
     public int GetDamageValue(AttackOrder attack, HeroModel hero, Modifier modifier)
     {

@@ -417,4 +417,21 @@ public class BattleTests
 		game.Wait (2);
 		Assert.Equal (Vector3.zero, Commands.Find ("playerEmoji").transform.localScale);
 	}
+
+	[Fact]
+	public void ACardsLevelRaisesItsDamageOnce ()
+	{
+		// Strike at level 10: its 15 damage times 2.
+		using var game = Match (account => {
+			Deck (4) (account);
+			account ["data"] ["deck"] ["levels"] [3] ["level"] = 10;
+		});
+		Started ();
+		Until (() => AP >= 1, 10);
+		var enemy = Slot (2, 0).heroModel;
+		var hits = new System.Collections.Generic.List<int> ();
+		enemy.OnHpChange += (change, effect) => hits.Add (change);
+		game.Drag (Card (0), "T2/Slot0");
+		Assert.Equal (new[] { 30 }, hits);
+	}
 }
