@@ -256,6 +256,8 @@ public class IAController : MonoBehaviour
                 if (Mathf.Abs(backRowSlot.SlotID - id) == 1)
                 {
                     SwapManager.instance.SwapHero(backRowSlot.heroModel, frontRowSlot.frontSlot.heroModel);
+                    state = IAState.CHECKING_HERO_CONDITIONS;
+                    yield break;
                 }
                 else
                 {
@@ -307,8 +309,8 @@ public class IAController : MonoBehaviour
     {
         if (nextCardToUse != null)
         {
-            // A card needs strictly more AP than its cost, e.g. 5 AP cannot play a 5-cost card.
-            if (APValue > nextCardManaCost)
+            // A card needs at least as much AP as its cost, e.g. 5 AP can play a 5-cost card.
+            if (APValue >= nextCardManaCost)
             {
                 state = IAState.USING_CARD;
                 yield break;
@@ -358,9 +360,9 @@ public class IAController : MonoBehaviour
 
             foreach (int id in heroToRetreat[rand].slot.possibleSwipeID)
             {
-                // A retreat only targets the slot three IDs lower, the matching spot in the other
+                // A retreat only targets the slot three IDs higher, the matching spot in the back
                 // row.
-                if (id == heroToRetreat[rand].SlotID - 3)
+                if (id == heroToRetreat[rand].SlotID + 3)
                 {
                     if (!TargetManager.GetIATeam()[id].heroModel.isDead && TargetManager.GetIATeam()[id].heroModel.CanSwap && !heroToRetreat[rand].isDead)
                     {
@@ -446,8 +448,8 @@ public class IAController : MonoBehaviour
 
     void AddAP()
     {
-        // The check runs before adding, so APValue can reach 12, one more than the max of 11.
-        if (APValue <= maxAPValue)
+        // The check runs before adding, so APValue stops at the max of 11.
+        if (APValue < maxAPValue)
             APValue += 1;
     }
 }
