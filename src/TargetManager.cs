@@ -189,9 +189,10 @@ public class TargetManager : MonoBehaviour {
                     }
                 }
 
-                // An empty back row falls back to the living front row. That fallback always drops
-                // dead heroes, whatever the caller asked for.
-                if (targets.Count <= 0) {
+                // An empty back row, or one with only dead heroes when they are ignored, falls back
+                // to the living front row. That fallback always drops dead heroes, whatever the
+                // caller asked for.
+                if (targets.Count <= 0 || ignoreDeadCharacters && targets.TrueForAll(t => t.heroModel.isDead)) {
                     targets = InternalGetTarget(TargetType.FRONTROW, isEnemyHero, slot, true, isHuman);
                 }
 
@@ -308,7 +309,7 @@ public class TargetManager : MonoBehaviour {
                     var enemies = new List<Slot>();
                     
                     foreach (Slot t in GetEnemies()) {
-                        if(!t.heroModel.isDead) {
+                        if(t != null && !t.heroModel.isDead) {
                             enemies.Add(t);
                         }
                     }
@@ -321,7 +322,7 @@ public class TargetManager : MonoBehaviour {
                     var allies = new List<Slot>();
 
                     foreach (Slot t in GetAllies()) {
-                        if (!t.heroModel.isDead) {
+                        if (t != null && !t.heroModel.isDead) {
                             allies.Add(t);
                         }
                     }
@@ -374,7 +375,7 @@ public class TargetManager : MonoBehaviour {
         if (ignoreDeadCharacters){
                 var fil= new List<Slot>();
                 foreach(Slot hc in targets){
-                    if(hc.heroController.heroModel.isDead){
+                    if(hc == null || hc.heroController.heroModel.isDead){
                         fil.Add(hc);
                     }
                 }
