@@ -154,6 +154,7 @@ public class Equipment : MonoBehaviour
 			heroModel.heroAttack.ChangeAttackType (attackModifier);
 			break;
 		case EquipmentEffectType.DO_ACTION:
+			GetComponent<ActionHandler> ().isHuman = heroModel.isHuman;
 			if (teamTarget == TeamType.ALLY) {
 				GetComponent<ActionHandler> ().StartAction (true, heroModel.slot);
 			} else {
@@ -161,17 +162,15 @@ public class Equipment : MonoBehaviour
 			}
 			break;
 		case EquipmentEffectType.TRIGGER_BOOST_STAT:
-			foreach (StatsChanges change in statsChanges) {
-				if (stack <= maxStack) {
-					stack++;
-				}
+			if (stack < maxStack) {
+				stack++;
 			}
 			break;
 		}
 	}
 
 	/// <summary>
-	/// Variant for HERO_ATTACKED, where the effect aims at the hero passed in by the event.
+	/// Variant for HERO_ATTACKED, where DO_ACTION aims at the hero passed in by the event.
 	/// </summary>
 	private void EquipEffectTargeted (HeroModel targetedModel)
 	{
@@ -197,7 +196,7 @@ public class Equipment : MonoBehaviour
 			foreach (GameObject conditionPrefab in condition) {
 				foreach (Slot target in GetTargets (teamTarget, targetType)) {
 					Debug.Log ("Adding Condition" + target.heroModel.name + " " + conditionPrefab.name);
-					targetedModel.slot.heroController.InsertCondition (conditionPrefab.name, level);
+					target.heroController.InsertCondition (conditionPrefab.name, level);
 				}
 			}
 			break;
@@ -205,6 +204,7 @@ public class Equipment : MonoBehaviour
 			heroModel.heroAttack.ChangeAttackType (attackModifier);
 			break;
 		case EquipmentEffectType.DO_ACTION:
+			GetComponent<ActionHandler> ().isHuman = heroModel.isHuman;
 			if (teamTarget == TeamType.ALLY) {
 				GetComponent<ActionHandler> ().StartAction (true, targetedModel.slot);
 			} else {
@@ -212,10 +212,8 @@ public class Equipment : MonoBehaviour
 			}
 			break;
 		case EquipmentEffectType.TRIGGER_BOOST_STAT:
-			foreach (StatsChanges change in statsChanges) {
-				if (stack <= maxStack) {
-					stack++;
-				}
+			if (stack < maxStack) {
+				stack++;
 			}
 			break;
 		}
@@ -231,6 +229,23 @@ public class Equipment : MonoBehaviour
 				break;
 			case EquipmentEffectType.CHANGE_ATTACK_MODIFIER:
 				heroModel.heroAttack.ResetAttack ();
+				break;
+			}
+			switch (equipmentTrigger) {
+			case EquipmentEffectTrigger.BLOCK:
+				heroModel.OnAttackBlock -= StartEquipmentEffect;
+				break;
+			case EquipmentEffectTrigger.DAMAGE_TAKEN:
+				heroModel.onHeroDamaged -= StartEquipmentEffect;
+				break;
+			case EquipmentEffectTrigger.NEXT_ATTACK_START:
+				heroModel.onAttackStart -= StartEquipmentEffect;
+				break;
+			case EquipmentEffectTrigger.NEXT_ATTACK_END:
+				heroModel.onAttackEnd -= StartEquipmentEffect;
+				break;
+			case EquipmentEffectTrigger.ON_CRITICAL:
+				heroModel.onCriticalDamage -= StartEquipmentEffect;
 				break;
 			}
 			switch (breakCondition) {
