@@ -13,7 +13,7 @@ public class RankedMatchMaking : PunBehaviour {
 
 	[SerializeField] private SimpleMatchMaker simpleMatchMaker;
 
-	private int sameRangeTry, rangeIndex;
+	private int sameRangeTry, rangeIndex, rankingValue;
     private TypedLobby sqlLobby;
     private Vector2[] rankRange;
 
@@ -41,14 +41,14 @@ public class RankedMatchMaking : PunBehaviour {
     /// </summary>
     private IEnumerator FindRankedMatch()
     {
-        if (sameRangeTry != 0 && rangeIndex != 0)
+        if (sameRangeTry != 0 || rangeIndex != 0)
         {
             yield return new WaitForSeconds(tryDelay);
         }
 
         // Combines ranking with twice the average hero and deck levels, floored; e.g. ranking 10
         // with averages 3.4 and 2.0 gives 10 + 6 + 4 = 20.
-        int rankingValue = LocalGameData.RankingData.Ranking
+        rankingValue = LocalGameData.RankingData.Ranking
             + Mathf.FloorToInt(LocalGameData.HeroData.GetCurrentHeroTeamAverageLevel() * 2f)
             + Mathf.FloorToInt(LocalGameData.DeckData.GetCurrentDeckAverageLevel() * 2f);
 
@@ -110,7 +110,7 @@ public class RankedMatchMaking : PunBehaviour {
         {
             RoomOptions roomOptions = new RoomOptions();
             roomOptions.MaxPlayers = 2;
-            roomOptions.CustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "C0", LocalGameData.RankingData.Ranking } };
+            roomOptions.CustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "C0", rankingValue } };
             roomOptions.CustomRoomPropertiesForLobby = new string[] { "C0" };
             PhotonNetwork.CreateRoom("Ranked_" + LocalGameData.PersonalData.GuildName + UnityEngine.Random.Range(0, 99999).ToString(), roomOptions, PhotonNetwork.lobby);
         }

@@ -92,7 +92,8 @@ public class ArenaTests
 			Host.Frame ();
 		}
 		Assert.StartsWith ("Ranked_", PhotonNetwork.room.Name);
-		Assert.Equal (10, PhotonNetwork.room.CustomProperties ["C0"]);
+		// The room is found by what the searches compare: the rank and twice the average hero and card levels (1 each).
+		Assert.Equal (14, PhotonNetwork.room.CustomProperties ["C0"]);
 		Assert.Matches ("^matchmaking_[1-8]$", MatchmakingKey (game.Text ("matchmakingPopup/bodyText")));
 		Assert.True (Tappable ("matchmakingPopup/posBtn"));
 
