@@ -14,13 +14,16 @@ public class PerlinShake : MonoBehaviour
     public float speed = 1.0f;
     public float magnitude = 0.1f;
 
+    private bool isShaking;
+    private Vector3 originalCamPos;
+
     public void PlayShake(float newDuration = 0.5f, float newSpeed = 1.0f, float newMagnitude = 0.1f)
     {
         duration = newDuration;
         speed = newSpeed;
         magnitude = newMagnitude;
 
-        // A new shake replaces one that is still running and starts from the current position.
+        // A new shake replaces one that is still running and keeps the position saved before it.
         StopAllCoroutines();
         StartCoroutine("Shake");
     }
@@ -36,7 +39,9 @@ public class PerlinShake : MonoBehaviour
         float elapsed = 0.0f;
 
         // Saved so the camera can be put back when the shake is over.
-        Vector3 originalCamPos = m_camera.transform.localPosition;
+        if (!isShaking)
+            originalCamPos = m_camera.transform.localPosition;
+        isShaking = true;
 
 
         // A random noise offset gives each shake a different path.
@@ -65,5 +70,6 @@ public class PerlinShake : MonoBehaviour
         }
 
         m_camera.transform.localPosition = originalCamPos;
+        isShaking = false;
     }
 }

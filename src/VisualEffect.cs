@@ -55,7 +55,7 @@ public class VisualEffect : MonoBehaviour
             TweenPosition tweenObject = TweenPosition.Begin(gameObject, tweenDuration, EndPosition[teamID], !isLocalEndPosition);
         }
 
-        if (sfx != null)
+        if (playSFX && sfx != null)
         {
             SoundManager.Instance.PlaySound(sfx, 1f);
         }
