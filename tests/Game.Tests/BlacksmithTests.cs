@@ -31,13 +31,6 @@ public class BlacksmithTests
 
 	static int Copies (int cardId) => (int) Play.Account () ["data"] ["deck"] ["allCards"].AsArray ().Single (c => (int) c ["cardID"] == cardId) ["amount"];
 
-	// A request that failed closes the loading popup and says so.
-	static void Warned (Play game)
-	{
-		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
-		Assert.False (Modals.Instance.IsLoading);
-	}
-
 	[Fact]
 	public void FiveForgesTheFirstSelectedLocksOnTheLockedOnesTheForgingOnesCountingAndARefreshEveryMinute ()
 	{
@@ -155,7 +148,7 @@ public class BlacksmithTests
 		Commands.Network (false);
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.Equal (1000, Play.Balance ("gold"));
 	}
 
@@ -182,7 +175,7 @@ public class BlacksmithTests
 		Commands.Network (false);
 		game.Tap ("ShowPaymentConfirmation(Clone)/posBtn");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.Equal (100, Play.Balance ("diamond"));
 	}
 
@@ -247,7 +240,7 @@ public class BlacksmithTests
 		Commands.Network (false);
 		game.Tap ("btnCollect");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.True (game.Shown ("btnCollect"));
 	}
 

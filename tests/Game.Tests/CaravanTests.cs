@@ -31,13 +31,6 @@ public class CaravanTests
 
 	static JsonNode Stored () => Play.Account () ["data"] ["caravan"];
 
-	// A request that failed closes the loading popup and says so.
-	static void Warned (Play game)
-	{
-		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
-		Assert.False (Modals.Instance.IsLoading);
-	}
-
 	[Fact]
 	public void TheCaravanShowsItsSlotsTheTimerAndTheRenewCost ()
 	{
@@ -79,7 +72,7 @@ public class CaravanTests
 		Commands.Network (false);
 		Thread.Sleep (end - DateTime.UtcNow + TimeSpan.FromMilliseconds (100));
 		game.Wait (2);
-		Warned (game);
+		game.Warned ();
 	}
 
 	[Fact]
@@ -133,7 +126,7 @@ public class CaravanTests
 		Commands.Network (false);
 		game.Tap ("posBtn");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.Equal (1000, Play.Balance ("gold"));
 	}
 
@@ -158,7 +151,7 @@ public class CaravanTests
 		Commands.Network (false);
 		game.Tap ("slot1");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.True ((bool) Stored () ["slots"] [1] ["isActive"]);
 	}
 
@@ -201,7 +194,7 @@ public class CaravanTests
 		Commands.Network (false);
 		game.Tap ("posBtn");
 		game.Wait (1);
-		Warned (game);
+		game.Warned ();
 		Assert.Equal (100, Play.Balance ("diamond"));
 	}
 

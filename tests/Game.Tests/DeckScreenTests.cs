@@ -256,8 +256,7 @@ public class DeckScreenTests
 		Commands.Network (false);
 		game.Tap ("btnBack");
 		game.Wait (0.2f);
-		Assert.Contains ("label bodyText: Something went wrong", game.Screen ());
-		Assert.False (Modals.Instance.IsLoading);
+		game.Warned ();
 		Commands.Network (true);
 		game.Tap ("posBtn");
 

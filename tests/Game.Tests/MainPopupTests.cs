@@ -218,8 +218,7 @@ public class MainPopupTests
 		Commands.Network (false);
 		game.Tap ("gridDaily/QuestItem(Clone)");
 		game.Wait (0.5f);
-		Assert.False (Modals.Instance.IsLoading);
-		Assert.Contains ("label bodyText: " + LocalizationManager.GetKeys (LangKeys.SomethingWrong), game.Screen ());
+		game.Warned ();
 		game.Tap ("ShowWarningPopup(Clone)/posBtn");
 
 		Commands.Network (true);

@@ -119,6 +119,15 @@ public sealed class Play : IDisposable
 		return log.ToString ();
 	}
 
+	/// <summary>
+	/// A request that failed has closed the loading popup and says so.
+	/// </summary>
+	public void Warned ()
+	{
+		Assert.Contains ("label bodyText: Something went wrong", Screen ());
+		Assert.False (Modals.Instance.IsLoading);
+	}
+
 	public bool Shown (string path) => Commands.Find (path) != null;
 
 	public string Text (string path) => Commands.Find (path).GetComponent<UILabel> ().text;
