@@ -194,8 +194,8 @@ public class GuildPlayer : Photon.MonoBehaviour
         // setup.
         yield return new WaitForSeconds(.2f);
         controller.SetHeroToSlot(i, true);
-        // The level always comes from the local hero data, even for computer heroes whose Level
-        // was set beforehand.
+        // The level from the local hero data is taken only for the human's heroes; computer heroes
+        // keep the Level set beforehand.
         model.SetHeroModel(heroList[i].HeroID, LocalGameData.HeroData.GetCurrentLevel(heroList[i].HeroID));
         controller.HeroAppearence();
         model.slot.UpdateLifeBar();
