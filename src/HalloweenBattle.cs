@@ -59,16 +59,16 @@ public class HalloweenBattle : MonoBehaviour {
 
           // The boss is always the second hero of team 2.
           bossModel = tableController.t2[1].heroModel;
-          bossModel.onHeroAttacked += OnAllyAttacked;
+          bossModel.onHeroAttacked += OnBossAttacked;
           Debug.Log("Setting boss as: " + bossModel.myName);
      }
 
-     private void OnAllyAttacked(HeroModel target) { 
+     private void OnBossAttacked(HeroModel attacker) { 
      	 Debug.Log("ATTACKING BOSS: " + bossModel.armor);
 
      	 // Hits on the boss score 1 only once its armor is 0 or less.
      	 if(bossModel.armor <= 0) {
-     	    AddScore(1, target.gameObject);
+     	    AddScore(1, attacker.gameObject);
      	 }
      }
 
