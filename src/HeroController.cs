@@ -110,9 +110,9 @@ public class HeroController : Photon.PunBehaviour
 	void RpcRemoveEquipment (int equipmentID)
 	{
 		var currentEquipments = new List<Equipment> ();
-		foreach (Equipment equipments in heroModel.equipments) {
-			if (equipments != null && !equipments.unbreakable && equipments.equipmentID == equipmentID) {
-				currentEquipments.Add (equipments);
+		foreach (Equipment equipment in heroModel.equipments) {
+			if (equipment != null && !equipment.unbreakable && equipment.equipmentID == equipmentID) {
+				currentEquipments.Add (equipment);
 			}
 		}
 
@@ -250,15 +250,14 @@ public class HeroController : Photon.PunBehaviour
 			return;
 		}
 		if (isMine || heroModel.isHuman) {
-			float t = delayCount / heroModel.attackDelay;
-			heroModel.slot.UpdateAttackBar (t);
+			heroModel.slot.UpdateAttackBar (delayCount / heroModel.attackDelay);
 		}
 	}
 
 	bool IsTargetAvailable ()
 	{
 		//Necessidade de alvo atrás pelo slot 1
-		if (heroModel.slot.frontSlot.heroModel.isDead && heroModel.heroAttack.requireFrontTarget as bool?  == true) {
+		if (heroModel.slot.frontSlot.heroModel.isDead && heroModel.heroAttack.requireFrontTarget) {
 			return false;
 		}
 		return true;
@@ -426,9 +425,9 @@ public class HeroController : Photon.PunBehaviour
 		heroModel.isSwapping = false;
 		heroView.transform.parent = heroModel.slot.transform;
 
-		var tweenMC = heroView.gameObject.GetComponents<TweenPosition> ();
-		foreach (var componen in tweenMC) {
-			componen.enabled = false;
+		var tweens = heroView.gameObject.GetComponents<TweenPosition> ();
+		foreach (var tween in tweens) {
+			tween.enabled = false;
 		}
 
 		TweenPosition.Begin (heroView.gameObject, 0.3f, Vector3.zero);
