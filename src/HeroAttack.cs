@@ -224,17 +224,17 @@ public class HeroAttack : MonoBehaviour {
         }
     }
 
-	public int GetDamageValue(int baseDamage, HeroModel heroModel, Modifier modifier, HeroModel attackerModel) {
+	public int GetDamageValue(int baseDamage, HeroModel targetModel, Modifier modifier, HeroModel attackerModel) {
         int value = baseDamage;
 
         // Do a Block check
-        if(modifier != Modifier.PIERCING && heroModel.blockChance > 0)
+        if(modifier != Modifier.PIERCING && targetModel.blockChance > 0)
         {
             // Range(0,100) gives 0-99, and the check uses <=, so a chance of N succeeds on N+1
             // values out of 100. For example, 10 becomes 11%.
             int blockRoll = UnityEngine.Random.Range(0, 100);
 
-            if(blockRoll <= heroModel.blockChance)
+            if(blockRoll <= targetModel.blockChance)
             {
                 isBlock = true;
                 // A block returns 0 immediately, so the critical roll and resistance never run.
@@ -258,7 +258,7 @@ public class HeroAttack : MonoBehaviour {
         // resistance to it, then rounded down.
         if (modifier != Modifier.SPECTRAL)
         {
-            value = Mathf.FloorToInt(value * heroModel.GetTotalResistence(modifier));
+            value = Mathf.FloorToInt(value * targetModel.GetTotalResistence(modifier));
         }
         else
         {
