@@ -37,22 +37,22 @@ public class ActionRemoveCondition : BaseAction
             yield return new WaitForSeconds(delayBetweenConditions);
             foreach (Slot slot in GetTargets(teamTarget, targetType))
             {
-                List<Condition> tempList = slot.heroController.heroModel.conditions;
-                List<int> tempList2 = new List<int>();
+                List<Condition> heroConditions = slot.heroController.heroModel.conditions;
+                List<int> conditionIDs = new List<int>();
 
                 //Get Condition ids
-                foreach (var condition in tempList)
+                foreach (var condition in heroConditions)
                 {
                     if (condition.conditionTypeID == conditionsTypeIDs[i])
                     {
-                        tempList2.Add(condition.conditionID);
+                        conditionIDs.Add(condition.conditionID);
                     }
                 }
 
                 //Use Condition ids to remove
-                for (int ii = 0; ii < tempList2.Count; ii++)
+                for (int ii = 0; ii < conditionIDs.Count; ii++)
                 {                   
-                    slot.heroController.RemoveCondition(tempList2[ii]);
+                    slot.heroController.RemoveCondition(conditionIDs[ii]);
                 }
             }
         }
