@@ -24,8 +24,7 @@ public class BattleTextHandler : MonoBehaviour {
 		for (int i = 0; i < damagePoolAmount; i++) {
 			GameObject damage = Instantiate (damageTextPrefab, damagePoolParent.transform);
 			damage.SetActive (false);
-			DamageTextFeedback component = damage.GetComponent<DamageTextFeedback> ();
-			damagePoolList.Add (component);
+			damagePoolList.Add (damage.GetComponent<DamageTextFeedback> ());
 		}
 	}
 
@@ -136,8 +135,7 @@ public class BattleTextHandler : MonoBehaviour {
         damageTextFeedback.transform.localPosition = posx;
 
         TextAnimation(damageTextFeedback);
-        string displayText = string.Format("({0})", Localization.Get("Block_Gameplay"));
-        damageTextFeedback.TextUI.text = displayText;
+        damageTextFeedback.TextUI.text = string.Format("({0})", Localization.Get("Block_Gameplay"));
 
         // Expects at least 9 entries in textColors; ShowCustomText needs 11.
         damageTextFeedback.TextUI.color = textColors[8];
@@ -166,19 +164,19 @@ public class BattleTextHandler : MonoBehaviour {
 
 
     public void ShowScoreText(GameObject goHero, Vector3 targetPos, int scoreAmount, Color color){
-		UILabel goLabel = GetPooledUILabel();
+		UILabel label = GetPooledUILabel();
 
-		NGUIMath.OverlayPosition(goLabel.transform, goHero.transform.parent);
-		Vector3 newPos = goLabel.transform.localPosition;
+		NGUIMath.OverlayPosition(label.transform, goHero.transform.parent);
+		Vector3 newPos = label.transform.localPosition;
 		// OverlayPosition may leave a depth offset; z is zeroed so the label stays on the UI
 		// plane.
 		newPos.z = 0;
-		goLabel.transform.localPosition = newPos;
+		label.transform.localPosition = newPos;
 
-		goLabel.text = "+" + scoreAmount.ToString ();
-		goLabel.color = color;
+		label.text = "+" + scoreAmount.ToString ();
+		label.color = color;
 
-		LabelAnimation(goLabel.gameObject, targetPos);
+		LabelAnimation(label.gameObject, targetPos);
 	}
 
     public void RPCShowEffect()
