@@ -570,11 +570,11 @@ public class DeckManager : MonoBehaviour
     {
         _card.SetActive(false);
 
-        var go = NGUITools.AddChild(historyGrid.gameObject, cardHistory);
+        var historyEntry = NGUITools.AddChild(historyGrid.gameObject, cardHistory);
         // The zero-padded name, such as 0007, keeps the grid's name sort in play order.
-        go.name = (historyCount).ToString("D" + 4);
+        historyEntry.name = (historyCount).ToString("D" + 4);
         historyCount++;
-        go.GetComponent<UISprite>().spriteName = _card.GetComponent<UISprite>().spriteName;
+        historyEntry.GetComponent<UISprite>().spriteName = _card.GetComponent<UISprite>().spriteName;
         historyGrid.Reposition();
 
         // Above 10 entries the oldest five are destroyed. Destroy takes effect at frame end, so
