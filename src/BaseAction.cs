@@ -101,19 +101,19 @@ public class BaseAction : MonoBehaviour {
     void SetupHeroData()
     {
         // Integer level cast to float before dividing, so level 5 gives 1.5 rather than 1.
-        levelModifier = 1f + ((float)GetComponentInParent<HeroModel>().Level / 10f);
+        levelModifier = 1f + (GetComponentInParent<HeroModel>().Level / 10f);
         level = GetComponentInParent<HeroModel>().Level;
     }
 
     public void SetupCardLevel()
     {
-        levelModifier = 1f + ((float)GetComponent<CardModel>().level / 10f);
+        levelModifier = 1f + (GetComponent<CardModel>().level / 10f);
         level = GetComponent<CardModel>().level;
     }
 
 	public void SetupEquipmentLevel()
 	{
-		levelModifier = 1f + ((float)GetComponent<Equipment>().level / 10f);
+		levelModifier = 1f + (GetComponent<Equipment>().level / 10f);
 		level = GetComponent<Equipment>().level;
 	}
 
