@@ -187,16 +187,16 @@ public class GuildPlayer : Photon.MonoBehaviour
         }
     }
 
-    private IEnumerator SetModels(HeroModel model, HeroController controller, int i)
+    private IEnumerator SetModels(HeroModel model, HeroController controller, int slotIndex)
     {
         model.isHuman = IsHuman;
         // The 0.2 second wait gives the spawned view a moment before slot placement and model
         // setup.
         yield return new WaitForSeconds(.2f);
-        controller.SetHeroToSlot(i, true);
+        controller.SetHeroToSlot(slotIndex, true);
         // The level from the local hero data is taken only for the human's heroes; computer heroes
         // keep the Level set beforehand.
-        model.SetHeroModel(heroList[i].HeroID, LocalGameData.HeroData.GetCurrentLevel(heroList[i].HeroID));
+        model.SetHeroModel(heroList[slotIndex].HeroID, LocalGameData.HeroData.GetCurrentLevel(heroList[slotIndex].HeroID));
         controller.HeroAppearence();
         model.slot.UpdateLifeBar();
 
