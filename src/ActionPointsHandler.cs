@@ -54,17 +54,17 @@ public class ActionPointsHandler : MonoBehaviour
 		}
 	}
 
-	private void SetActionPoints (float change)
+	private void SetActionPoints (float fraction)
 	{
 		// The fraction is clamped to 0..1, so the display tops out at 10.
-		if (change > 1f) {
-			change = 1f;
-		} else if (change < 0f) {
-			change = 0f;
+		if (fraction > 1f) {
+			fraction = 1f;
+		} else if (fraction < 0f) {
+			fraction = 0f;
 		}
-		m_actionPoints = change;
+		m_actionPoints = fraction;
 		apLabel.text = Mathf.FloorToInt (m_actionPoints * 10f).ToString ();
-		actionProgressBar.Set (change, true);
+		actionProgressBar.Set (fraction, true);
 	}
 
 	private void Awake ()
