@@ -100,7 +100,7 @@ public class BaseAction : MonoBehaviour {
 
     void SetupHeroData()
     {
-        // Integer level cast to float before dividing, so level 5 gives 1.5 rather than 1.
+        // The float divisor keeps the fraction, so level 5 gives 1.5 rather than 1.
         levelModifier = 1f + (GetComponentInParent<HeroModel>().Level / 10f);
         level = GetComponentInParent<HeroModel>().Level;
     }
