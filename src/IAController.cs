@@ -132,11 +132,11 @@ public class IAController : MonoBehaviour
         {
             for (int i = 0; i < IAModel.configuration[randomConfiguration].deck.Length; i++)
             {
-                GameObject go = Instantiate(IAModel.configuration[randomConfiguration].deck[i], IAModel.cardSlots[i].transform.parent) as GameObject;
-                cards.Add(go.GetComponent<CardViewController>());
-                go.GetComponent<CardModel>().isHuman = false;
-                go.GetComponent<CardModel>().level = IAModel.IACardLevel;
-                go.transform.localPosition = Vector3.zero;
+                GameObject cardObject = Instantiate(IAModel.configuration[randomConfiguration].deck[i], IAModel.cardSlots[i].transform.parent);
+                cards.Add(cardObject.GetComponent<CardViewController>());
+                cardObject.GetComponent<CardModel>().isHuman = false;
+                cardObject.GetComponent<CardModel>().level = IAModel.IACardLevel;
+                cardObject.transform.localPosition = Vector3.zero;
             }
 
             foreach (CardViewController card in cards)
