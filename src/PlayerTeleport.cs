@@ -42,14 +42,14 @@ public class PlayerTeleport : MonoBehaviour {
      }
 
      private IEnumerator CreateGround(Vector3 pos) {
-     	 var go = Instantiate(ground,pos,Quaternion.identity) as GameObject;
-         transform.SetParent(go.transform);
+     	 var newGround = Instantiate(ground,pos,Quaternion.identity);
+         transform.SetParent(newGround.transform);
 
          // The player starts 30% of the offset back toward the old room, then slides with the room
          // to the origin.
          transform.localPosition = Vector3.zero - (pos * 0.3f);
 
-     	 iTween.MoveTo(go, iTween.Hash("position", Vector3.zero, "time", 0.5f, "easeType", "easeInQuad"));
+     	 iTween.MoveTo(newGround, iTween.Hash("position", Vector3.zero, "time", 0.5f, "easeType", "easeInQuad"));
 
      	 // The wait matches the 0.5 s tween, so input comes back when the room stops.
      	 yield return new WaitForSeconds(0.5f);
