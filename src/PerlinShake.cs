@@ -57,8 +57,8 @@ public class PerlinShake : MonoBehaviour
 
             // map noise to [-1, 1]
             float alpha = randomStart + speed * percentComplete;
-            float x = (float)Util.Noise.GetNoise(alpha, 0, 0) * 2.0f - 1.0f;
-            float y = (float)Util.Noise.GetNoise(0, alpha, 0) * 2.0f - 1.0f;
+            float x = Util.Noise.GetNoise(alpha, 0, 0) * 2.0f - 1.0f;
+            float y = Util.Noise.GetNoise(0, alpha, 0) * 2.0f - 1.0f;
 
             x *= magnitude * damper;
             y *= magnitude * damper;
