@@ -20,9 +20,9 @@ public class RankingHandler : MonoBehaviour {
 	
 	void SetRank()
 	{
-		rank = (int) LocalGameData.RankingData.Ranking;
+		rank = LocalGameData.RankingData.Ranking;
 		// AccumulatedStars is shifted to a zero-based child index; -1 means no stars to light.
-		currentStars = (int) LocalGameData.RankingData.AccumulatedStars - 1;
+		currentStars = LocalGameData.RankingData.AccumulatedStars - 1;
 		
 		CalculateRank ();
 	}
@@ -46,9 +46,9 @@ public class RankingHandler : MonoBehaviour {
 			GamePlatform.SubmitScore ("YOUR_LEADERBOARD_CURRENT_RANKING_ID", rank);
 		}
 
-		foreach (GameObject rk in ranks)
+		foreach (GameObject rankBadge in ranks)
 		{
-			rk.SetActive(false);
+			rankBadge.SetActive(false);
 		}
 
 		// Integer division happens before CeilToInt, so the badge is rank / 5 rounded down: rank
