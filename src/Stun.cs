@@ -20,10 +20,10 @@ public class Stun : Condition
 
 	private IEnumerator DoStun ()
 	{
-		// Type 4 is matched against other conditions; only the first match is removed, leaving
+		// The STUN type is matched against other conditions; only the first match is removed, leaving
 		// this one in place.
 		foreach (Condition other in hero.conditions) {
-			if (other.conditionTypeID == 4 && other.conditionID != conditionID) {
+			if (other.conditionTypeID == (int)eCondition.STUN && other.conditionID != conditionID) {
 				controller.RemoveCondition (other.conditionID);
 				break;
 			}
