@@ -200,30 +200,29 @@ public class TargetManager : MonoBehaviour {
 
             case TargetType.RANDOM_FRONTROW:
                 
-                List<Slot> tarFront = InternalGetTarget(TargetType.FRONTROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
+                List<Slot> frontTargets = InternalGetTarget(TargetType.FRONTROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
                 // Random.Range with int bounds excludes the upper bound, so the index stays inside
                 // the list. The count check below covers the case where the list is empty.
-                int sizeFront = UnityEngine.Random.Range(0, tarFront.Count);
+                int frontIndex = UnityEngine.Random.Range(0, frontTargets.Count);
                 
-                if(tarFront.Count>0){
-				    Slot iarTarFront = tarFront[sizeFront];
+                if(frontTargets.Count>0){
+				    Slot frontTarget = frontTargets[frontIndex];
 				    targets.Clear();
-				    targets.Add(iarTarFront);
+				    targets.Add(frontTarget);
                 }
 				Debug.Log("Targets Size:" + targets.Count);
 				break;
 
             case TargetType.RANDOM_BACKROW:
-				List<Slot> tarBack = InternalGetTarget(TargetType.BACKROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
-				if (tarBack.Count <= 0) {
-					tarBack = InternalGetTarget(TargetType.FRONTROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
+				List<Slot> backTargets = InternalGetTarget(TargetType.BACKROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
+				if (backTargets.Count <= 0) {
+					backTargets = InternalGetTarget(TargetType.FRONTROW, isEnemyHero, slot, ignoreDeadCharacters, isHuman);
 				}
-                int sizeBack = UnityEngine.Random.Range(0, tarBack.Count);
+                int backIndex = UnityEngine.Random.Range(0, backTargets.Count);
                 targets = new List<Slot>(1);
 
-                if (tarBack.Count > 0) {
-                    Slot iarTarBack = tarBack[sizeBack];
-                    targets.Add(iarTarBack);
+                if (backTargets.Count > 0) {
+                    targets.Add(backTargets[backIndex]);
                 }
                 break;
 
@@ -373,15 +372,15 @@ public class TargetManager : MonoBehaviour {
         // Dead heroes are removed after the switch, so every case above can come back empty when
         // this flag is set.
         if (ignoreDeadCharacters){
-                var fil= new List<Slot>();
-                foreach(Slot hc in targets){
-                    if(hc == null || hc.heroController.heroModel.isDead){
-                        fil.Add(hc);
+                var deadTargets= new List<Slot>();
+                foreach(Slot target in targets){
+                    if(target == null || target.heroController.heroModel.isDead){
+                        deadTargets.Add(target);
                     }
                 }
 
-                foreach(Slot hc in fil){
-                    targets.Remove(hc);
+                foreach(Slot target in deadTargets){
+                    targets.Remove(target);
                 }
                 
                 targets.TrimExcess();
