@@ -52,7 +52,7 @@ public class VisualEffect : MonoBehaviour
         {
             // The tween's last argument is the reverse of the local flag, so it is true when the
             // end position is in world space.
-            TweenPosition tweenObject = TweenPosition.Begin(gameObject, tweenDuration, EndPosition[teamID], !isLocalEndPosition);
+            TweenPosition.Begin(gameObject, tweenDuration, EndPosition[teamID], !isLocalEndPosition);
         }
 
         if (playSFX && sfx != null)
