@@ -261,7 +261,7 @@ public class SimpleMatchMaker : PunBehaviour {
 
 		popup.gameObject.SetActive (false);
 
-		TweenAlpha alpha = TweenAlpha.Begin (this.matchmakingPanel, 1, 0, 0);
+		TweenAlpha.Begin (this.matchmakingPanel, 1, 0, 0);
 
 		yield return new WaitForSecondsRealtime (1.0f);
 		matchmakingPanel.gameObject.SetActive (false);
