@@ -92,8 +92,7 @@ public class PreMatchPanel : MonoBehaviour {
 
     public void FinishPreMatch()
     {
-        TweenAlpha ta = TweenAlpha.Begin(prematchPanel, 1f, 0f, 0f);
-        ta.AddOnFinished(DisablePanel);
+        TweenAlpha.Begin(prematchPanel, 1f, 0f, 0f).AddOnFinished(DisablePanel);
 
         TweenAlpha.Begin(vsContainer, 0.25f, 0f, 0f);
         SetBannersAnimation(isEventMatch ? eventWidget : topPlayerWidget, true, false);
