@@ -7,17 +7,17 @@ public class PlayerMovement : MonoBehaviour, IMovement {
 
      private CharacterController controller;
      private Vector3 moveVector;
-     private float targetPos;
+     private float distanceLeft;
 
 	 void Start() {
          controller = GetComponent<CharacterController>();
 	 }
 	
 	 void Update() {
-	 	 // Move-to-point runs until within 0.5 units of the target; targetPos holds the distance
+	 	 // Move-to-point runs until within 0.5 units of the target; distanceLeft holds the distance
 	 	 // left.
-	 	 if(targetPos > 0.5f) {
-	         targetPos = Vector3.Distance(moveVector, transform.position);
+	 	 if(distanceLeft > 0.5f) {
+	         distanceLeft = Vector3.Distance(moveVector, transform.position);
 	         transform.position = Vector3.MoveTowards(transform.position, moveVector, speed * Time.deltaTime);
           }
 	 }
@@ -40,7 +40,7 @@ public class PlayerMovement : MonoBehaviour, IMovement {
      	 // The target is flattened to y = 0 to keep the player on the ground.
      	 pos.y = 0f;
 		 moveVector = pos;
-         targetPos = Vector3.Distance(pos, transform.position);
+         distanceLeft = Vector3.Distance(pos, transform.position);
          transform.LookAt(pos);
      }
 }
