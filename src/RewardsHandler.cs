@@ -88,11 +88,11 @@ public class RewardsHandler : MonoBehaviour
 			if (i < LocalGameData.GeneralData.RewardsWin)
 			{
 				rewards[i].GetComponent<UISprite>().spriteName = _contractCompleteSpriteName;
-				Transform transformChild = rewards[i].transform;
+				Transform rewardTransform = rewards[i].transform;
 
-				for (int j = 0; j < transformChild.childCount; j++)
+				for (int j = 0; j < rewardTransform.childCount; j++)
 				{
-					transformChild.GetChild(j).gameObject.SetActive(false);
+					rewardTransform.GetChild(j).gameObject.SetActive(false);
 				}
 
 				// Winning slot 7, the last one, means every reward was collected.
@@ -114,9 +114,9 @@ public class RewardsHandler : MonoBehaviour
 
 			if (i > LocalGameData.GeneralData.RewardsWin)
 			{
-				foreach (UISprite _UISprite in rewards[i].GetComponentsInChildren<UISprite>())
+				foreach (UISprite sprite in rewards[i].GetComponentsInChildren<UISprite>())
 				{
-					_UISprite.color = Color.grey;
+					sprite.color = Color.grey;
 				}
 
 				rewards[i].GetComponentInChildren<UILabel>().color = Color.grey;
