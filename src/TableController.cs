@@ -79,9 +79,9 @@ public class TableController : MonoBehaviour
 
     void EnableScenario()
     {
-        foreach (var go in scenarios)
+        foreach (var scenario in scenarios)
         {
-            go.SetActive(false);
+            scenario.SetActive(false);
         }
 
         // Exactly one scenario stays active; an empty array makes Random.Range return 0 and the
