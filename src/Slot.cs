@@ -107,7 +107,7 @@ public class Slot : MonoBehaviour
     {
 
         // Get the health percentage
-        float value = heroModel.isDead ? 0 : (float)heroController.heroModel.hp / (float)heroController.heroModel.maxHp;
+        float value = heroModel.isDead ? 0 : (float)heroController.heroModel.hp / heroController.heroModel.maxHp;
 
         // Turn off LifeBar
         if (value <= 0)
