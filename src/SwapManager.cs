@@ -61,9 +61,7 @@ public class SwapManager : Photon.PunBehaviour
 			slotSide = t2;
 		}
 
-		HeroModel hero2 = slotSide[slotID].heroModel;
-
-        SwapHero(heroModel, hero2);
+        SwapHero(heroModel, slotSide[slotID].heroModel);
     }
 
 	public void SwapInputFailed(HeroModel hero1, HeroModel hero2)
