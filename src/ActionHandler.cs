@@ -47,14 +47,13 @@ public class ActionHandler : MonoBehaviour
     /// </summary>
     public void StartAction(bool isHuman, Slot slot)
     {
-        Slot s = slot;
         if (storeHeroModel)
         {
             storedHeroModel = slot.heroController.heroModel;
         }
         step = 0;
-        actions[this.step].Invoke(s);
-        StepAction(s);
+        actions[this.step].Invoke(slot);
+        StepAction(slot);
         
     }
 

@@ -28,8 +28,6 @@ public class ActionSlot : BaseAction
     {
         this.targetSlot = targetSlot;
 
-        bool isTargetEnemy = teamTarget == TeamType.ENEMY ? true : false;
-
         switch (type)
         {
             case ActionSlotType.SWITCH:
