@@ -112,8 +112,7 @@ public class ActionCardVisual : MonoBehaviour
         {
             if(mParticle == null)
             {
-                GameObject obj = NGUITools.AddChild(gameObject, particleLegendary);
-                mParticle = obj;
+                mParticle = NGUITools.AddChild(gameObject, particleLegendary);
             }
             else
             {
