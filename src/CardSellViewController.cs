@@ -112,7 +112,7 @@ public class CardSellViewController : BlacksmithElement {
             ? LocalGameData.MetaData.CardUpgrades[curLevel].Diamond
             : LocalGameData.MetaData.CardUpgrades[curLevel].Gold;
 
-        Modals.ShowPaymentConfirmation((int) upgradeValue, isDiamondCost ? Currency.Diamond : Currency.Gold,
+        Modals.ShowPaymentConfirmation(upgradeValue, isDiamondCost ? Currency.Diamond : Currency.Gold,
             UpgradeConfirm, LangKeys.ConfirmPayment, LangKeys.Yes, LangKeys.No);
     }
 
