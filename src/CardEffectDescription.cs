@@ -20,7 +20,7 @@ public class CardEffectDescription : MonoBehaviour
         int _width = effectIconSprite.GetAtlasSprite().width;
         int _height = 118;
 
-        float _textureRatio = (float)_width / (float)effectIconSprite.GetAtlasSprite().height;
+        float _textureRatio = (float)_width / effectIconSprite.GetAtlasSprite().height;
         effectIconSprite.SetDimensions(Mathf.RoundToInt(_height * _textureRatio), _height);
         this.effectTitle.text = Localization.Get(effectTitle);
 
