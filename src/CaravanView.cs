@@ -154,7 +154,7 @@ public class CaravanView : CaravanElement
 
         TweenPosition tp = TweenPosition.Begin(heroCard.gameObject, 0.2f, Vector3.zero);
         tp.method = UITweener.Method.EaseOut;
-        TweenWidth t2 = TweenWidth.Begin(heroCard.GetComponent<UIWidget>(), 0.2f, heroContainer.GetComponent<UIWidget>().width);
+        TweenWidth.Begin(heroCard.GetComponent<UIWidget>(), 0.2f, heroContainer.GetComponent<UIWidget>().width);
 
         HeroStats curSelected = LocalGameData.GeneralData.FirstPlay? manager.model.LocalHeroesStats[selectedHero]
             : LocalGameData.CaravanData.caravanSlots[selectedHero].HeroStats;
@@ -174,7 +174,7 @@ public class CaravanView : CaravanElement
         heroCard.SetParent(grid.transform);
         heroCard.GetComponentInChildren<HeroCardVisual>().ShowHidePrice(true);
         heroCard.GetComponentInChildren<HeroCardVisual>().AtkIcon.gameObject.SetActive(true);
-        TweenWidth t2 = TweenWidth.Begin(heroCard.GetComponent<UIWidget>(), 
+        TweenWidth.Begin(heroCard.GetComponent<UIWidget>(), 
             0.2f, sView.GetComponent<SVResizeItems>().NewWidth);
         grid.Reposition();
         grid.repositionNow = true;
@@ -292,17 +292,17 @@ public class CaravanView : CaravanElement
     private void ChangeSlotColors(int _i, Color _color, float _alpha)
     {
         UISprite[] slotSPs = heroesSlot[_i].GetComponentsInChildren<UISprite>();
-        foreach (UISprite child1 in slotSPs)
+        foreach (UISprite sprite in slotSPs)
         {
-            if (!child1.spriteName.Equals("generic_box"))
+            if (!sprite.spriteName.Equals("generic_box"))
             {
-                child1.color = _color;
+                sprite.color = _color;
             }
         }
         UILabel[] slotLBs = heroesSlot[_i].GetComponentsInChildren<UILabel>();
-        foreach (UILabel child2 in slotLBs)
+        foreach (UILabel label in slotLBs)
         {
-            child2.alpha = _alpha;
+            label.alpha = _alpha;
         }
     }
 
