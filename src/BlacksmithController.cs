@@ -37,10 +37,8 @@ public class BlacksmithController : BlacksmithElement {
 
 	void Start () {
         for (int i = 0; i < 5; i++) {
-            // A copy of the loop index, so each delegate keeps its own forge number.
-            int j = i;
             EventDelegate smithClick = new EventDelegate(this, "OnClickedSmith");
-            smithClick.parameters[0].value = j;
+            smithClick.parameters[0].value = i;
             EventDelegate.Set(smithBtns[i].onClick, smithClick);
         }
 
