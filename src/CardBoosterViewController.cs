@@ -69,10 +69,8 @@ public class CardBoosterViewController : BlacksmithElement {
         }
 
         for (int i = 0; i < boosterTypesButtons.Length; i++) {
-            // A copy of the loop index, so each delegate keeps its own booster number.
-            int j = i;            
 			EventDelegate boosterClick = new EventDelegate(this, "OnClickedBooster");
-			boosterClick.parameters[0].value = j;
+			boosterClick.parameters[0].value = i;
 			EventDelegate.Set(boosterTypesButtons[i].onClick, boosterClick);
 		}
 
@@ -83,9 +81,9 @@ public class CardBoosterViewController : BlacksmithElement {
         // Init Display Prices
         for (int i = 2; i < LocalGameData.MetaData.ForgeBoostersMetadata.Length; i++) {
             var currency = LocalGameData.MetaData.ForgeBoostersMetadata[i].Price;
-            int x = i - 2;
-            boosterTypePrices[x].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
-            boosterDetailsPrices[x].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
+            int priceIndex = i - 2;
+            boosterTypePrices[priceIndex].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
+            boosterDetailsPrices[priceIndex].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
         }
 	}
 
@@ -129,9 +127,7 @@ public class CardBoosterViewController : BlacksmithElement {
         cardPacks[0].SetActive(_clickedBooster <= 1);
         cardPacks[1].SetActive(_clickedBooster >= 2);
 
-        var forgeNumber = Localization.Get(forgeTitlesTags[_clickedBooster], true);
-
-        titleLabel.text = forgeNumber;
+        titleLabel.text = Localization.Get(forgeTitlesTags[_clickedBooster], true);
         titleLabel.color = titleColors[_clickedBooster];
 
         // Only the free booster gives 3 cards; every other booster gives 5. This must match the
