@@ -50,17 +50,17 @@ public class CardCollectViewController : BlacksmithElement {
 		// switched off again.
 		collectPanel.SetActive(true);
         for (int i = 0; i < 5; i++) {
-            GameObject go = collectCards[i];
-            ActionCard actionCard = go.GetComponentInChildren<ActionCard>();
+            GameObject collectCard = collectCards[i];
+            ActionCard actionCard = collectCard.GetComponentInChildren<ActionCard>();
             actionCard.ToggleCardInteraction(false, true);
             actionCards[i] = actionCard;
-            EventDelegate.Set(go.GetComponent<UIButton>().onClick, delegate () {
-                // Each delegate keeps its own go, because go is declared inside the loop body.
-                OnClickedCollectCard(go.transform);
+            EventDelegate.Set(collectCard.GetComponent<UIButton>().onClick, delegate () {
+                // Each delegate keeps its own collectCard, because collectCard is declared inside the loop body.
+                OnClickedCollectCard(collectCard.transform);
             });
 
-            go.GetComponent<Animator>().enabled = false;
-            go.SetActive(false);
+            collectCard.GetComponent<Animator>().enabled = false;
+            collectCard.SetActive(false);
         }
 
 		collectPanel.SetActive(false);
@@ -179,7 +179,7 @@ public class CardCollectViewController : BlacksmithElement {
         if (LocalSaveData.TutorialData.CanShowTutorialCardUpgrade) {
             for (int i = 0; i < LocalGameData.DeckData.TotalCardsList.Length; i++) {
                 var cur = LocalGameData.DeckData.TotalCardsList[i];
-                if (cur.Level < 29 && (float)cur.GetUpgradableCardAmount() / (float)cur.RequiredAmount >= 1) {
+                if (cur.Level < 29 && (float)cur.GetUpgradableCardAmount() / cur.RequiredAmount >= 1) {
                     Singleton<TutorialManager>.Instance.controller.Init(false, false, true);
                 }
             }
@@ -211,9 +211,9 @@ public class CardCollectViewController : BlacksmithElement {
 			TweenPosition.Begin(card, 0.2f, Vector3.zero).method = UITweener.Method.EaseOut;
 
 			// should be inversed
-			int j = cardsAmount - 1 - i;
+			int reversedIndex = cardsAmount - 1 - i;
 
-			int cardID = _gottenCards[j];
+			int cardID = _gottenCards[reversedIndex];
             actionCards[i].SetVisuals(CachedResources.GetCachedCards()[cardID]);
             actionCards[i].transform.localScale = new Vector3(0f, 1f, 1f);
             // Glow and particle arrays are indexed by the rarity enum value, so they must have one
