@@ -36,9 +36,9 @@ public class DeckScreenModel : DeckScreenElement {
                for(int i = 0; i < ReferenceInitialDataDecks.Length; i++) {
                   // A fresh array is used so later edits to the live decks leave this snapshot
                   // unchanged.
-                  int[] query = new int[10];
-                  Array.Copy(srcDecks[i].deckCardsId, query, query.Length);
-                  ReferenceInitialDataDecks[i] = new Deck(srcDecks[i].DeckName, query);
+                  int[] cardIds = new int[10];
+                  Array.Copy(srcDecks[i].deckCardsId, cardIds, cardIds.Length);
+                  ReferenceInitialDataDecks[i] = new Deck(srcDecks[i].DeckName, cardIds);
              }
      
              // The controller is started only after the snapshot exists, so it can read
