@@ -263,16 +263,16 @@ public class DeckScreenController : DeckScreenElement
         {
             if (UIButton.current.transform.childCount > 0)
             {
-                var newCardId = UIButton.current.transform.GetChild(0).GetComponent<DeckCard>();
+                var slotCard = UIButton.current.transform.GetChild(0).GetComponent<DeckCard>();
 
                 // Picking a slot that holds the same card id does nothing; a different card
                 // returns to the grid and the slot becomes -1.
-                if (newCardId.CardID != manager.model.SelectedCards[0].CardID)
+                if (slotCard.CardID != manager.model.SelectedCards[0].CardID)
                 {
-                    newCardId.ThisAnimator.enabled = false;
-                    newCardId.ThisBoxCollider.enabled = true;
+                    slotCard.ThisAnimator.enabled = false;
+                    slotCard.ThisBoxCollider.enabled = true;
 
-                    manager.view.SetCardsView(newCardId, manager.model.CardsGrid.transform, false, true, false);
+                    manager.view.SetCardsView(slotCard, manager.model.CardsGrid.transform, false, true, false);
 
                     LocalGameData.DeckData.Decks[curDeck].deckCardsId[slotIndex] = -1;
                 }
