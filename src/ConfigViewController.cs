@@ -284,9 +284,9 @@ public class ConfigViewController : MainScreenElement
         OnChangeLanguage(selectedLanguage);
     }
 
-    private void OnChangeLanguage(int _i)
+    private void OnChangeLanguage(int languageIndex)
     {
-        string selectedLanguage = Localization.knownLanguages[_i];
+        string selectedLanguage = Localization.knownLanguages[languageIndex];
 
         Localization.language = selectedLanguage;
 
