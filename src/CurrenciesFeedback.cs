@@ -36,7 +36,7 @@ public class CurrenciesFeedback : MonoBehaviour
 	/// initPos is in world space. Hero experience flies to the PopupQuests container, which is
 	/// looked up lazily because that popup may not exist in Awake.
 	/// </summary>
-	public void CurrencyFeedback(int val, Currency currency, Vector3 initPos)
+	public void CurrencyFeedback(int amount, Currency currency, Vector3 initPos)
 	{
 		if (headingUI == null)
 			return;
@@ -62,7 +62,7 @@ public class CurrenciesFeedback : MonoBehaviour
 				break;
 		}
 
-		StartCoroutine(CurrencyAnimation(val, (int)currency, initPos, targetObj));
+		StartCoroutine(CurrencyAnimation(amount, (int)currency, initPos, targetObj));
 	}
 
 	/// <summary>
@@ -70,7 +70,7 @@ public class CurrenciesFeedback : MonoBehaviour
 	/// back under its original parent. currencyIndex indexes currencyLabels, currenciesSpriteNames
 	/// and currencyColors, so all three must follow the Currency order.
 	/// </summary>
-	private IEnumerator CurrencyAnimation(int val, int currencyIndex, Vector3 initPos, GameObject targetObj)
+	private IEnumerator CurrencyAnimation(int amount, int currencyIndex, Vector3 initPos, GameObject targetObj)
 	{
 		var targetContainer = targetObj.transform.parent;
 		// A container that an earlier animation still holds keeps the parent recorded then.
@@ -85,7 +85,7 @@ public class CurrenciesFeedback : MonoBehaviour
         {
             playerExpContainer.SetActive(true);
         }
-        currencyLabels[currencyIndex].text = "+" + val.ToString();
+        currencyLabels[currencyIndex].text = "+" + amount.ToString();
 		currencyLabels[currencyIndex].MarkAsChanged();
 
         // Five icons and ten particles are taken from pools. The fly-in loop below relies on these
@@ -109,17 +109,17 @@ public class CurrenciesFeedback : MonoBehaviour
 			iTween.MoveTo(iconSprites[i].gameObject, iTween.Hash("position", endPos, "time", 2f, "easetype", "easeOutCirc"));
 		}
 
-		UISprite[] diamondSprites = new UISprite[10];
-		for (int i = 0; i < diamondSprites.Length; i ++)
+		UISprite[] particleSprites = new UISprite[10];
+		for (int i = 0; i < particleSprites.Length; i ++)
 		{
-			diamondSprites[i] = GetPooledObj(particleSprite, particlesList).GetComponent<UISprite>();
-			diamondSprites[i].color = currencyColors[currencyIndex];
-			diamondSprites[i].transform.position = initPos;
+			particleSprites[i] = GetPooledObj(particleSprite, particlesList).GetComponent<UISprite>();
+			particleSprites[i].color = currencyColors[currencyIndex];
+			particleSprites[i].transform.position = initPos;
 
 			float scale = Random.Range(0.75f, 1f);
-			diamondSprites[i].transform.localScale = new Vector3(scale, scale, 1);
-			var endPos = diamondSprites[i].transform.position + new Vector3(Random.Range(-0.2f, 0.2f), Random.Range(0.1f, 0.5f));
-			iTween.MoveTo(diamondSprites[i].gameObject, iTween.Hash("position", endPos, "time", 2f, "easetype", "easeOutQuint"));
+			particleSprites[i].transform.localScale = new Vector3(scale, scale, 1);
+			var endPos = particleSprites[i].transform.position + new Vector3(Random.Range(-0.2f, 0.2f), Random.Range(0.1f, 0.5f));
+			iTween.MoveTo(particleSprites[i].gameObject, iTween.Hash("position", endPos, "time", 2f, "easetype", "easeOutQuint"));
 		}
 
 		// Lets the burst spread for half a second before the pieces fly to the target.
@@ -135,7 +135,7 @@ public class CurrenciesFeedback : MonoBehaviour
 			if (index < 5)
 				iTween.MoveTo(iconSprites[index].gameObject, iTween.Hash("position", targetPos, "time", 0.75f, "easetype", "easeInBack"));
 
-			iTween.MoveTo(diamondSprites[index].gameObject, iTween.Hash("position", targetPos, "time", 0.75f, "easetype", "easeInBack"));
+			iTween.MoveTo(particleSprites[index].gameObject, iTween.Hash("position", targetPos, "time", 0.75f, "easetype", "easeInBack"));
 
 			index ++;
 			yield return new WaitForSeconds(0.1f);
@@ -148,8 +148,8 @@ public class CurrenciesFeedback : MonoBehaviour
 		foreach (UISprite _iconSprite in iconSprites)
 			_iconSprite.gameObject.SetActive(false);
 
-		foreach (UISprite _diamondSprite in diamondSprites)
-			_diamondSprite.gameObject.SetActive(false);
+		foreach (UISprite _particleSprite in particleSprites)
+			_particleSprite.gameObject.SetActive(false);
 
         if (currencyIndex == 3)
         {
@@ -193,10 +193,10 @@ public class CurrenciesFeedback : MonoBehaviour
 			}
 		}
 
-		GameObject go = Instantiate(prefab, transform);
-		go.SetActive(true);
-		goList.Add(go);
+		GameObject instance = Instantiate(prefab, transform);
+		instance.SetActive(true);
+		goList.Add(instance);
 
-		return go;
+		return instance;
 	}
 }
