@@ -58,14 +58,11 @@ public class BlacksmithView : BlacksmithElement {
     /// </summary>
     public IEnumerator UnlockAnim(Vector3 _pos) {
         yield return new WaitForSeconds(.4f);
-        var go = Instantiate(unlockParticles[0], _pos, Quaternion.identity);
-        Destroy(go, 2f);
+        Destroy(Instantiate(unlockParticles[0], _pos, Quaternion.identity), 2f);
         yield return new WaitForSeconds(.1f);
-        var go2 = Instantiate(unlockParticles[1], _pos, Quaternion.identity);
-        Destroy(go2, 2f);
+        Destroy(Instantiate(unlockParticles[1], _pos, Quaternion.identity), 2f);
         yield return new WaitForSeconds(.1f);
-        var go3 = Instantiate(unlockParticles[2], _pos, Quaternion.identity);
-        Destroy(go3, 2f);
+        Destroy(Instantiate(unlockParticles[2], _pos, Quaternion.identity), 2f);
     }
 
     /// <summary>
