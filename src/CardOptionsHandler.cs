@@ -48,20 +48,20 @@ public class CardOptionsHandler : MonoBehaviour
         dummyActionCard.CardVisual.ChangeParticlesSortingOrder(11);
 
         int curLevel = LocalGameData.DeckData.GetCardLevelById(actionCard.CurrentCardModel.CardID);
-        var cardLevel = LocalGameData.MetaData.CardUpgrades[curLevel];
+        var upgradeCost = LocalGameData.MetaData.CardUpgrades[curLevel];
 
         // Levels 8, 18 and 28 cost diamonds, the steps before star levels 10, 20 and 30 shown.
         bool isDiamond = curLevel == 8 || curLevel == 18 || curLevel == 28;
 
-        upgradeCostLabel.text = isDiamond ? cardLevel.Diamond.ToString() : cardLevel.Gold.ToString();
+        upgradeCostLabel.text = isDiamond ? upgradeCost.Diamond.ToString() : upgradeCost.Gold.ToString();
 
         goldIcon.SetActive(!isDiamond);
         diamondIcon.SetActive(isDiamond);
 
-        var upgrade = actionCard.CanUpgrade && curLevel < 29;
+        var canUpgrade = actionCard.CanUpgrade && curLevel < 29;
 
-        upgradeContainer.SetActive(upgrade);
-        detailsContainer.SetActive(!upgrade);
+        upgradeContainer.SetActive(canUpgrade);
+        detailsContainer.SetActive(!canUpgrade);
 
         for (var i = 0; i < useObjs.Length; i++)
         {
@@ -69,7 +69,7 @@ public class CardOptionsHandler : MonoBehaviour
         }
 
         // Layout: 650 with use buttons, 565 without, each 20 less when the upgrade row is hidden.
-        int offset = upgrade ? 0 : -20;
+        int offset = canUpgrade ? 0 : -20;
 
         bgSprite.height = deckCard.CanShowUse ? 650 + offset : 565 + offset;
 
