@@ -223,7 +223,7 @@ public class ForgeObj : MonoBehaviour {
     void CheckForgeStatus() {
         // On first play the booster grade is fixed at Uncommon instead of being read from saved
         // forge data.
-        var controlledBooster = LocalGameData.GeneralData.FirstPlay
+        var boosterType = LocalGameData.GeneralData.FirstPlay
             ? (int) BoosterGrade.Uncommon
             : LocalGameData.BlacksmithData.ForgeList[ForgeNumber].BoosterType;
 
@@ -245,7 +245,7 @@ public class ForgeObj : MonoBehaviour {
                 if (t.gameObject.activeSelf) {
                     // The booster grade is used as an index, so the sprite and color arrays need
                     // an entry for every grade.
-                    t.spriteName = boosterSpriteNames[controlledBooster];
+                    t.spriteName = boosterSpriteNames[boosterType];
                     TweenAlpha.Begin(t.gameObject, 1, .5f, 0f).style = UITweener.Style.PingPong;
                 }
             }
@@ -256,13 +256,13 @@ public class ForgeObj : MonoBehaviour {
             }
             else {
                 var diamondParticlesMain = diamondParticles.main;
-                diamondParticlesMain.startColor = new ParticleSystem.MinMaxGradient(boosterColors[controlledBooster]);
+                diamondParticlesMain.startColor = new ParticleSystem.MinMaxGradient(boosterColors[boosterType]);
             }
         }
         else if (_forgeStatus == ForgeObj.ForgeStatus.COMPLETED) {
             ActivateForgeState(collectContainer);
             // Grades up to Uncommon show the first pack; higher grades show the second.
-            var showReward1 = controlledBooster <= (int) BoosterGrade.Uncommon;
+            var showReward1 = boosterType <= (int) BoosterGrade.Uncommon;
             cardPacks[0].SetActive(showReward1);
             cardPacks[1].SetActive(!showReward1);
 
