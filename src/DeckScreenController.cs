@@ -32,19 +32,19 @@ public class DeckScreenController : DeckScreenElement
         {
             var btn = slots[i].GetComponent<UIButton>();
             // NGUI calls OnClickedSlot by name with the slot index as its single parameter.
-            var evBtn = new EventDelegate(this, "OnClickedSlot");
-            evBtn.parameters[0] = new EventDelegate.Parameter(i);
-            EventDelegate.Set(btn.onClick, evBtn);
+            var slotClick = new EventDelegate(this, "OnClickedSlot");
+            slotClick.parameters[0] = new EventDelegate.Parameter(i);
+            EventDelegate.Set(btn.onClick, slotClick);
             btn.isEnabled = false;
             slotsBtn.Add(btn);
         }
 
         for (var i = 0; i < tabs.Length; i++)
         {
-            var evT = new EventDelegate(this, "OnTabChange");
-            evT.parameters[0].value = tabs[i];
-            evT.parameters[1].value = i;
-            EventDelegate.Set(tabs[i].onChange, evT);
+            var tabChange = new EventDelegate(this, "OnTabChange");
+            tabChange.parameters[0].value = tabs[i];
+            tabChange.parameters[1].value = i;
+            EventDelegate.Set(tabs[i].onChange, tabChange);
         }
 
         manager.model.CardOptions.OnUseCard = OnClickUseCard;
