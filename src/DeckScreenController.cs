@@ -32,19 +32,19 @@ public class DeckScreenController : DeckScreenElement
         {
             var btn = slots[i].GetComponent<UIButton>();
             // NGUI calls OnClickedSlot by name with the slot index as its single parameter.
-            var evBtn = new EventDelegate(this, "OnClickedSlot");
-            evBtn.parameters[0] = new EventDelegate.Parameter(i);
-            EventDelegate.Set(btn.onClick, evBtn);
+            var slotClick = new EventDelegate(this, "OnClickedSlot");
+            slotClick.parameters[0] = new EventDelegate.Parameter(i);
+            EventDelegate.Set(btn.onClick, slotClick);
             btn.isEnabled = false;
             slotsBtn.Add(btn);
         }
 
         for (var i = 0; i < tabs.Length; i++)
         {
-            var evT = new EventDelegate(this, "OnTabChange");
-            evT.parameters[0].value = tabs[i];
-            evT.parameters[1].value = i;
-            EventDelegate.Set(tabs[i].onChange, evT);
+            var tabChange = new EventDelegate(this, "OnTabChange");
+            tabChange.parameters[0].value = tabs[i];
+            tabChange.parameters[1].value = i;
+            EventDelegate.Set(tabs[i].onChange, tabChange);
         }
 
         manager.model.CardOptions.OnUseCard = OnClickUseCard;
@@ -263,16 +263,16 @@ public class DeckScreenController : DeckScreenElement
         {
             if (UIButton.current.transform.childCount > 0)
             {
-                var newCardId = UIButton.current.transform.GetChild(0).GetComponent<DeckCard>();
+                var slotCard = UIButton.current.transform.GetChild(0).GetComponent<DeckCard>();
 
                 // Picking a slot that holds the same card id does nothing; a different card
                 // returns to the grid and the slot becomes -1.
-                if (newCardId.CardID != manager.model.SelectedCards[0].CardID)
+                if (slotCard.CardID != manager.model.SelectedCards[0].CardID)
                 {
-                    newCardId.ThisAnimator.enabled = false;
-                    newCardId.ThisBoxCollider.enabled = true;
+                    slotCard.ThisAnimator.enabled = false;
+                    slotCard.ThisBoxCollider.enabled = true;
 
-                    manager.view.SetCardsView(newCardId, manager.model.CardsGrid.transform, false, true, false);
+                    manager.view.SetCardsView(slotCard, manager.model.CardsGrid.transform, false, true, false);
 
                     LocalGameData.DeckData.Decks[curDeck].deckCardsId[slotIndex] = -1;
                 }
