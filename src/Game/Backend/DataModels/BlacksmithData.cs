@@ -35,15 +35,15 @@ namespace Game.Backend.DataModels
         public void FromGSData(string key, GSData scriptData)
         {
             // ForgeList is rebuilt in backend order, replacing any previous array.
-            List<GSData> obj = scriptData.GetGSData(key).GetGSDataList("forges");
-            ForgeList = new ForgeData[obj.Count];
+            List<GSData> forges = scriptData.GetGSData(key).GetGSDataList("forges");
+            ForgeList = new ForgeData[forges.Count];
             for (int i = 0; i < ForgeList.Length; i++)
             {
                 ForgeList[i] = new ForgeData(
-                obj[i].GetBoolean("canCollect").Value,
-                obj[i].GetInt("boosterType").Value,
-                DateTime.Parse(obj[i].GetString("boosterPurchaseTime")).ToUniversalTime(),
-                obj[i].GetBoolean("isUnlocked").Value);
+                forges[i].GetBoolean("canCollect").Value,
+                forges[i].GetInt("boosterType").Value,
+                DateTime.Parse(forges[i].GetString("boosterPurchaseTime")).ToUniversalTime(),
+                forges[i].GetBoolean("isUnlocked").Value);
             }
 
             // ForgeCount keeps its old value when the key is absent.
