@@ -62,14 +62,14 @@ namespace Game.Backend.DataModels
 
         public int FavoriteCardId { get; private set; }
 
-        internal void FromGSData(string v, GSData scriptData)
+        internal void FromGSData(string key, GSData scriptData)
         {
-            Stars = (int)scriptData.GetGSData(v).GetInt("stars");
-            WinCheck = (bool)scriptData.GetGSData(v).GetBoolean("lastWin");
-            MatchesWon = (int)scriptData.GetGSData(v).GetInt("matchesWon");
-            MatchesLost = (int)scriptData.GetGSData(v).GetInt("matchesLost");
-            PlayerBattles = (int)scriptData.GetGSData(v).GetInt("playerBattles");
-            FavoriteCardId = (int)scriptData.GetGSData(v).GetInt("favoriteCardId");
+            Stars = (int)scriptData.GetGSData(key).GetInt("stars");
+            WinCheck = (bool)scriptData.GetGSData(key).GetBoolean("lastWin");
+            MatchesWon = (int)scriptData.GetGSData(key).GetInt("matchesWon");
+            MatchesLost = (int)scriptData.GetGSData(key).GetInt("matchesLost");
+            PlayerBattles = (int)scriptData.GetGSData(key).GetInt("playerBattles");
+            FavoriteCardId = (int)scriptData.GetGSData(key).GetInt("favoriteCardId");
         }
     }
 }
