@@ -88,9 +88,9 @@ namespace Game.Backend.DataModels
         /// Maps an achievement category to the player's current count for it; unknown categories
         /// report 0.
         /// </summary>
-        public int GetCurrentProgress(string s)
+        public int GetCurrentProgress(string achieveType)
         {
-            switch (s)
+            switch (achieveType)
             {
                 case "forge":
                     return LocalGameData.BlacksmithData.ForgeCount;
