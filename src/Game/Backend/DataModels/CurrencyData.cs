@@ -187,10 +187,10 @@ namespace Game.Backend.DataModels
             });
         }
 
-        public int GetCalculatedBonus(int val)
+        public int GetCalculatedBonus(int amount)
         {
-            // Adds the bonus percent and rounds down, e.g. val 100 with bonus 10 gives 110.
-            return val + Mathf.FloorToInt(val * PlayerBonus / 100f);
+            // Adds the bonus percent and rounds down, e.g. amount 100 with bonus 10 gives 110.
+            return amount + Mathf.FloorToInt(amount * PlayerBonus / 100f);
         }
 
         public void FromGSData(string key, GSData gsData)
