@@ -80,8 +80,7 @@ namespace Game.Backend
                     var gsDataList = gsData.GetGSDataList(field.Name);
                     foreach (GSData x in gsDataList)
                     {
-                        object newObject = GSDataToObject(x);
-                        list.Add(newObject);
+                        list.Add(GSDataToObject(x));
                     }
                     field.SetValue(obj, list);
                 }
@@ -94,8 +93,7 @@ namespace Game.Backend
                     object[] objectList = new object[gsDataList.Count];
                     for (int x = 0; x < gsDataList.Count; x++)
                     {
-                        object newObject = GSDataToObject(gsDataList[x]);
-                        objectList[x] = newObject;
+                        objectList[x] = GSDataToObject(gsDataList[x]);
                     }
 
                     Array.Copy(objectList, array, objectList.Length);
@@ -166,8 +164,7 @@ namespace Game.Backend
                 }
                 else if (field.FieldType.IsClass && !field.FieldType.IsGenericType && !field.FieldType.IsArray)
                 {
-                    var request = ObjectToGSData(field.GetValue(obj));
-                    gsData.AddObject(field.Name, (GSData)request);
+                    gsData.AddObject(field.Name, ObjectToGSData(field.GetValue(obj)));
                 }
                 else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) || field.FieldType.IsArray)
                 {
@@ -175,8 +172,7 @@ namespace Game.Backend
                     var objs = field.GetValue(obj) as IList;
                     foreach (var item in objs)
                     {
-                        var request = ObjectToGSData(item);
-                        list.Add((GSData)request);
+                        list.Add(ObjectToGSData(item));
                     }
                     gsData.AddObjectList(field.Name, list);
                 }
