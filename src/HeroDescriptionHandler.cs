@@ -208,11 +208,11 @@ public class HeroDescriptionHandler : MonoBehaviour
         {
             // Reduction is the damage factor: 0.75 shows 25% resisted, 1.2 a 20% weakness, 1.0
             // shows Immune.
-            int _reductionIndex = Mathf.RoundToInt((1f - _resistences[i].reduction) * 100f);
-            if (_reductionIndex > 0)
-                resistenceUIContents.Append("[34130AFF]" + _reductionIndex + "% ");
-            else if (_reductionIndex < 0)
-                resistenceUIContents.Append("[b][FFFFFF]" + LocalizationManager.GetKeys(LangKeys.Weakness) + ":[-][/b]\n[34130AFF]" + Mathf.Abs(_reductionIndex) + "% ");
+            int _reductionPercent = Mathf.RoundToInt((1f - _resistences[i].reduction) * 100f);
+            if (_reductionPercent > 0)
+                resistenceUIContents.Append("[34130AFF]" + _reductionPercent + "% ");
+            else if (_reductionPercent < 0)
+                resistenceUIContents.Append("[b][FFFFFF]" + LocalizationManager.GetKeys(LangKeys.Weakness) + ":[-][/b]\n[34130AFF]" + Mathf.Abs(_reductionPercent) + "% ");
             else
                 resistenceUIContents.Append("[FFFFFF]" + LocalizationManager.GetKeys(LangKeys.Immune) + "[-]\n");
 
@@ -281,7 +281,7 @@ public class HeroDescriptionHandler : MonoBehaviour
 
 
             // Enabled only when the stored hero exp reaches this level's requirement.
-            bool hasExpToUpgrade = (float)LocalGameData.CurrencyData.HeroExp / (float)LocalGameData.MetaData.HeroLevels[_heroLevel].HeroExp >= 1f;
+            bool hasExpToUpgrade = (float)LocalGameData.CurrencyData.HeroExp / LocalGameData.MetaData.HeroLevels[_heroLevel].HeroExp >= 1f;
             UIUtils.SetButtonChildrenStates(upgradeButton, hasExpToUpgrade, false);
         }
         else
