@@ -377,9 +377,9 @@ public class MainScreenViewController : MainScreenElement
     }
     #endregion
     #region DEBUG OPTIONS
-    public void OnClickShowHideTestOptions(GameObject go)
+    public void OnClickShowHideTestOptions(GameObject options)
     {
-        go.SetActive(!go.activeSelf);
+        options.SetActive(!options.activeSelf);
     }
 
     public void OnClickTestTutorial()
