@@ -87,9 +87,7 @@ namespace Game.Backend.DataModels
 
         private void LoadLocalization()
         {
-            var localizations = File.ReadAllBytes(localizationPath);
-
-            Localization.LoadCSV(localizations, false);
+            Localization.LoadCSV(File.ReadAllBytes(localizationPath), false);
         }
     }
 }
