@@ -353,14 +353,14 @@ public class GameSparksConnection : MonoBehaviour
         // and other data are refreshed.
         yield return new WaitForSeconds(1);
 
-        foreach (var key in CachedResources.GetCachedHeroes())
+        foreach (var hero in CachedResources.GetCachedHeroes())
         {
-            key.Value.Refresh();
+            hero.Value.Refresh();
         }
 
-        foreach (var key in CachedResources.GetCachedCards())
+        foreach (var card in CachedResources.GetCachedCards())
         {
-            key.Value.Refresh();
+            card.Value.Refresh();
         }
 
         LocalGameData.MetaData.Refresh(OnMetadataRefreshed);
