@@ -370,9 +370,9 @@ public class HalloweenEvent : Photon.PunBehaviour
     private void CheckUpdateTime()
     {
         // Remaining wait = last play + refresh interval - now, all in UTC.
-        TimeSpan ts = LocalGameData.SpecialEventData.LastPlayedTime + LocalGameData.MetaData.EventRefreshInterval - DateTime.UtcNow;
+        TimeSpan remainingTime = LocalGameData.SpecialEventData.LastPlayedTime + LocalGameData.MetaData.EventRefreshInterval - DateTime.UtcNow;
         
-        if (ts.TotalSeconds < 0)
+        if (remainingTime.TotalSeconds < 0)
         {
             hasRefreshed = true;
             canFight = true;
@@ -383,7 +383,7 @@ public class HalloweenEvent : Photon.PunBehaviour
         else
         {
             // Days are folded into the hours, so a wait of 25h shows as 25:00:00.
-            waitTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+            waitTimeLabel.text = string.Format("{0:0}:{1:00}:{2:00}", (int)remainingTime.TotalHours, remainingTime.Minutes, remainingTime.Seconds);
         }
     }
 
