@@ -89,7 +89,7 @@ public class LoadingScreen : MonoBehaviour
 	{
 		int     osVersion = 0;
 		string  os        = SystemInfo.operatingSystem;
-		bool    result    = Int32.TryParse(os.Substring(os.Length - 2), out osVersion);
+		Int32.TryParse(os.Substring(os.Length - 2), out osVersion);
 
 		// Both branches set CanSaveBattery to false, so the frame rate chosen below is always 60
 		// on first access.
