@@ -52,7 +52,7 @@ namespace Game.Backend.DataModels
             }
         }
 
-        public bool WinCheck { get; private set; }
+        public bool LastWin { get; private set; }
 
         public int MatchesWon { get; private set; }
 
@@ -65,7 +65,7 @@ namespace Game.Backend.DataModels
         internal void FromGSData(string key, GSData scriptData)
         {
             Stars = (int)scriptData.GetGSData(key).GetInt("stars");
-            WinCheck = (bool)scriptData.GetGSData(key).GetBoolean("lastWin");
+            LastWin = (bool)scriptData.GetGSData(key).GetBoolean("lastWin");
             MatchesWon = (int)scriptData.GetGSData(key).GetInt("matchesWon");
             MatchesLost = (int)scriptData.GetGSData(key).GetInt("matchesLost");
             PlayerBattles = (int)scriptData.GetGSData(key).GetInt("playerBattles");
