@@ -16,9 +16,9 @@ public class PopupAchievements : MonoBehaviour {
 	/// <summary>
 	/// Target count for a quest short code. An unknown code gives 0.
 	/// </summary>
-	private int GetMaxProgress(string s)
+	private int GetMaxProgress(string shortCode)
 	{
-		switch (s)
+		switch (shortCode)
 		{
 			case "completeRewards":
 				// This equals the number of reward slots on the rewards board.
@@ -43,12 +43,12 @@ public class PopupAchievements : MonoBehaviour {
 	/// Hides the quest entry and takes it out of the grid. When the grid has no children left, the
 	/// whole popup is closed.
 	/// </summary>
-	private void HideQuest(GameObject go)
+	private void HideQuest(GameObject quest)
 	{
-		go.SetActive(false);
+		quest.SetActive(false);
 		
 		_grid.Reposition();
-		_grid.RemoveChild(go.transform);
+		_grid.RemoveChild(quest.transform);
 		if (_grid.GetChildList().Count <= 0)
 			gameObject.SetActive(false);
 	}
