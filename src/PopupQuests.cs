@@ -86,9 +86,9 @@ public class PopupQuests : MonoBehaviour, IClosable
         _heroExpLabel.text = heroExp.ToString();
     }
 
-    private int GetMaxProgress(string s)
+    private int GetMaxProgress(string shortCode)
     {
-        switch (s)
+        switch (shortCode)
         {
             case "completeRewards":
                 return LocalGameData.GeneralData.RewardsResources.Length;
@@ -113,18 +113,18 @@ public class PopupQuests : MonoBehaviour, IClosable
 
         for (int i = 0; i < missions.Length; i++)
         {
-            var m = missions[i];
-            if (m.HasEarned)
+            var mission = missions[i];
+            if (mission.HasEarned)
             {
                 continue;
             }
 
             var questItem = CreateQuestItem(grid.gameObject);
-            var maxProgress = GetMaxProgress(m.Type);
+            var maxProgress = GetMaxProgress(mission.Type);
             // Daily progress is stored as a fraction; 0.67 of a 3-step quest floors to 2. Unknown
             // types get a maximum of 0, so they show 0/0.
-            var progress = Mathf.FloorToInt(m.Progress * maxProgress);
-            SetQuestItem(questItem, m.Type, m.Type, progress, maxProgress, m.Parameter, m.Gold, m.Diamond, m.HeroExp, true);
+            var progress = Mathf.FloorToInt(mission.Progress * maxProgress);
+            SetQuestItem(questItem, mission.Type, mission.Type, progress, maxProgress, mission.Parameter, mission.Gold, mission.Diamond, mission.HeroExp, true);
         }
 
         SetupGrid(grid);
