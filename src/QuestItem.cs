@@ -131,9 +131,9 @@ public class QuestItem : MonoBehaviour
             .SetEventKey("COLLECT_QUEST")
             .SetEventAttribute("questCode", QuestCode)
             .SetEventAttribute("isDaily", IsDaily.ToString().ToLower())
-            .Send((x) =>
+            .Send((response) =>
             {
-                if (!x.HasErrors)
+                if (!response.HasErrors)
                 {
                     Modals.CloseLoading();
                     LocalGameData.CurrencyData.Refresh();
@@ -151,7 +151,7 @@ public class QuestItem : MonoBehaviour
                 }
                 else
                 {
-                    Debug.Log(x.JSONString);
+                    Debug.Log(response.JSONString);
                     Modals.CloseLoading();
                     Modals.ShowWarning(null, LangKeys.SomethingWrong, LangKeys.Ok);
                 }
