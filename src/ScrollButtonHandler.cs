@@ -9,7 +9,7 @@ public class ScrollButtonHandler : MonoBehaviour {
 	[SerializeField] UIScrollView sView;
 	[SerializeField] UIButton btnLeft;
 	[SerializeField] UIButton btnRight;
-	float x;
+	float step;
 	Vector3 sViewPos;
 
 	void Start() {
@@ -18,14 +18,14 @@ public class ScrollButtonHandler : MonoBehaviour {
 		// The start position is kept and changed step by step, so a drag in between is replaced on
 		// the next click.
 		sViewPos = sView.transform.localPosition;
-		x = sView.GetComponent<UIPanel>().GetViewSize().x * .55f;
+		step = sView.GetComponent<UIPanel>().GetViewSize().x * .55f;
 	}
 	void ClickLeft() {
-		sViewPos.x -= x;
+		sViewPos.x -= step;
 		Clicked();
 	}
 	void ClickRight() {
-		sViewPos.x += x;
+		sViewPos.x += step;
 		Clicked();
 	}
 	public void Clicked() {
