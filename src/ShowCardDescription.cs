@@ -168,11 +168,11 @@ public class ShowCardDescription : MonoBehaviour, IClosable
         }
     }
 
-    private void SetTargets(Boolean[] arr, CardModel cardModel)
+    private void SetTargets(Boolean[] activeSlots, CardModel cardModel)
     {
         for (int i = 0; i < 6; i++)
         {
-            targetSlots[i].gameObject.SetActive(arr[i]);
+            targetSlots[i].gameObject.SetActive(activeSlots[i]);
             // Every slot gets the same sprite and tooltip; only its visibility differs per target.
             targetSlots[i].spriteName = cardModel.targetAttackType == AttackType.HEAL
                 ? cardAttackTypeSpriteNames[0]
@@ -254,9 +254,9 @@ public class ShowCardDescription : MonoBehaviour, IClosable
         {
             // Every deck card showing this card id is redrawn so that the list matches the new
             // level.
-            foreach (DeckCard i in deckScreenModel.AllDeckCards.Where(c => c.CurrentActionCard.CurrentCardModel.CardID == _cardID))
+            foreach (DeckCard deckCard in deckScreenModel.AllDeckCards.Where(c => c.CurrentActionCard.CurrentCardModel.CardID == _cardID))
             {
-                i.CurrentActionCard.UpdateVisuals(true);
+                deckCard.CurrentActionCard.UpdateVisuals(true);
             }
         }
 
