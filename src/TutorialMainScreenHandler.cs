@@ -97,19 +97,19 @@ public class TutorialMainScreenHandler : MonoBehaviour
         TutorialManager.Instance.controller.Step();
     }
 
-    public Vector3 ShowBuilding(int _i)
+    public Vector3 ShowBuilding(int buildingIndex)
     {
-        sceneBtns[_i].isEnabled = true;
+        sceneBtns[buildingIndex].isEnabled = true;
         // Depth 100 and 101 draw the building and its label above the overlay.
-        buildings[_i].depth = 100;
-        buildings[_i].GetComponentInChildren<UILabel>().depth = 101;
+        buildings[buildingIndex].depth = 100;
+        buildings[buildingIndex].GetComponentInChildren<UILabel>().depth = 101;
         // Scrolling is turned off so the highlighted building stays under the pointer.
         mainSV.enabled = false;
 
-        Vector3 screenPos = sceneBtns[_i].transform.position;
+        Vector3 screenPos = sceneBtns[buildingIndex].transform.position;
         // Offset 100 units right so the pointer sits beside the button, not over it.
         screenPos.x += 100f;
-        return sceneBtns[_i].transform.TransformPoint(screenPos); ;
+        return sceneBtns[buildingIndex].transform.TransformPoint(screenPos);
     }
 
     public void OpenLogin()
