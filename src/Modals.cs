@@ -324,16 +324,16 @@ public class Modals : Singleton<Modals>
 	/// The feedback object hides itself when its animation ends. Each call reactivates the same
 	/// instance, and overlapping calls run their coroutines side by side.
 	/// </summary>
-	public static void ShowCurrenciesFeedback(int val, Vector3 pos, Currency currency)
+	public static void ShowCurrenciesFeedback(int amount, Vector3 pos, Currency currency)
 	{
-		Instance.CurrenciesFeedback(val, pos, currency);
+		Instance.CurrenciesFeedback(amount, pos, currency);
 	}
 
-	private void CurrenciesFeedback(int val, Vector3 pos, Currency currency)
+	private void CurrenciesFeedback(int amount, Vector3 pos, Currency currency)
 	{
 		_currenciesFeedPopup = GetPopup(_currenciesFeedPopup, _currenciesFeedbackPrefab);
 		var currenciesFeedback = _currenciesFeedPopup.GetComponent<CurrenciesFeedback>();
-		currenciesFeedback.CurrencyFeedback(val, currency, pos);
+		currenciesFeedback.CurrencyFeedback(amount, currency, pos);
 	}
 
 	#endregion
