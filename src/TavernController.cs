@@ -102,10 +102,10 @@ public class TavernController : TavernElement
         for (int i = 0; i < cardsInTavern.Length; i++)
             factionCounter[(int)cardsInTavern[i].HeroStats.faction] = true;
 
-        int sameFaction = -1;
+        int firstFaction = -1;
         for (int i = 0; i < 6; i++)
             if (factionCounter[i]) {
-				sameFaction = i;
+				firstFaction = i;
 				break;
 			}
 		
@@ -115,10 +115,10 @@ public class TavernController : TavernElement
 		} else
 		{ 
 			tabs[(int)_tabIndex].Set (state: false);
-			if (sameFaction != -1)
+			if (firstFaction != -1)
 			{
-                tabs[sameFaction].Set(state: true);
-                SetChangedTab((Faction)sameFaction);
+                tabs[firstFaction].Set(state: true);
+                SetChangedTab((Faction)firstFaction);
 			}
 		}
 
@@ -132,9 +132,9 @@ public class TavernController : TavernElement
             DragDropHeroCard card = manager.model.HeroesList[i].GetComponent<DragDropHeroCard>();
             card.gameObject.SetActive(card.HeroStats.faction == tab ? true : false);
         }
-        foreach (var f in manager.view.FactionCards)
+        foreach (var factionCard in manager.view.FactionCards)
         {
-            f.gameObject.SetActive(f.Faction == tab ? true : false);
+            factionCard.gameObject.SetActive(factionCard.Faction == tab ? true : false);
         }
 
         manager.view.ResizeItems();
@@ -174,14 +174,14 @@ public class TavernController : TavernElement
 
     void OnInputDown()
     {
-        var h = UICamera.lastHit;
-        if (h.collider != null)
+        var hit = UICamera.lastHit;
+        if (hit.collider != null)
         {
-            var spt = h.collider.GetComponent<DragDropHeroSurface>();
-            if (spt && spt.IsFull && !curSelectedCard)
+            var surface = hit.collider.GetComponent<DragDropHeroSurface>();
+            if (surface && surface.IsFull && !curSelectedCard)
             {
-                curSurface = spt;
-                manager.view.ShowHeroFeedback(true, spt.transform.position, spt.HeroID);
+                curSurface = surface;
+                manager.view.ShowHeroFeedback(true, surface.transform.position, surface.HeroID);
             }
         }
     }
@@ -191,27 +191,27 @@ public class TavernController : TavernElement
         manager.view.ShowHeroFeedback(false, Vector3.zero);
         manager.view.ShowHighlightedSurface(null, true);
 
-        var h = UICamera.lastHit;
-        if (h.collider != null)
+        var hit = UICamera.lastHit;
+        if (hit.collider != null)
         {
-            var spt = h.collider.GetComponent<DragDropHeroSurface>();
+            var surface = hit.collider.GetComponent<DragDropHeroSurface>();
             if (curSurface)
             {
-                if (spt)
+                if (surface)
                 {
-                    if (spt != curSurface)
+                    if (surface != curSurface)
                     {
-                        if (spt.IsFull)
+                        if (surface.IsFull)
                         {
-                            TweenPosition.Begin(curSurface.HeroVisual, 0.25f, spt.transform.position, true);
-                            TweenPosition.Begin(spt.HeroVisual, 0.25f, curSurface.transform.position, true);
-                            SwapSurfaceRefs(spt, curSurface);
+                            TweenPosition.Begin(curSurface.HeroVisual, 0.25f, surface.transform.position, true);
+                            TweenPosition.Begin(surface.HeroVisual, 0.25f, curSurface.transform.position, true);
+                            SwapSurfaceRefs(surface, curSurface);
                         }
                         else
                         {
-                            TweenPosition.Begin(curSurface.HeroVisual, 0.25f, spt.transform.position, true);
-                            spt.HeroVisual.transform.position = curSurface.HeroVisual.transform.position;
-                            SwapSurfaceRefs(spt, curSurface);
+                            TweenPosition.Begin(curSurface.HeroVisual, 0.25f, surface.transform.position, true);
+                            surface.HeroVisual.transform.position = curSurface.HeroVisual.transform.position;
+                            SwapSurfaceRefs(surface, curSurface);
                         }
                     }
                 }
@@ -222,14 +222,14 @@ public class TavernController : TavernElement
             }
             else if (curSelectedCard)
             {
-                if (spt)
+                if (surface)
                 {
                     var tempCard = curSelectedCard;
-                    if (spt.IsFull)
+                    if (surface.IsFull)
                     {
-                        ReturnCardToGrid(spt);
+                        ReturnCardToGrid(surface);
                     }
-                    PlaceHeroOnTeam(tempCard, spt);
+                    PlaceHeroOnTeam(tempCard, surface);
                     curSelectedCard = null;
                 }
                 else
@@ -243,16 +243,16 @@ public class TavernController : TavernElement
 
     void OnHolding()
     {
-        var h = UICamera.lastHit;
-        if (h.collider != null)
+        var hit = UICamera.lastHit;
+        if (hit.collider != null)
         {
             if (manager.view.HeroFeedback.activeSelf)
                 manager.view.HeroFeedback.transform.position = UICamera.lastWorldPosition;
 
-            if (h.collider.tag.Equals("Surface"))
+            if (hit.collider.tag.Equals("Surface"))
             {
                 if (curSurface || curSelectedCard)
-                    manager.view.ShowHighlightedSurface(h.collider.transform, false);
+                    manager.view.ShowHighlightedSurface(hit.collider.transform, false);
             }
             else
                 manager.view.ShowHighlightedSurface(null, true);
