@@ -52,7 +52,7 @@ public class ActionCard : Card
         // The counts needed for an upgrade are shown only when more than four copies are owned.
         // With four or fewer, or for a card not in the list, zeros are passed and the border turns
         // grey.
-        if (playerCardAmount > 4)
+        if (playerCardAmount > CardData.DeckCopies)
         {
             BaseVisuals(CurrentCardModel.rarity, matchingCardData.GetUpgradableCardAmount(), matchingCardData.RequiredAmount, cardLevel, true);
         }
@@ -61,8 +61,8 @@ public class ActionCard : Card
             BaseVisuals(CurrentCardModel.rarity, 0, 0, cardLevel, true);
         }
         
-        cardAmountIcon.gameObject.SetActive(playerCardAmount > 4);
-        borderSprite.color = playerCardAmount > 4 ? Color.white : Color.grey;
+        cardAmountIcon.gameObject.SetActive(playerCardAmount > CardData.DeckCopies);
+        borderSprite.color = playerCardAmount > CardData.DeckCopies ? Color.white : Color.grey;
 
         // A level update refreshes only the level on the existing visual. A full update goes
         // through SetVisuals.

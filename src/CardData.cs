@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CardData
 {
-	private const int DeckCopies = 4;
+	public const int DeckCopies = 4;
 
 	public CardData(int cardID, int amount)
 	{

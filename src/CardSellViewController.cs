@@ -65,7 +65,7 @@ public class CardSellViewController : BlacksmithElement {
             var slotIndex = cardData.CardID - 1;
             var upgradeCard = upgradeCardsList[slotIndex];
             // Only cards with more than 4 copies are listed.
-            upgradeCard.gameObject.SetActive(cardData.CardAmount > 4);
+            upgradeCard.gameObject.SetActive(cardData.CardAmount > CardData.DeckCopies);
 
             if (upgradeCard.gameObject.activeSelf) {
                 upgradeCard.SetInfos(cardData.Model);
@@ -78,7 +78,7 @@ public class CardSellViewController : BlacksmithElement {
                 }
             }
 
-            if (cardData.CardAmount > 4) {
+            if (cardData.CardAmount > CardData.DeckCopies) {
                 canShowNoCardsText = false;
             }
         }

@@ -67,7 +67,7 @@ public class DeckScreenController : DeckScreenElement
             for (var i = 0; i < cardData.CardAmount; i++)
             {
                 // At most four copies of a card are created, whatever the owned amount.
-                if (i >= 4) break;
+                if (i >= CardData.DeckCopies) break;
                 var deckCard = manager.view.CreateCard(cardData.CardID, slotWidth, slotHeight, cardData.Model.rarity).GetComponent<DeckCard>();
                 manager.model.AllDeckCards.Add(deckCard);
 
