@@ -130,11 +130,11 @@ public class TavernController : TavernElement
         for (int i = 0; i < manager.model.HeroesList.Count; i++)
         {
             DragDropHeroCard card = manager.model.HeroesList[i].GetComponent<DragDropHeroCard>();
-            card.gameObject.SetActive(card.HeroStats.faction == tab ? true : false);
+            card.gameObject.SetActive(card.HeroStats.faction == tab);
         }
         foreach (var factionCard in manager.view.FactionCards)
         {
-            factionCard.gameObject.SetActive(factionCard.Faction == tab ? true : false);
+            factionCard.gameObject.SetActive(factionCard.Faction == tab);
         }
 
         manager.view.ResizeItems();
