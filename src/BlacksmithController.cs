@@ -143,8 +143,8 @@ public class BlacksmithController : BlacksmithElement {
             if (!data[i].IsUnlocked || data[i].BoosterType == -1)
                 continue;
 
-            // if the forge is inactive and its duration has not passed yet
-            if (data[i].IsActive == false && DateTime.UtcNow <= data[i].PurchaseTime.Add(data[i].BoosterDuration)) {
+            // if the forge can't be collected and its duration has not passed yet
+            if (data[i].CanCollect == false && DateTime.UtcNow <= data[i].PurchaseTime.Add(data[i].BoosterDuration)) {
                 // update forge status to forging
                 if (forge.CurrentForgeStatus != ForgeObj.ForgeStatus.FORGING) {
 

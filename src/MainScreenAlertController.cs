@@ -54,7 +54,7 @@ public class MainScreenAlertController : MonoBehaviour
         {
             if (forge.IsUnlocked)
             {
-                if (forge.IsActive || forge.BoosterType == -1)
+                if (forge.CanCollect || forge.BoosterType == -1)
                 {
                     hasUpgradableForge = true;
                 }

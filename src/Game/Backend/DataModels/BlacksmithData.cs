@@ -57,13 +57,13 @@ namespace Game.Backend.DataModels
         {
             public ForgeData(bool canCollect, int boosterType, DateTime purchaseTime, bool isUnlocked)
             {
-                IsActive = canCollect;
+                CanCollect = canCollect;
                 BoosterType = boosterType;
                 PurchaseTime = purchaseTime;
                 IsUnlocked = isUnlocked;
             }
 
-            public bool IsActive { get; private set; }
+            public bool CanCollect { get; private set; }
             public bool IsUnlocked { get; private set; }
 
             public int BoosterType { get; private set; }
