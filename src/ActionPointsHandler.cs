@@ -109,8 +109,7 @@ public class ActionPointsHandler : MonoBehaviour
 	public void AddAP (int ap)
 	{
 		// Whole points convert to the internal fraction: 3 points adds 0.3.
-		float added = ap / 10f;
-		actionPoints = m_actionPoints + added;
+		actionPoints = m_actionPoints + ap / 10f;
 		FlashAPUsage ();
 	}
 
