@@ -145,14 +145,14 @@ public class HeroController : Photon.PunBehaviour
 	void RpcInsertCondition (string newConditionName, int conditionLevel)
 	{
 		GameObject cond = Instantiate (Resources.Load ("Conditions/" + newConditionName, typeof(GameObject))) as GameObject;
-		Condition condition_ = cond.GetComponent<Condition> ();
-		condition_.SetupLevel (conditionLevel);
-		condition_.hero = heroModel;
-		condition_.controller = this;
+		Condition condition = cond.GetComponent<Condition> ();
+		condition.SetupLevel (conditionLevel);
+		condition.hero = heroModel;
+		condition.controller = this;
 		nextConditionID++;
-		condition_.transform.parent = condition_.hero.transform;
-		condition_.conditionID = nextConditionID;
-		heroModel.conditions.Add (condition_);
+		condition.transform.parent = condition.hero.transform;
+		condition.conditionID = nextConditionID;
+		heroModel.conditions.Add (condition);
 	}
 
 	public void RemoveCondition (int conditionID)
