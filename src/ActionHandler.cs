@@ -59,12 +59,12 @@ public class ActionHandler : MonoBehaviour
 
     public void StepAction(Slot slot)
     {
-        Slot s = slot;                    
+        Slot nextSlot = slot;                    
         // With storeHeroModel set, later actions follow the stored hero's current slot, even if a
         // swap has moved it.
         if (storeHeroModel)
         {
-            s = storedHeroModel.slot;
+            nextSlot = storedHeroModel.slot;
             Debug.Log("Stored Model = " + storedHeroModel.name + "Slot ID" + storedHeroModel.slot.SlotID);
         }        
 
@@ -76,7 +76,7 @@ public class ActionHandler : MonoBehaviour
             return;
         }
 
-        StartCoroutine(StartNextAction(s));
+        StartCoroutine(StartNextAction(nextSlot));
     }
 
     private IEnumerator StartNextAction(Slot slot)
