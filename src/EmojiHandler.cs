@@ -76,32 +76,32 @@ public class EmojiHandler : Photon.MonoBehaviour
         TweenAlpha.Begin(emojiBox, 0.3f, 0f, 0f);
     }
 
-    private void OnClickEmoji(int _i)
+    private void OnClickEmoji(int _emojiIndex)
     {
         CancelInvoke("HideEmojiBox");
         HideEmojiBox();
 
-        ShowEmoji(playerEmoji, spritePlayerEmoji, _i, true);
+        ShowEmoji(playerEmoji, spritePlayerEmoji, _emojiIndex, true);
 
-        ShowEmojiToOpponent(_i);
+        ShowEmojiToOpponent(_emojiIndex);
     }
 
-    private void ShowEmojiToOpponent(int _i)
+    private void ShowEmojiToOpponent(int _emojiIndex)
     {
-        photonView.RPC("RpcShowEmojiToOpponent", PhotonTargets.Others, _i);
+        photonView.RPC("RpcShowEmojiToOpponent", PhotonTargets.Others, _emojiIndex);
     }
 
     [PunRPC]
-    public void RpcShowEmojiToOpponent(int _i)
+    public void RpcShowEmojiToOpponent(int _emojiIndex)
     {
         // The index comes from the other client, so it is range-checked before use as an array
         // index.
-        if (emojiSpriteNames == null || _i < 0 || _i >= emojiSpriteNames.Length)
+        if (emojiSpriteNames == null || _emojiIndex < 0 || _emojiIndex >= emojiSpriteNames.Length)
             return;
-        ShowEmoji(opponentEmoji, spriteOpponentEmoji, _i, false);
+        ShowEmoji(opponentEmoji, spriteOpponentEmoji, _emojiIndex, false);
     }
 
-    private void ShowEmoji(GameObject _go, UISprite _sprite, int _i, bool _isPlayer)
+    private void ShowEmoji(GameObject _emoji, UISprite _sprite, int _emojiIndex, bool _isPlayer)
     {
         // Cancels any pending hide so a quick second emoji gets its own full 2 s.
         if (_isPlayer)
@@ -113,10 +113,10 @@ public class EmojiHandler : Photon.MonoBehaviour
             CancelInvoke("HideOpponentEmoji");
         }
 
-        _go.transform.localScale = Vector3.zero;
-        _sprite.spriteName = emojiSpriteNames[_i];
-        _go.SetActive(true);
-        TweenScale.Begin(_go, 0.1f, Vector3.one).method = UITweener.Method.EaseInOut;
+        _emoji.transform.localScale = Vector3.zero;
+        _sprite.spriteName = emojiSpriteNames[_emojiIndex];
+        _emoji.SetActive(true);
+        TweenScale.Begin(_emoji, 0.1f, Vector3.one).method = UITweener.Method.EaseInOut;
 
         SoundManager.Instance.PlaySound(emojiSound, 2f);
 
