@@ -622,11 +622,11 @@ public class HeroModel : Photon.PunBehaviour
 		}
 
     #region SYNCHRONOUS LOAD
-		GameObject heroModel = Instantiate (Resources.Load ("Heroes/Hero" + newHeroID)) as GameObject;
+		GameObject appearance = Instantiate (Resources.Load ("Heroes/Hero" + newHeroID)) as GameObject;
 
-		heroApperance = heroModel;
-		loadedHeroStats = heroModel.GetComponent<HeroStats> ();
-		heroAttack = heroModel.GetComponent<HeroAttack> ();
+		heroApperance = appearance;
+		loadedHeroStats = appearance.GetComponent<HeroStats> ();
+		heroAttack = appearance.GetComponent<HeroAttack> ();
 		holdAttack = heroAttack.holdAttack;
 
 		m_maxArmor = loadedHeroStats.maxArmor;
@@ -646,7 +646,7 @@ public class HeroModel : Photon.PunBehaviour
 		m_HeroName = loadedHeroStats.heroName;
 		m_heroID = newHeroID;
 		m_attackType = loadedHeroStats.attackType;
-		animator = heroModel.GetComponentInChildren<Animator> ();
+		animator = appearance.GetComponentInChildren<Animator> ();
 		resistences = loadedHeroStats.resistences;
 
 		onEquipmentChange += RefreshStats;
