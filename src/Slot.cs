@@ -71,11 +71,11 @@ public class Slot : MonoBehaviour
         attackCanvas.sortingOrder = isHorizontal ? 0:1;
 
         // Hide the unnecessary ones
-        Image[] toDestroyLifeUI = isHorizontal ? lifeUICircle : lifeUI;
-        Image[] toDestroyAttackUI = isHorizontal ? attackUICircle : attackUI;
+        Image[] unusedLifeUI = isHorizontal ? lifeUICircle : lifeUI;
+        Image[] unusedAttackUI = isHorizontal ? attackUICircle : attackUI;
 
-        foreach (Image o in toDestroyLifeUI) o.gameObject.SetActive(false);
-        foreach (Image o in toDestroyAttackUI) o.gameObject.SetActive(false);
+        foreach (Image image in unusedLifeUI) image.gameObject.SetActive(false);
+        foreach (Image image in unusedAttackUI) image.gameObject.SetActive(false);
     }
 
     void Start ()
@@ -112,12 +112,12 @@ public class Slot : MonoBehaviour
         // Turn off LifeBar
         if (value <= 0)
         {
-            foreach(Image i in currentLifeUI) i.canvasRenderer.SetAlpha(0);
+            foreach(Image image in currentLifeUI) image.canvasRenderer.SetAlpha(0);
         }
         // Turn on LifeBar
         else
         {
-            foreach(Image i in currentLifeUI) i.canvasRenderer.SetAlpha(1);
+            foreach(Image image in currentLifeUI) image.canvasRenderer.SetAlpha(1);
         }
 
         // Clamped after the alpha check, so a living hero with very low hp keeps a visible sliver.
@@ -142,7 +142,7 @@ public class Slot : MonoBehaviour
     {
         currentLifeUI[0].fillAmount = 0;
 
-        foreach(Image i in currentLifeUI) i.canvasRenderer.SetAlpha(0);
+        foreach(Image image in currentLifeUI) image.canvasRenderer.SetAlpha(0);
     }
 
     /// <summary>
