@@ -35,9 +35,9 @@ public class IAModel : MonoBehaviour
         // Every configuration needs at least six hero IDs, or the indexing throws.
         for (int i = 0; i < 6; i++)
         {
-            Hero h = new Hero();
-            h.HeroID = configuration[randomConfiguration].heroListID[i];
-            heroes.Add(h);
+            Hero hero = new Hero();
+            hero.HeroID = configuration[randomConfiguration].heroListID[i];
+            heroes.Add(hero);
         }
 
         heroTeam = heroes;
