@@ -61,7 +61,7 @@ public class PlayerInput : MonoBehaviour {
 	 /// Called by name through PlayerTeleport's BroadcastMessage; false blocks input while the room
 	 /// moves.
 	 /// </summary>
-	 private void Teleporting(bool check) {
-	 	 canInput = check;
+	 private void Teleporting(bool allowInput) {
+	 	 canInput = allowInput;
 	 }
 }
