@@ -144,10 +144,7 @@ public class IAController : MonoBehaviour
                 card.model = card.gameObject.GetComponent<CardModel>();
             }
 
-            if (cards.Count > 0)
-                deckSet = true;
-            else
-                deckSet = false;
+            deckSet = cards.Count > 0;
         }
 
         if (cards.Count > 0)
