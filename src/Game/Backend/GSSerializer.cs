@@ -78,9 +78,9 @@ namespace Game.Backend
                     IList list = Activator.CreateInstance(field.FieldType) as IList;
 
                     var gsDataList = gsData.GetGSDataList(field.Name);
-                    foreach (GSData x in gsDataList)
+                    foreach (GSData item in gsDataList)
                     {
-                        list.Add(GSDataToObject(x));
+                        list.Add(GSDataToObject(item));
                     }
                     field.SetValue(obj, list);
                 }
@@ -91,9 +91,9 @@ namespace Game.Backend
                     // known at run time and each item comes back as object.
                     var array = Array.CreateInstance(field.FieldType.GetElementType(), gsDataList.Count);
                     object[] objectList = new object[gsDataList.Count];
-                    for (int x = 0; x < gsDataList.Count; x++)
+                    for (int i = 0; i < gsDataList.Count; i++)
                     {
-                        objectList[x] = GSDataToObject(gsDataList[x]);
+                        objectList[i] = GSDataToObject(gsDataList[i]);
                     }
 
                     Array.Copy(objectList, array, objectList.Length);
