@@ -35,9 +35,9 @@ public class HeroCardVisual : MonoBehaviour
     {
         string raritySpriteName = EnumToSprite.RaritySpriteName(stats.rarity);
         string attackTypeSpriteName = EnumToSprite.HeroAttackTypeSpriteName(stats.attackType);
-        string faction = EnumToSprite.FactionSpriteName(stats.faction);
+        string factionSpriteName = EnumToSprite.FactionSpriteName(stats.faction);
 
-        factionSprite.spriteName = faction;
+        factionSprite.spriteName = factionSpriteName;
         heroSprite.spriteName = $"hero{stats.heroID}";
         frameSprite.spriteName = string.Concat("frame_", raritySpriteName);
         atkIconSprite.spriteName = $"{attackTypeSpriteName}_{raritySpriteName}";
