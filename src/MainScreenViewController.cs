@@ -92,10 +92,10 @@ public class MainScreenViewController : MainScreenElement
 
         for (int i = 0; i < sceneBtns.Length; i++)
         {
-            EventDelegate del = new EventDelegate(this, "ChangeScene");
-            del.parameters[0].value = manager.model.SceneNames[i];
+            EventDelegate sceneClick = new EventDelegate(this, "ChangeScene");
+            sceneClick.parameters[0].value = manager.model.SceneNames[i];
 
-            EventDelegate.Set(sceneBtns[i].onClick, del);
+            EventDelegate.Set(sceneBtns[i].onClick, sceneClick);
         }
         EventDelegate.Set(btnServicesLogin.onClick, OnClickedServicesLogin);
         EventDelegate.Set(btnLeaderboard.onClick, OnClickedLeaderboard);
