@@ -209,8 +209,8 @@ public class LoadingScreen : MonoBehaviour
 	IEnumerator CheckAsyncProgress ()
 	{
 		badConnectionLabel.gameObject.SetActive(false);
-		var checkProgress = false;
-		while (!checkProgress)
+		var isEssentialDataLoaded = false;
+		while (!isEssentialDataLoaded)
 		{
 			asyncProgress = async.progress;
 			// Unity's async progress stops near 0.9 while activation is off, so 50 + 0.9 × 55 =
@@ -222,7 +222,7 @@ public class LoadingScreen : MonoBehaviour
 			if (progress >= 99) {
 				if (GS.Authenticated) {
 					// |= keeps the loop running until essential data has loaded at least once.
-					checkProgress |= gameSparksConnection.IsEssentialDataLoaded ();
+					isEssentialDataLoaded |= gameSparksConnection.IsEssentialDataLoaded ();
 				} else {
 					// Losing authentication at this stage restarts the loading scene.
 					SceneManager.LoadScene (SceneLoader.sceneLoading);
