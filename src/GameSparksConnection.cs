@@ -192,9 +192,9 @@ public class GameSparksConnection : MonoBehaviour
         // this joined text and not a single number.
         StringBuilder playerAge = new StringBuilder();
 
-        foreach (var it in jsonData)
+        foreach (var field in jsonData)
         {
-            playerAge.Append(it.Key + ": " + it.Value + " | ");
+            playerAge.Append(field.Key + ": " + field.Value + " | ");
         }
 
         LocalGameData.PersonalData.AgeRange = playerAge.ToString();
