@@ -94,27 +94,27 @@ public class TavernController : TavernElement
         ToggleTabs(_faction);
     }
 
-    private void ToggleTabs(Faction _tabIndex)
+    private void ToggleTabs(Faction _faction)
     {
         var cardsInTavern = manager.view.GridTransform.GetComponentsInChildren<DragDropHeroCard>(true);
 
-        var factionCounter = new bool[6];
+        var factionHasCards = new bool[6];
         for (int i = 0; i < cardsInTavern.Length; i++)
-            factionCounter[(int)cardsInTavern[i].HeroStats.faction] = true;
+            factionHasCards[(int)cardsInTavern[i].HeroStats.faction] = true;
 
         int firstFaction = -1;
         for (int i = 0; i < 6; i++)
-            if (factionCounter[i]) {
+            if (factionHasCards[i]) {
 				firstFaction = i;
 				break;
 			}
 		
-		if (factionCounter[(int)_tabIndex]) { 
-			tabs[(int)_tabIndex].Set (state: true);
-			SetChangedTab (_tabIndex);
+		if (factionHasCards[(int)_faction]) { 
+			tabs[(int)_faction].Set (state: true);
+			SetChangedTab (_faction);
 		} else
 		{ 
-			tabs[(int)_tabIndex].Set (state: false);
+			tabs[(int)_faction].Set (state: false);
 			if (firstFaction != -1)
 			{
                 tabs[firstFaction].Set(state: true);
@@ -224,12 +224,12 @@ public class TavernController : TavernElement
             {
                 if (surface)
                 {
-                    var tempCard = curSelectedCard;
+                    var selectedCard = curSelectedCard;
                     if (surface.IsFull)
                     {
                         ReturnCardToGrid(surface);
                     }
-                    PlaceHeroOnTeam(tempCard, surface);
+                    PlaceHeroOnTeam(selectedCard, surface);
                     curSelectedCard = null;
                 }
                 else
@@ -321,14 +321,7 @@ public class TavernController : TavernElement
             }
         }
 
-        if (counterTeam == 6)
-        {
-            return true;
-        }
-        else
-        {
-            return false;
-        }
+        return counterTeam == 6;
 
     }
     private void CalculateFaction()
