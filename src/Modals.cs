@@ -93,7 +93,7 @@ public class Modals : Singleton<Modals>
 	private void OnClosePopup(GameObject popup)
 	{
         NGUITools.SetActive(popup, false);
-		isPopupOpen = _popupsList.Any(x => x.activeSelf == true);
+		isPopupOpen = _popupsList.Any(x => x.activeSelf);
 	}
 
 	#region Loading
@@ -108,7 +108,7 @@ public class Modals : Singleton<Modals>
 	/// </summary>
 	public bool IsLoading
 	{
-		get { return _loadingPopup == null ? false : _loadingPopup.activeSelf; }
+		get { return _loadingPopup != null && _loadingPopup.activeSelf; }
 	}
 
 	public static void ShowLoadingPopup()
@@ -332,8 +332,7 @@ public class Modals : Singleton<Modals>
 	private void CurrenciesFeedback(int amount, Vector3 pos, Currency currency)
 	{
 		_currenciesFeedPopup = GetPopup(_currenciesFeedPopup, _currenciesFeedbackPrefab);
-		var currenciesFeedback = _currenciesFeedPopup.GetComponent<CurrenciesFeedback>();
-		currenciesFeedback.CurrencyFeedback(amount, currency, pos);
+		_currenciesFeedPopup.GetComponent<CurrenciesFeedback>().CurrencyFeedback(amount, currency, pos);
 	}
 
 	#endregion
