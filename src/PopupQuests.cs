@@ -161,9 +161,9 @@ public class PopupQuests : MonoBehaviour, IClosable
 
     private QuestItem CreateQuestItem(GameObject parent)
     {
-        var questItem = NGUITools.AddChild(parent, _questPrefab);
-        questItem.GetComponent<UIWidget>().width = _itemsWidth;
-        return questItem.GetComponent<QuestItem>();
+        var questObject = NGUITools.AddChild(parent, _questPrefab);
+        questObject.GetComponent<UIWidget>().width = _itemsWidth;
+        return questObject.GetComponent<QuestItem>();
     }
 
     private void SetQuestItem(QuestItem questItem, string questName, string questCode, float progress, int maxProgress, int parameter, int gold, int diamond, int heroExp, bool isDailyMission, int currentSeries = 0, int totalSeries = 0)
