@@ -72,11 +72,11 @@ public class UpgradeCard : MonoBehaviour {
         costLabel.text = _cardLevel >= 29 ? LocalizationManager.GetKeys(LangKeys.Max) : $"{upgradeValue}";
 
         //Progress bar
-        var cardDivision = Mathf.Clamp01((float) cardAmount / Mathf.Max(requiredAmount, 1));
-        barProgress.value = cardDivision;
+        var copiesProgress = Mathf.Clamp01((float) cardAmount / Mathf.Max(requiredAmount, 1));
+        barProgress.value = copiesProgress;
 
         // The button appears only once the required number of copies is reached.
-        upgradeTag.gameObject.SetActive(cardDivision >= 1);
+        upgradeTag.gameObject.SetActive(copiesProgress >= 1);
 
         // The card visual is created once per row and then reused on every refresh.
         if (_currentActionCard == null) {
