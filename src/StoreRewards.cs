@@ -30,8 +30,8 @@ public class StoreRewards : MonoBehaviour
 		if (coroutineUpdateTime == null) {
 			coroutineUpdateTime = WaitUpdateTime ();
 		}
-		TimeSpan diff = TimeSpan.FromHours (24) - DateTime.Now.TimeOfDay;
-		if (diff.TotalMinutes < 15) {
+		TimeSpan timeToMidnight = TimeSpan.FromHours (24) - DateTime.Now.TimeOfDay;
+		if (timeToMidnight.TotalMinutes < 15) {
 			StartCoroutine (coroutineUpdateTime);
 		}
 	}
@@ -68,10 +68,10 @@ public class StoreRewards : MonoBehaviour
 			subtitleLabel.text = LocalizationManager.GetKeys (LangKeys.WatchVideoPopup);
 			_reward = LocalGameData.CurrencyData.GetCalculatedBonus (40);
 			_isVideoAd = true;
-			var diff = LocalSaveData.LocalData.VideoRewardTime - DateTime.UtcNow;
-			UIUtils.SetButtonChildrenStates (rewardButton, diff.TotalSeconds <= 0, true);
-			videoScale.enabled = diff.TotalSeconds <= 0;
-			particles.SetActive (diff.TotalSeconds <= 0);
+			var videoWaitLeft = LocalSaveData.LocalData.VideoRewardTime - DateTime.UtcNow;
+			UIUtils.SetButtonChildrenStates (rewardButton, videoWaitLeft.TotalSeconds <= 0, true);
+			videoScale.enabled = videoWaitLeft.TotalSeconds <= 0;
+			particles.SetActive (videoWaitLeft.TotalSeconds <= 0);
 		}
 
 		dailyReward.SetActive (!_isVideoAd);
