@@ -112,7 +112,7 @@ public class ForgeObj : MonoBehaviour {
         }
     }
 
-    DateTime unlockDT;
+    DateTime finishTime;
     int unlockCost;
     int diamondsCost;
 
@@ -124,7 +124,7 @@ public class ForgeObj : MonoBehaviour {
     /// </summary>
     void OnEnable() {
         if (_forgeStatus == ForgeObj.ForgeStatus.FORGING) {
-            BeginUpdateTime(unlockDT);
+            BeginUpdateTime(finishTime);
         }
         if (coroutineUpdateTime == null) {
             coroutineUpdateTime = WaitUpdateTime();
@@ -158,10 +158,9 @@ public class ForgeObj : MonoBehaviour {
     /// Stores the finish time and converts it to whole seconds left; the countdown starts only if
     /// the slot is active.
     /// </summary>
-    public void BeginUpdateTime(DateTime _unlockDT) {
-        unlockDT = _unlockDT;
-        var ts = unlockDT - DateTime.UtcNow;
-        totalSeconds = (int) ts.TotalSeconds;
+    public void BeginUpdateTime(DateTime _finishTime) {
+        finishTime = _finishTime;
+        totalSeconds = (int) (finishTime - DateTime.UtcNow).TotalSeconds;
 
         if (gameObject.activeSelf) {
             StartCoroutine(coroutineUpdateTime);
@@ -240,13 +239,13 @@ public class ForgeObj : MonoBehaviour {
 
             UIUtils.SetButtonChildrenStates(btnFinishNow, _forgeStatus == ForgeObj.ForgeStatus.FORGING, false);
 
-            foreach (var t in forgeActiveSprites) {
-                t.gameObject.SetActive(_forgeStatus == ForgeObj.ForgeStatus.FORGING);
-                if (t.gameObject.activeSelf) {
+            foreach (var sprite in forgeActiveSprites) {
+                sprite.gameObject.SetActive(_forgeStatus == ForgeObj.ForgeStatus.FORGING);
+                if (sprite.gameObject.activeSelf) {
                     // The booster grade is used as an index, so the sprite and color arrays need
                     // an entry for every grade.
-                    t.spriteName = boosterSpriteNames[boosterType];
-                    TweenAlpha.Begin(t.gameObject, 1, .5f, 0f).style = UITweener.Style.PingPong;
+                    sprite.spriteName = boosterSpriteNames[boosterType];
+                    TweenAlpha.Begin(sprite.gameObject, 1, .5f, 0f).style = UITweener.Style.PingPong;
                 }
             }
 
@@ -272,9 +271,9 @@ public class ForgeObj : MonoBehaviour {
             var rewardPackpos = rewardPackObj.transform.localPosition;
             rewardPackpos.y += 20;
 
-            var pos = TweenPosition.Begin(rewardPackObj, 2f, rewardPackpos, false);
-            pos.style = UITweener.Style.PingPong;
-            pos.method = UITweener.Method.EaseInOut;
+            var tween = TweenPosition.Begin(rewardPackObj, 2f, rewardPackpos, false);
+            tween.style = UITweener.Style.PingPong;
+            tween.method = UITweener.Method.EaseInOut;
 
             iTween.PunchScale(btnCollect.gameObject,
                 iTween.Hash("amount", new Vector3(.05f, .05f), "time", 1f, "looptype",
