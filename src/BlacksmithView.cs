@@ -44,10 +44,10 @@ public class BlacksmithView : BlacksmithElement {
 
     }
 
-    public ForgeObj CreateForge(int i) {
+    public ForgeObj CreateForge(int forgeIndex) {
         var forge = NGUITools.AddChild(forgeContainer, forgePrefab).GetComponent<ForgeObj>();
         // Forge labels are 1-based, so index 0 reads "Forge 1".
-        forge.ForgeName.text = LocalizationManager.GetKeys(LangKeys.Forge) + " " + (i + 1);
+        forge.ForgeName.text = LocalizationManager.GetKeys(LangKeys.Forge) + " " + (forgeIndex + 1);
         forge.GetComponent<UIWidget>().SetAnchor(forgeContainer);
         return forge;
     }
@@ -74,8 +74,8 @@ public class BlacksmithView : BlacksmithElement {
         panelHeading.useSortingOrder = active;
         panelHeading.sortingOrder = active ? 7 : 1;
         UIUtils.SetButtonChildrenStates(headingBackButton, !active, false);
-        foreach (var obj in headingButtons) {
-            obj.SetActive(!active);
+        foreach (var button in headingButtons) {
+            button.SetActive(!active);
         }
     }
 }
