@@ -76,26 +76,26 @@ public class BlacksmithController : BlacksmithElement {
         StartCoroutine(updateInfos);
     }
 
-    private void CheckForgeBlockedStatus(int _i, ForgeObj _forge) {
+    private void CheckForgeBlockedStatus(int _forgeIndex, ForgeObj _forge) {
         // If it is not unlocked set status to blocked
-        if (!LocalGameData.BlacksmithData.ForgeList[_i].IsUnlocked) {
+        if (!LocalGameData.BlacksmithData.ForgeList[_forgeIndex].IsUnlocked) {
             // set forge block status
             _forge.CurrentForgeStatus = ForgeObj.ForgeStatus.BLOCKED;
         }
         // else hide the lock
         else {
-            manager.view.SmithLocks[_i].SetActive(false);
+            manager.view.SmithLocks[_forgeIndex].SetActive(false);
         }
 
         // Forges 3 and 4 unlock for free at rank 20 and rank 40. The check runs on every
         // InitForges, so an unlock that fails on the server is tried again on the next visit.
-        if (_i == 3 && !LocalGameData.BlacksmithData.ForgeList[_i].IsUnlocked && LocalGameData.RankingData.Ranking >= 20) {
+        if (_forgeIndex == 3 && !LocalGameData.BlacksmithData.ForgeList[_forgeIndex].IsUnlocked && LocalGameData.RankingData.Ranking >= 20) {
             Modals.ShowWarning(null, LangKeys.ForgeUnlockCongratulations, LangKeys.Ok);
-            UnlockForge(_i);
+            UnlockForge(_forgeIndex);
         }
-        else if (_i == 4 && !LocalGameData.BlacksmithData.ForgeList[_i].IsUnlocked && LocalGameData.RankingData.Ranking >= 40) {
+        else if (_forgeIndex == 4 && !LocalGameData.BlacksmithData.ForgeList[_forgeIndex].IsUnlocked && LocalGameData.RankingData.Ranking >= 40) {
             Modals.ShowWarning(null, LangKeys.ForgeUnlockCongratulations, LangKeys.Ok);
-            UnlockForge(_i);
+            UnlockForge(_forgeIndex);
         }
     }
 
@@ -215,12 +215,12 @@ public class BlacksmithController : BlacksmithElement {
     /// Only forge 1 (gold) and forge 2 (diamonds) can be bought. Forges 3 and 4 unlock by rank, and
     /// any other index does nothing.
     /// </summary>
-    private void OnClickedUnlock(int _forge, int _cost) {
+    private void OnClickedUnlock(int _forgeIndex, int _cost) {
         // asking if it is ok to spend the money in a blocked forge
-        if (_forge == 1) {
+        if (_forgeIndex == 1) {
             Modals.ShowPaymentConfirmation(_cost, Currency.Gold, ConfirmUnlockForge, LangKeys.ConfirmPayment, LangKeys.Yes, LangKeys.No);
         }
-        else if(_forge == 2) {
+        else if(_forgeIndex == 2) {
             Modals.ShowPaymentConfirmation(_cost, Currency.Diamond, ConfirmUnlockForge, LangKeys.ConfirmPayment, LangKeys.Yes, LangKeys.No);
         }
     }
@@ -234,26 +234,26 @@ public class BlacksmithController : BlacksmithElement {
     /// -1 means a paid unlock of the selected forge, which also plays the unlock animation. Rank
     /// unlocks pass an explicit index and play no animation.
     /// </summary>
-    private void UnlockForge (int _i = -1) {
-        if (_i == -1) {
-            _i = CurForge;
-            StartCoroutine(manager.view.UnlockAnim(smithBtns[_i].transform.position));
+    private void UnlockForge (int _forgeIndex = -1) {
+        if (_forgeIndex == -1) {
+            _forgeIndex = CurForge;
+            StartCoroutine(manager.view.UnlockAnim(smithBtns[_forgeIndex].transform.position));
         }
 
         // Unlock event is sent with the pending forge
-        new LogEventRequest().SetEventKey("UNLOCK_FORGE").SetEventAttribute("forgeIndex", _i).Send((x) => {
-            if (!x.HasErrors) {
+        new LogEventRequest().SetEventKey("UNLOCK_FORGE").SetEventAttribute("forgeIndex", _forgeIndex).Send((response) => {
+            if (!response.HasErrors) {
                 // update data
-                LocalGameData.BlacksmithData.FromGSData("blacksmith", x.ScriptData);
-                LocalGameData.CurrencyData.FromGSData("balance", x.ScriptData);
+                LocalGameData.BlacksmithData.FromGSData("blacksmith", response.ScriptData);
+                LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
 
                 // here we can set the forge directly to idle
-                _forgeObjList[_i].CurrentForgeStatus = ForgeObj.ForgeStatus.IDLE;
+                _forgeObjList[_forgeIndex].CurrentForgeStatus = ForgeObj.ForgeStatus.IDLE;
 
                 // disable lock automatically if recieving a correct response
-                manager.view.SmithLocks[_i].SetActive(false);
+                manager.view.SmithLocks[_forgeIndex].SetActive(false);
 
-                Singleton<AnalyticsController>.Instance.TrackUnlockForge(_i);
+                Singleton<AnalyticsController>.Instance.TrackUnlockForge(_forgeIndex);
             }
             else {
                 Debug.Log("NO UNLOCK!!!");
