@@ -80,10 +80,10 @@ public class CardBoosterViewController : BlacksmithElement {
         
         // Init Display Prices
         for (int i = 2; i < LocalGameData.MetaData.ForgeBoostersMetadata.Length; i++) {
-            var currency = LocalGameData.MetaData.ForgeBoostersMetadata[i].Price;
+            var price = LocalGameData.MetaData.ForgeBoostersMetadata[i].Price;
             int priceIndex = i - 2;
-            boosterTypePrices[priceIndex].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
-            boosterDetailsPrices[priceIndex].text = i == 2 ? currency.Gold.ToString() : currency.Diamond.ToString();
+            boosterTypePrices[priceIndex].text = i == 2 ? price.Gold.ToString() : price.Diamond.ToString();
+            boosterDetailsPrices[priceIndex].text = i == 2 ? price.Gold.ToString() : price.Diamond.ToString();
         }
 	}
 
@@ -194,12 +194,12 @@ public class CardBoosterViewController : BlacksmithElement {
             Modals.ShowLoadingPopup();
 
             // send event
-            new LogEventRequest().SetEventKey("PURCHASE_FORGE_BOOSTER").SetEventAttribute("forgeIndex", manager.controller.CurForge).SetEventAttribute("boosterType", _clickedBooster).SetEventAttribute("video", isVideo.ToString().ToLower()).Send((x) => {
-                if (!x.HasErrors) {
+            new LogEventRequest().SetEventKey("PURCHASE_FORGE_BOOSTER").SetEventAttribute("forgeIndex", manager.controller.CurForge).SetEventAttribute("boosterType", _clickedBooster).SetEventAttribute("video", isVideo.ToString().ToLower()).Send((response) => {
+                if (!response.HasErrors) {
 
                     // update data
-                    LocalGameData.BlacksmithData.FromGSData("blacksmith", x.ScriptData);
-                    LocalGameData.CurrencyData.FromGSData("balance", x.ScriptData);
+                    LocalGameData.BlacksmithData.FromGSData("blacksmith", response.ScriptData);
+                    LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
                     // tracking
                     switch (_clickedBooster) {
                         case 0: Singleton<AnalyticsController>.Instance.TrackForgedCard(AnalyticsController.ForgedType.FREE); 
