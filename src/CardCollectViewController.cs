@@ -76,14 +76,14 @@ public class CardCollectViewController : BlacksmithElement {
             OpenCollectPanel(manager.model.cardsList);
         }
         else {
-            new LogEventRequest().SetEventKey("COLLECT_FORGE_BOOSTER").SetEventAttribute("forgeIndex", manager.controller.CurForge).Send(delegate (LogEventResponse x) {
-                if (!x.HasErrors) {
-                    LocalGameData.CurrencyData.FromGSData("balance", x.ScriptData);
-                    LocalGameData.BlacksmithData.FromGSData("blacksmith", x.ScriptData);
+            new LogEventRequest().SetEventKey("COLLECT_FORGE_BOOSTER").SetEventAttribute("forgeIndex", manager.controller.CurForge).Send(delegate (LogEventResponse response) {
+                if (!response.HasErrors) {
+                    LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
+                    LocalGameData.BlacksmithData.FromGSData("blacksmith", response.ScriptData);
 
-                    LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
+                    LocalGameData.DeckData.FromGSData("deck", response.ScriptData);
 
-                    var cardsIDs = x.ScriptData.GetGSDataList("cards").Select(gs => gs.GetInt("cardID").Value);
+                    var cardsIDs = response.ScriptData.GetGSDataList("cards").Select(gs => gs.GetInt("cardID").Value);
 
                     // Any one legendary card among the pulled cards unlocks the achievement.
                     if (cardsIDs.Any(c => CachedResources.GetCachedCards()[c].rarity == Rarity.Legendary)) {
@@ -118,10 +118,10 @@ public class CardCollectViewController : BlacksmithElement {
     /// </summary>
     private void RushForge () {
         Modals.ShowLoadingPopup();
-        new LogEventRequest().SetEventKey("RUSH_FORGE").SetEventAttribute("forgeIndex", manager.controller.CurForge).Send(delegate (LogEventResponse x) {
-            if (!x.HasErrors) {
-                LocalGameData.CurrencyData.FromGSData("balance", x.ScriptData);
-                LocalGameData.BlacksmithData.FromGSData("blacksmith", x.ScriptData);
+        new LogEventRequest().SetEventKey("RUSH_FORGE").SetEventAttribute("forgeIndex", manager.controller.CurForge).Send(delegate (LogEventResponse response) {
+            if (!response.HasErrors) {
+                LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
+                LocalGameData.BlacksmithData.FromGSData("blacksmith", response.ScriptData);
 
                 OnCollectBoosters();
             }
@@ -178,8 +178,8 @@ public class CardCollectViewController : BlacksmithElement {
 
         if (LocalSaveData.TutorialData.CanShowTutorialCardUpgrade) {
             for (int i = 0; i < LocalGameData.DeckData.TotalCardsList.Length; i++) {
-                var cur = LocalGameData.DeckData.TotalCardsList[i];
-                if (cur.Level < 29 && (float)cur.GetUpgradableCardAmount() / cur.RequiredAmount >= 1) {
+                var cardData = LocalGameData.DeckData.TotalCardsList[i];
+                if (cardData.Level < 29 && (float)cardData.GetUpgradableCardAmount() / cardData.RequiredAmount >= 1) {
                     Singleton<TutorialManager>.Instance.controller.Init(false, false, true);
                 }
             }
