@@ -238,7 +238,7 @@ public class ConfigViewController : MainScreenElement
         _input.value = LocalGameData.PersonalData.PlayerName;
     }
 
-    public void OnConfirmChangeName(UIInput _input, GameObject _go)
+    public void OnConfirmChangeName(UIInput _input, GameObject _popup)
     {
         if (_input.value != string.Empty)
         {
@@ -247,7 +247,7 @@ public class ConfigViewController : MainScreenElement
                 if (!response.HasErrors)
                 {
                     LocalGameData.PersonalData.PlayerName = _input.value;
-                    _go.SetActive(false);
+                    _popup.SetActive(false);
                     UIUtils.SetButtonChildrenStates(btnChangeName, true, false);
                 }
                 else
@@ -286,11 +286,11 @@ public class ConfigViewController : MainScreenElement
 
     private void OnChangeLanguage(int languageIndex)
     {
-        string selectedLanguage = Localization.knownLanguages[languageIndex];
+        string language = Localization.knownLanguages[languageIndex];
 
-        Localization.language = selectedLanguage;
+        Localization.language = language;
 
-        LocalSaveData.LocalData.ChosenLanguage = selectedLanguage;
+        LocalSaveData.LocalData.ChosenLanguage = language;
     }
     #endregion
 
@@ -317,17 +317,17 @@ public class ConfigViewController : MainScreenElement
         }
 
         Modals.ShowLoadingPopup();
-        new LogEventRequest().SetEventKey("SEARCH_PLAYER").SetEventAttribute("userId", playerId).Send(x =>
+        new LogEventRequest().SetEventKey("SEARCH_PLAYER").SetEventAttribute("userId", playerId).Send(response =>
         {
             Modals.CloseLoading();
 
-            if (x.HasErrors)
+            if (response.HasErrors)
             {
                 Modals.ShowWarning(null, LangKeys.RecoverIdNotFound, LangKeys.Retry);
             }
             else
             {
-                string deviceId = x.ScriptData.GetString("deviceId");
+                string deviceId = response.ScriptData.GetString("deviceId");
 
                 if (string.IsNullOrEmpty(deviceId))
                 {
