@@ -71,9 +71,9 @@ public class DeckScreenController : DeckScreenElement
                 var deckCard = manager.view.CreateCard(cardData.CardID, slotWidth, slotHeight, cardData.Model.rarity).GetComponent<DeckCard>();
                 manager.model.AllDeckCards.Add(deckCard);
 
-                foreach (int newCard in LocalSaveData.LocalData.NewCardsID)
+                foreach (int newCardId in LocalSaveData.LocalData.NewCardsID)
                 {
-                    if (deckCard.CardID == newCard)
+                    if (deckCard.CardID == newCardId)
                     {
                         deckCard.NewText.SetActive(true);
                     }
@@ -103,11 +103,11 @@ public class DeckScreenController : DeckScreenElement
     #region private functions
 
     #region deck functions
-    private void OnTabChange(UIToggle toggle, int i)
+    private void OnTabChange(UIToggle toggle, int deckIndex)
     {
         if (toggle.value)
         {
-            curDeck = i;
+            curDeck = deckIndex;
             if (canAllocateCard)
             {
                 ResetSelectedGrid();
@@ -121,9 +121,9 @@ public class DeckScreenController : DeckScreenElement
         canAllocateCard = false;
         manager.view.SetSlotsView(slotsBtn, false);
        
-        foreach (var t in manager.model.SelectedGrid.GetChildList())
+        foreach (var child in manager.model.SelectedGrid.GetChildList())
         {
-            var card = t.GetComponent<DeckCard>();
+            var card = child.GetComponent<DeckCard>();
             if (card != null)
             {
                 manager.view.SetCardsView(card, manager.model.CardsGrid.transform, false,true,false);
@@ -212,11 +212,11 @@ public class DeckScreenController : DeckScreenElement
             .SetEventKey("SET_DECK_NAME")
             .SetEventAttribute("deckIndex", curDeck)
             .SetEventAttribute("name", newName)
-            .Send(x =>
+            .Send(response =>
             {
-                if (!x.HasErrors)
+                if (!response.HasErrors)
                 {
-                    LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
+                    LocalGameData.DeckData.FromGSData("deck", response.ScriptData);
                 }
             });
     }
@@ -371,11 +371,11 @@ public class DeckScreenController : DeckScreenElement
         new LogEventRequest()
             .SetEventKey("UPDATE_SELECTED_DECK")
             .SetEventAttribute("deckIndex", curDeck)
-            .Send(x =>
+            .Send(response =>
             {
-                if (!x.HasErrors && Modals.Instance.IsLoading)
+                if (!response.HasErrors && Modals.Instance.IsLoading)
                 {
-                    LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
+                    LocalGameData.DeckData.FromGSData("deck", response.ScriptData);
                     ChangeScene();
                 }
                 else
@@ -392,11 +392,11 @@ public class DeckScreenController : DeckScreenElement
             .SetEventKey("UPDATE_DECK_INDEXES")
             .SetEventAttribute("deckIndex", deckIndex)
             .SetEventAttribute("newCards", LocalGameData.DeckData.Decks[deckIndex].deckCardsId.ToList())
-            .Send(x =>
+            .Send(response =>
             {
-                if (!x.HasErrors)
+                if (!response.HasErrors)
                 {
-                    LocalGameData.DeckData.FromGSData("deck", x.ScriptData);
+                    LocalGameData.DeckData.FromGSData("deck", response.ScriptData);
                 }
                 else
                 {
