@@ -81,7 +81,7 @@ public class CurrenciesFeedback : MonoBehaviour
 		FocusCurrency(targetContainer.gameObject, transform);
 
         // Index 3 also shows playerExpContainer for the length of the animation.
-        if (currencyIndex == 3)
+        if (currencyIndex == (int)Currency.PlayerExp)
         {
             playerExpContainer.SetActive(true);
         }
@@ -99,9 +99,9 @@ public class CurrenciesFeedback : MonoBehaviour
 
 			// Icons are scaled to 80 units tall and keep the atlas aspect ratio. For example, a
 			// 100x50 sprite becomes 160x80.
-			float size = iconSprites[i].GetAtlasSprite().width;
+			float width = iconSprites[i].GetAtlasSprite().width;
 			float height = 80f;
-			float ratio = size / iconSprites[i].GetAtlasSprite().height;
+			float ratio = width / iconSprites[i].GetAtlasSprite().height;
 
 			iconSprites[i].SetDimensions(Mathf.RoundToInt(height * ratio), Mathf.RoundToInt(height));
 			
@@ -151,7 +151,7 @@ public class CurrenciesFeedback : MonoBehaviour
 		foreach (UISprite _particleSprite in particleSprites)
 			_particleSprite.gameObject.SetActive(false);
 
-        if (currencyIndex == 3)
+        if (currencyIndex == (int)Currency.PlayerExp)
         {
             playerExpContainer.SetActive(false);
         }
