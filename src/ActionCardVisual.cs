@@ -29,8 +29,6 @@ public class ActionCardVisual : MonoBehaviour
 
     private UIWidget myWidget;
 
-    private string mRank;
-
     #region monobehaviour callbacks
 
     private void Awake()
@@ -143,10 +141,10 @@ public class ActionCardVisual : MonoBehaviour
         if (mParticle == null) return;
 
         //get all particle groups
-        ParticleSystemRenderer[] parRen = mParticle.GetComponentsInChildren<ParticleSystemRenderer>();
+        ParticleSystemRenderer[] renderers = mParticle.GetComponentsInChildren<ParticleSystemRenderer>();
 
         //set ordering
-        foreach (ParticleSystemRenderer rend in parRen)
+        foreach (ParticleSystemRenderer rend in renderers)
         {
             rend.sortingOrder = order;
         }
