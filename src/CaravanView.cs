@@ -134,9 +134,9 @@ public class CaravanView : CaravanElement
         }
     }
 
-    public void OpenPurchaseInfo(Transform t, int selectedHero, string atkIconName)
+    public void OpenPurchaseInfo(Transform heroSlot, int selectedHero, string atkIconName)
     {
-        heroCard = t;
+        heroCard = heroSlot;
         panelHire.gameObject.SetActive(true);
 
         btnClose.gameObject.SetActive(true);
@@ -289,9 +289,9 @@ public class CaravanView : CaravanElement
         }
     }
 
-    private void ChangeSlotColors(int _i, Color _color, float _alpha)
+    private void ChangeSlotColors(int _slotIndex, Color _color, float _alpha)
     {
-        UISprite[] slotSPs = heroesSlot[_i].GetComponentsInChildren<UISprite>();
+        UISprite[] slotSPs = heroesSlot[_slotIndex].GetComponentsInChildren<UISprite>();
         foreach (UISprite sprite in slotSPs)
         {
             if (!sprite.spriteName.Equals("generic_box"))
@@ -299,7 +299,7 @@ public class CaravanView : CaravanElement
                 sprite.color = _color;
             }
         }
-        UILabel[] slotLBs = heroesSlot[_i].GetComponentsInChildren<UILabel>();
+        UILabel[] slotLBs = heroesSlot[_slotIndex].GetComponentsInChildren<UILabel>();
         foreach (UILabel label in slotLBs)
         {
             label.alpha = _alpha;
