@@ -154,11 +154,11 @@ public class CaravanController : CaravanElement
     /// A chest slot is bought straight away. A hero slot instead opens the purchase panel and
     /// disables its own button until ReturnHeroToGrid enables it again.
     /// </summary>
-    private void ClickedSlot(int i)
+    private void ClickedSlot(int slotIndex)
     {
-        curClickedHero = i;
-        int curHeroID = LocalGameData.GeneralData.FirstPlay?manager.model.LocalHeroesStats[i].heroID
-            :LocalGameData.CaravanData.caravanSlots[i].HeroID;
+        curClickedHero = slotIndex;
+        int curHeroID = LocalGameData.GeneralData.FirstPlay?manager.model.LocalHeroesStats[slotIndex].heroID
+            :LocalGameData.CaravanData.caravanSlots[slotIndex].HeroID;
 
         if (curHeroID == chestID)
         {
@@ -220,10 +220,10 @@ public class CaravanController : CaravanElement
         else
         {
             Modals.ShowLoadingPopup();
-            new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((e) => {
+            new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((response) => {
                 // Only a "hero" result updates the UI. On an error or any other result the loading
                 // popup is closed and a warning is shown.
-                if (!e.HasErrors && e.ScriptData.GetString("result") == "hero")
+                if (!response.HasErrors && response.ScriptData.GetString("result") == "hero")
                 {
                     canClose = false;
                     StartCoroutine(manager.view.ReturnHeroToGrid(false));
@@ -231,9 +231,9 @@ public class CaravanController : CaravanElement
                     // the rarity shown is the one of the hero actually hired.
                     StartCoroutine(manager.view.ShowHireEffects(LocalGameData.CaravanData.caravanSlots[curClickedHero].HeroStats, curClickedHero));
 
-                    LocalGameData.CaravanData.FromGSData("caravan", e.ScriptData);
-                    LocalGameData.HeroData.FromGSData("heroes", e.ScriptData);
-                    LocalGameData.CurrencyData.FromGSData("balance", e.ScriptData);
+                    LocalGameData.CaravanData.FromGSData("caravan", response.ScriptData);
+                    LocalGameData.HeroData.FromGSData("heroes", response.ScriptData);
+                    LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
                     if(!LocalGameData.GeneralData.FirstPlay)
                     {
                         // These calls read the slot after FromGSData has run, so they use the
@@ -273,12 +273,12 @@ public class CaravanController : CaravanElement
             Modals.ShowLoadingPopup();
             // The request sends curClickedHero and not index; ClickedSlot sets both to the same
             // value before calling this.
-            new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((e) => {
+            new GameSparks.Api.Requests.LogEventRequest().SetEventKey("PURCHASE_CARAVAN_SLOT").SetEventAttribute("slotIndex", curClickedHero).Send((response) => {
                 // As with hiring, only a "chest" result updates the UI; anything else warns.
-                if (!e.HasErrors && e.ScriptData.GetString("result") == "chest")
+                if (!response.HasErrors && response.ScriptData.GetString("result") == "chest")
                 {
-                    LocalGameData.CaravanData.FromGSData("caravan", e.ScriptData);
-                    LocalGameData.CurrencyData.FromGSData("balance", e.ScriptData);
+                    LocalGameData.CaravanData.FromGSData("caravan", response.ScriptData);
+                    LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
                     SoundManager.Instance.PlayCoinSound(1f);
                     StartCoroutine(manager.view.CoinsAnim(curClickedHero));
                     Modals.CloseLoading();
@@ -325,11 +325,11 @@ public class CaravanController : CaravanElement
     {
         // No loading popup is shown here. The manager check skips the UI refresh when the scene
         // has been torn down while the ad or the request was still running.
-        new GameSparks.Api.Requests.LogEventRequest().SetEventKey("RUSH_CARAVAN").SetEventAttribute("video", "true").Send((e) => {
-            if (!e.HasErrors)
+        new GameSparks.Api.Requests.LogEventRequest().SetEventKey("RUSH_CARAVAN").SetEventAttribute("video", "true").Send((response) => {
+            if (!response.HasErrors)
             {
-                LocalGameData.CaravanData.FromGSData("caravan", e.ScriptData);
-                LocalGameData.CurrencyData.FromGSData("balance", e.ScriptData);
+                LocalGameData.CaravanData.FromGSData("caravan", response.ScriptData);
+                LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
                 if (manager != null)
                 {
                     RenewCaravan();
@@ -343,11 +343,11 @@ public class CaravanController : CaravanElement
     private void RenewConfirm()
     {
         Modals.ShowLoadingPopup();
-        new GameSparks.Api.Requests.LogEventRequest().SetEventKey("RUSH_CARAVAN").SetEventAttribute("video", "false").Send((e) => {
-            if(!e.HasErrors)
+        new GameSparks.Api.Requests.LogEventRequest().SetEventKey("RUSH_CARAVAN").SetEventAttribute("video", "false").Send((response) => {
+            if(!response.HasErrors)
             {
-                LocalGameData.CaravanData.FromGSData("caravan", e.ScriptData);
-                LocalGameData.CurrencyData.FromGSData("balance", e.ScriptData);
+                LocalGameData.CaravanData.FromGSData("caravan", response.ScriptData);
+                LocalGameData.CurrencyData.FromGSData("balance", response.ScriptData);
                 RenewCaravan();
 
                 AnalyticsController.Instance.TrackCaravanRefresh("Diamond");
