@@ -12,9 +12,9 @@ public class ExtendedDeviceAuthentication : DeviceAuthenticationRequest
     /// </summary>
     public void SetId(string id)
     {
-        Dictionary<string, object> myDict = (Dictionary<string, object>)this.JSONData;
+        Dictionary<string, object> jsonData = (Dictionary<string, object>)this.JSONData;
 
-        myDict.Remove("deviceId");
-        myDict.Add("deviceId", id);
+        jsonData.Remove("deviceId");
+        jsonData.Add("deviceId", id);
     }
 }
