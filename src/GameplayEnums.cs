@@ -169,7 +169,7 @@ public enum IADifficulty
 
 /// <summary>
 /// Condition.conditionTypeID values, in the order of the condition icons in
-/// BatlURL.cardEffectSpriteNames (Stun.cs compares against 4).
+/// BatlURL.cardEffectSpriteNames.
 /// </summary>
 public enum eCondition
 {
