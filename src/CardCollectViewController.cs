@@ -55,7 +55,8 @@ public class CardCollectViewController : BlacksmithElement {
             actionCard.ToggleCardInteraction(false, true);
             actionCards[i] = actionCard;
             EventDelegate.Set(collectCard.GetComponent<UIButton>().onClick, delegate () {
-                // Each delegate keeps its own collectCard, because collectCard is declared inside the loop body.
+                // Each delegate keeps its own collectCard, because collectCard is declared inside
+                // the loop body.
                 OnClickedCollectCard(collectCard.transform);
             });
 
